@@ -1,0 +1,6 @@
+/// <summary>
+/// Holds a single value, default until set.
+/// </summary>
+public class ObjectContainer<T> {
+  public T content = default(T);
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace ValneZo.Dialog
+{
+	/// <summary>
+	/// Kinds of dialog question.
+	/// </summary>
+	public enum QuestionType{
+		Oliver,
+		Waba,
+		Image
+	}
+}

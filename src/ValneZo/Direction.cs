@@ -1,0 +1,13 @@
+namespace ValneZo
+{
+	/// <summary>
+	/// Four screen directions.
+	/// </summary>
+	public enum Direction
+	{
+		Left,
+		Up,
+		Right,
+		Down
+	}
+}

@@ -1,0 +1,11 @@
+namespace ValneZo.Font
+{
+	/// <summary>
+	/// Colour mode of a font.
+	/// </summary>
+	public enum FontType
+	{
+		AlphaOnly,
+		FullColor
+	}
+}

@@ -1,0 +1,12 @@
+namespace ValneZo
+{
+	/// <summary>
+	/// Right is the first value here, unlike HorizontalAlignment.
+	/// </summary>
+	public enum HorizontalDirection
+	{
+		Right,
+		Center,
+		Left
+	}
+}

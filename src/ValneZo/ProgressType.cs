@@ -1,0 +1,13 @@
+namespace ValneZo
+{
+	/// <summary>
+	/// Style of progress display.
+	/// </summary>
+	public enum ProgressType
+	{
+		Bar,
+		Spin,
+		Wheel,
+		Marker
+	}
+}
