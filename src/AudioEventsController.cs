@@ -171,7 +171,7 @@ public class AudioEventsController : MonoBehaviour
 					{
 						// Range with int bounds excludes the maximum, so the index is always
 						// valid.
-						int rndAudioClip = Random.Range (0, group.audioList.Count);
+						int rndAudioClip = UnityEngine.Random.Range (0, group.audioList.Count);
 						VoiceAudioManager.PlayVoice(group.audioList[rndAudioClip].audioClip, group.priority);
 						group.played = true;
 						group.lastPlayedTime = Time.timeSinceLevelLoad;

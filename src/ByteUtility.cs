@@ -51,7 +51,7 @@ public static class ByteUtility
 		return Encoding.UTF8.GetBytes( __text, 0, __text.Length, _tmpByteBuffer, 0 );
 	}
 
-	public static string GetString( byte[] bytes )
+	public static string GetString( this byte[] bytes )
 	{
 		return Encoding.UTF8.GetString( bytes );
 	}

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
+using ValneZo;
 
 /// <summary>
 /// Global singleton that turns each frame's touches into events and offers each event to handlers,

@@ -217,7 +217,7 @@ public class ListDragHandler : MonoBehaviour, IInputDepth
     private bool IsLongHold()
     {
         // -1 means no hold is running.
-        return Math.Abs(_timeStartedInput - -1.0f) > float.Epsilon && Time.time > _timeStartedInput + _holdTimeBeforeDrag;
+        return System.Math.Abs(_timeStartedInput - -1.0f) > float.Epsilon && Time.time > _timeStartedInput + _holdTimeBeforeDrag;
     }
 
     private bool IsTooMuchDrag(Vector2 inputPosition)

@@ -104,7 +104,7 @@ public class SpriteImage : SpriteSetMaterial, IColorable, IPivot, ISizable, ISpr
     bool isSaturated
     {
         // Any value other than exactly 1 counts as a saturation change.
-        get { return Math.Abs(_saturation - 1f) > Single.Epsilon; }
+        get { return System.Math.Abs(_saturation - 1f) > Single.Epsilon; }
     }
 
     /// <summary>

@@ -88,7 +88,7 @@ namespace ValneZo
 
 
 
-		public static bool IsActive( GameObject gameObject )
+		public static bool IsActive( this GameObject gameObject )
 
 		{
 

@@ -29,7 +29,7 @@ namespace ValneZo
 
 
 
-		public static void DrawCenteredSquare( Transform transform, Vector2 size )
+		public static void DrawCenteredSquare( this Transform transform, Vector2 size )
 
 		{
 
@@ -42,7 +42,7 @@ namespace ValneZo
 
 
 
-		public static void DrawSquare( Transform transform, Vector2 size, Vector3 offset )
+		public static void DrawSquare( this Transform transform, Vector2 size, Vector3 offset )
 
 		{
 
@@ -77,7 +77,7 @@ namespace ValneZo
 
 
 
-		public static void DrawCircle( Transform transform, Vector2 size, Vector3 offset )
+		public static void DrawCircle( this Transform transform, Vector2 size, Vector3 offset )
 
 		{
 
@@ -95,7 +95,7 @@ namespace ValneZo
 
 
 
-		public static void DrawCenteredCircle( Transform transform, Vector2 size )
+		public static void DrawCenteredCircle( this Transform transform, Vector2 size )
 
 		{
 

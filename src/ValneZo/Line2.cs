@@ -1,0 +1,44 @@
+using UnityEngine;
+
+namespace ValneZo
+{
+	/// <summary>
+	/// Infinite 2D line through two points.
+	/// </summary>
+	public struct Line2
+	{
+		public Vector2 start;
+		public Vector2 end;
+
+		public Line2( Vector2 start, Vector2 end )
+		{
+			this.start = start;
+			this.end = end;
+		}
+
+		/// <summary>
+		/// Distance of the point from the infinite line; when both points coincide, the distance
+		/// to that point.
+		/// </summary>
+		public static float InfLinePointDistance( Line2 line, Vector2 point )
+		{
+			return Mathf.Sqrt( InfLinePointSqrDistance( line, point ) );
+		}
+
+		public static float InfLinePointSqrDistance( Line2 line, Vector2 point )
+		{
+			var direction = line.end - line.start;
+			var offset = point - line.start;
+			var lengthSquared = direction.x * direction.x + direction.y * direction.y;
+
+			if( lengthSquared <= 0f )
+			{
+				return offset.x * offset.x + offset.y * offset.y;
+			}
+
+			// The 2D cross product is the parallelogram area; divided by the base it is the height.
+			var cross = direction.x * offset.y - direction.y * offset.x;
+			return ( cross * cross ) / lengthSquared;
+		}
+	}
+}

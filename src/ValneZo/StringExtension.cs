@@ -1,0 +1,18 @@
+namespace ValneZo
+{
+	public static class StringExtension
+	{
+		/// <summary>
+		/// Cuts the text to at most length characters; null stays null.
+		/// </summary>
+		public static string Clamp( this string value, int length )
+		{
+			if( value == null || value.Length <= length )
+			{
+				return value;
+			}
+
+			return value.Substring( 0, length );
+		}
+	}
+}

@@ -1,0 +1,4 @@
+// Namespace named by `using ValneZo.Save;` (ValneZo.Random); it holds no types.
+namespace ValneZo.Save
+{
+}
