@@ -9,6 +9,8 @@ public static partial class Levels
 		RegisterDialogPrefabs();
 		RegisterGamePrefabs();
 		RegisterToolPrefabs();
+		RegisterStorePrefabs();
+		RegisterLocalePrefabs();
 		RegisterMenuLevel();
 		RegisterGameLevel();
 		RegisterMainMenuLevel();
@@ -17,6 +19,8 @@ public static partial class Levels
 	static partial void RegisterDialogPrefabs();
 	static partial void RegisterGamePrefabs();
 	static partial void RegisterToolPrefabs();
+	static partial void RegisterStorePrefabs();
+	static partial void RegisterLocalePrefabs();
 	static partial void RegisterMenuLevel();
 	static partial void RegisterGameLevel();
 	static partial void RegisterMainMenuLevel();

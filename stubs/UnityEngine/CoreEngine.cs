@@ -456,8 +456,8 @@ namespace UnityEngine
 			while (Time.NextFixedStep())
 			{
 				RunStarts();
-				foreach (var c in Running<Component>()) c.EngineFixedUpdate();
 				Each("FixedUpdate");
+				foreach (var c in Running<Component>()) c.EngineFixedUpdate();
 				ResumeCoroutines(typeof(WaitForFixedUpdate));
 			}
 			Time.EndFixedSteps();

@@ -138,10 +138,34 @@ namespace UnityEngine
 				var copy = (Component)Activator.CreateInstance(c.GetType(), true);
 				map[c] = copy;
 				go.AttachComponent(copy);
+				Engine.ComponentAdded(copy);
 			}
 			created.Add(go);
 			foreach (Transform child in st) CloneTree(child.gameObject, t, map, created);
 			return go;
+		}
+
+		// The serializer's defaults for a new component or asset: serialized arrays and lists left null start empty,
+		// and fields of a [Serializable] class type left null start constructed (their own fields likewise).
+		internal static void EngineSerializedDefaults(object target, int depth = 0)
+		{
+			if (depth > 7) return;
+			for (var t = target.GetType(); t != null && t != typeof(object) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!IsSerialized(f) || f.GetValue(target) != null) continue;
+					var type = f.FieldType;
+					object value = null;
+					if (type.IsArray) value = Array.CreateInstance(type.GetElementType(), 0);
+					else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(type);
+					else if (!type.IsValueType && type != typeof(string) && !typeof(Object).IsAssignableFrom(type)
+						&& type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+					{
+						value = Activator.CreateInstance(type, true);
+						EngineSerializedDefaults(value, depth + 1);
+					}
+					if (value != null) f.SetValue(target, value);
+				}
 		}
 
 		static readonly Dictionary<Type, FieldInfo[]> _fieldCache = new Dictionary<Type, FieldInfo[]>();
