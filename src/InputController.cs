@@ -355,6 +355,15 @@ public class InputController
 				}
 			}
 		}
+		// Touches from the remote touch device (RPInput), mapped as the touches above.
+		for (int i = 0; i < RPInput.touchCount && inputCount < _inputQueue.Length; i++)
+		{
+			RPTouch touch = RPInput.GetTouch(i);
+			_inputQueue[inputCount].type = touch.phase == TouchPhase.Began ? InputEvent.Down : (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) ? InputEvent.Up : InputEvent.Hold;
+			_inputQueue[inputCount].pos = touch.position;
+			_inputQueue[inputCount].index = touch.fingerId;
+			inputCount++;
+		}
 		//check the random inputs for input
 		for (int i = 0; i < _randomInputs.Count; i++)
 		{

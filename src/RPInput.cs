@@ -32,7 +32,7 @@ public class RPInput : MonoBehaviour
     byte[] processBuffer = new byte[2048];
     int processBufferOffset = 0;
 
-    static public int touchCount { get { return _instance._touches.Count; } }
+    static public int touchCount { get { return _instance != null ? _instance._touches.Count : 0; } }
 
     static public RPTouch GetTouch(int index)
     {

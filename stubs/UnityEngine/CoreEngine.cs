@@ -60,6 +60,8 @@ namespace UnityEngine
 			_objects.Clear(); _assets.Clear(); _coroutines.Clear(); _invokes.Clear(); _destroys.Clear(); _levels.Clear();
 			_pendingLevel = -1;
 			Resources.Clear();
+			Input.Clear();
+			InputFeed.SetScreen(960, 640, 326f);
 			Time.Reset();
 			Application.loadedLevel = -1;
 			Application.loadedLevelName = "";

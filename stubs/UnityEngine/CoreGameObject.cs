@@ -49,6 +49,7 @@ namespace UnityEngine
 				foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
 					if (t != null && GetComponent(t) == null) AddComponent(t);
 			var c = (Component)Activator.CreateInstance(componentType, true);
+			Cloner.EngineSerializedDefaults(c);
 			AttachComponent(c);
 			Engine.ComponentAdded(c);
 			return c;

@@ -120,6 +120,20 @@ namespace UnityEngine
 			_releaseAtEndOfFrame.Add(key);
 		}
 
+		// A new start: no touches, keys or typed text.
+		internal static void Clear()
+		{
+			touchList.Clear();
+			_held.Clear();
+			_down.Clear();
+			_up.Clear();
+			_releaseAtEndOfFrame.Clear();
+			typed = "";
+			scroll = 0f;
+			mouseDelta = Vector3.zero;
+			_reset = false;
+		}
+
 		internal static bool KeyWentDown(KeyCode key) { return _down.Contains(key); }
 		internal static IEnumerable<KeyCode> KeysDown { get { return _down; } }
 
