@@ -209,7 +209,7 @@ public class CommandInterface : MonoBehaviour
     void CmdAccelerometer(CommandParameters __parameters)
     {
         // With no argument the command toggles reporting between off and every 0.1 seconds.
-        if (__parameters.Count == 0)
+        if (__parameters.Unread == 0)
         {
             if (_reportGyroTime != 0)
                 _reportGyroTime = 0;

@@ -1,0 +1,186 @@
+// The engine's part of the online pieces: the Backend/Backend asset (its server address from the URL setting),
+// the dialogs loaded by Resources path (GUI/DIALOG_ShowScore, _RequireFacebook, _Info, _Webview, _Highscore)
+// and the persistent online services the first level holds.
+// Settings: GAME_SERVER_URL (default http://127.0.0.1:8765/, the score server stand-in's default) and
+// GAME_SERVER_SALT (default ScoreServer.DefaultSalt's value).
+using System;
+using System.Reflection;
+using UnityEngine;
+
+public static partial class Levels
+{
+	static partial void RegisterDialogPrefabs()
+	{
+		DialogPrefabs.Register();
+	}
+
+	/// The online services the first level holds (they keep themselves across level loads):
+	/// Facebook login, the score queue and the analytics events.
+	public static void AddOnlineServices()
+	{
+		DialogPrefabs.AddOnlineServices();
+	}
+}
+
+public static class DialogPrefabs
+{
+	public const string DefaultServerUrl = "http://127.0.0.1:8765/";
+	public const string DefaultSalt = "winter-games-salt";
+
+	public static string ServerUrl { get { return Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? DefaultServerUrl; } }
+	public static string Salt { get { return Environment.GetEnvironmentVariable("GAME_SERVER_SALT") ?? DefaultSalt; } }
+
+	public static void Register()
+	{
+		// The game's server is the stand-in at the URL setting (Staging and Live both point there).
+		Resources.RegisterPrefab("Backend/Backend", () =>
+		{
+			var backend = new GameObject("Backend").AddComponent<Backend>();
+			Set(backend, "_baseURL", ServerUrl);
+			Set(backend, "_stagingURL", ServerUrl);
+			Set(backend, "_backendPath", "backend");
+			Set(backend, "_hs", Salt);
+			return backend.gameObject;
+		});
+
+		Resources.RegisterPrefab("GUI/DIALOG_ShowScore", () =>
+		{
+			var dialog = new GameObject("DIALOG_ShowScore").AddComponent<DialogShowScore>();
+			var content = Child("ShowScoreContent", dialog.gameObject);
+			var fb = Child("ShowScoreFacebookPanel", content);
+			Set(dialog, "_content", content);
+			Set(dialog, "_fb", fb);
+			Set(dialog, "_txt", Text("ShowScoreText", content, 0f, 150f));
+			Set(dialog, "_btnContinue", Button("ShowScoreContinue", content, 200f, -200f));
+			Set(dialog, "_btnExit", Button("ShowScoreExit", content, -200f, -200f));
+			Set(dialog, "_btnHighscore", Button("ShowScoreHighscore", content, -200f, 0f));
+			Set(dialog, "_btnInfo", Button("ShowScoreInfo", content, 200f, 0f));
+			Set(dialog, "_btnFacebook", Button("ShowScoreFacebook", fb, 0f, -80f));
+			Set(dialog, "_hiders", new Hideable[0]);
+			return dialog.gameObject;
+		});
+
+		Resources.RegisterPrefab("GUI/DIALOG_RequireFacebook", () =>
+		{
+			var dialog = new GameObject("DIALOG_RequireFacebook").AddComponent<DialogRequireFacebook>();
+			Text("RequireFacebookText", dialog.gameObject, 0f, 100f).text = "Logg inn med Facebook";
+			Set(dialog, "_btnOk", Button("RequireFacebookOk", dialog.gameObject, 150f, -100f));
+			Set(dialog, "_btnCancel", Button("RequireFacebookCancel", dialog.gameObject, -150f, -100f));
+			return dialog.gameObject;
+		});
+
+		Resources.RegisterPrefab("GUI/DIALOG_Info", () =>
+		{
+			var dialog = new GameObject("DIALOG_Info").AddComponent<DialogInfo>();
+			Set(dialog, "_txtDesc", Text("InfoText", dialog.gameObject, 0f, 100f));
+			Set(dialog, "_btnOk", Button("InfoOk", dialog.gameObject, 0f, -100f));
+			return dialog.gameObject;
+		});
+
+		// The web view opens only under an AnchorParent (its inset is scaled by the upscale factor).
+		Resources.RegisterPrefab("GUI/DIALOG_Webview", () =>
+		{
+			var dialog = new GameObject("DIALOG_Webview").AddComponent<DialogWebView>();
+			dialog.gameObject.AddComponent<AnchorParent>();
+			Set(dialog, "_txtHeadline", Text("WebviewHeadline", dialog.gameObject, 0f, 280f));
+			Set(dialog, "_btnExit", Button("WebviewExit", dialog.gameObject, 400f, 280f));
+			return dialog.gameObject;
+		});
+
+		// The highscore list as a dialog: a list of rows (rank, name, score, picture) made from a template row.
+		Resources.RegisterPrefab("GUI/DIALOG_Highscore", () =>
+		{
+			var dialog = new GameObject("DIALOG_Highscore").AddComponent<DialogHigscore>();
+			var gui = dialog.gameObject.AddComponent<GUIHightscore>();
+			var content = Child("HighscoreContent", dialog.gameObject);
+			var exit = Button("HighscoreExit", content, 400f, 280f);
+			var friends = Button("HighscoreFriends", content, -400f, 280f);
+			friends.type = InputButton.ButtonType.Toggle;
+
+			var listObject = Child("HighscoreList", content);
+			listObject.transform.localPosition = Centre + new Vector3(-300f, -220f, 0f);
+			var list = listObject.AddComponent<SpriteList>();
+			list.size = new Vector2(600f, 400f);
+			if (list.item == null) list.item = new SpriteListItem();
+			list.item.size = new Vector2(600f, 60f);
+			// The rows are drawn on their own layer by the list's clip region camera.
+			list.item.layer = 1 << HighscoreRowLayer;
+
+			var row = Child("HighscoreRow", content);
+			var item = row.AddComponent<GUIHightscoreItem>();
+			Set(item, "_txtNum", Text("HighscoreRank", row, -250f, 0f));
+			Set(item, "_txtName", Text("HighscoreName", row, -100f, 0f));
+			Set(item, "_txtScore", Text("HighscoreScore", row, 200f, 0f));
+			var photo = Child("HighscorePhoto", row);
+			photo.transform.localPosition = new Vector3(260f, 0f, 0f);
+			photo.AddComponent<MeshFilter>();
+			photo.AddComponent<MeshRenderer>();
+			var image = photo.AddComponent<RemoteImage>();
+			var texture = new ValneZo.TextureImageComponent();
+			texture.size = new Vector2(50f, 50f);
+			Set(image, "_image", texture);
+			Set(item, "_photo", image);
+
+			Set(gui, "_list", list);
+			Set(gui, "_listItem", row);
+			Set(gui, "_btnExit", exit);
+			Set(gui, "_btnOnlyFriends", friends);
+			Set(gui, "_content", content);
+			Set(dialog, "_highscore", gui);
+			Set(dialog, "_btnExit", exit);
+			return dialog.gameObject;
+		});
+	}
+
+	public static void AddOnlineServices()
+	{
+		new GameObject("FacebookConnect").AddComponent<FacebookConnect>().isDestroyIfExists = true;
+		new GameObject("ScoreManager").AddComponent<ScoreManager>().isDestroyIfExists = true;
+		new GameObject("EventManager").AddComponent<EventManager>().isDestroyIfExists = true;
+	}
+
+	const int HighscoreRowLayer = 12;
+
+	static GameObject Child(string name, GameObject parent)
+	{
+		var go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
+		return go;
+	}
+
+	// Dialogs open at the world origin, the screen's bottom-left under the SpriteCamera; their controls sit
+	// around the centre of the 960x640 base screen.
+	static readonly Vector3 Centre = new Vector3(480f, 320f, 0f);
+
+	static InputButton Button(string name, GameObject parent, float x, float y)
+	{
+		var go = Child(name, parent);
+		go.transform.position = parent.transform.position + Centre + new Vector3(x, y, 0f);
+		var button = go.AddComponent<InputButton>();
+		button.type = InputButton.ButtonType.OneShot;
+		button.size = new Vector2(160f, 60f);
+		button.offset = new Vector3(-80f, -30f, 0f);
+		Child(name + "Label", go).AddComponent<BitmapText>();
+		return button;
+	}
+
+	static BitmapText Text(string name, GameObject parent, float x, float y)
+	{
+		var go = Child(name, parent);
+		go.transform.position = parent.transform.position + Centre + new Vector3(x, y, 0f);
+		return go.AddComponent<BitmapText>();
+	}
+
+	static FieldInfo Field(object target, string name)
+	{
+		for (var type = target.GetType(); type != null; type = type.BaseType)
+		{
+			var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+			if (field != null) return field;
+		}
+		throw new MissingFieldException(target.GetType().Name, name);
+	}
+
+	static void Set(object target, string name, object value) { Field(target, name).SetValue(target, value); }
+}

@@ -1,0 +1,239 @@
+// Scores online (issue 5): the score dialog, the score upload and its queue, the highscore list, the timed
+// analytics event, the info web view and the error codes, each from the program's start against the score
+// server stand-in (stubs/ScoreServer) with the Facebook and web view stand-ins.
+using System;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class ScoreTests : HostTest
+{
+	readonly ScoreServer _server = new ScoreServer(DialogPrefabs.DefaultSalt).Start();
+
+	public ScoreTests()
+	{
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", _server.Url);
+		Environment.SetEnvironmentVariable("GAME_SERVER_SALT", null);
+		FB.Reset();
+		FB.Account = "100";
+		FB.Friends = "200";
+		LgWebView.Reset();
+	}
+
+	public override void Dispose()
+	{
+		base.Dispose();
+		_server.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+		Environment.SetEnvironmentVariable("GAME_SERVER_SALT", null);
+		FB.Reset();
+	}
+
+	/// The program's start; the first level holds the online services.
+	static void Start()
+	{
+		Program.Start();
+		if (!SingletonMonoBehaviour<ScoreManager>.IsInstanced) Levels.AddOnlineServices();
+		Engine.Run(2);
+	}
+
+	/// Frames in real time until the condition holds (requests answer on other threads).
+	static bool Until(Func<bool> condition, float seconds = 5f)
+	{
+		var end = DateTime.Now.AddSeconds(seconds);
+		while (!condition())
+		{
+			if (DateTime.Now > end) return false;
+			Engine.Step(1f / 60f);
+			Thread.Sleep(2);
+		}
+		return true;
+	}
+
+	static void LogIn()
+	{
+		SingletonMonoBehaviour<FacebookConnect>.Instance.OnLogin();
+		Assert.True(Until(FacebookConnect.IsLoggedIn));
+	}
+
+	static DialogShowScore ScoreDialog(int score)
+	{
+		// As SkiJumpCharacter opens it at the end of the jump.
+		var dialog = DialogShowScore.Create(score, () => LevelLoader.Load(Application.loadedLevel), () => LevelLoader.Load("MainMenu"));
+		Engine.Run(40);
+		return dialog;
+	}
+
+	static string Text(string name) { return GameObject.Find(name).GetComponent<BitmapText>().text; }
+
+	[Fact]
+	public void ScoreDialogShowsScoreOffersLoginAndReportsOnceLoggedInThenExitLoadsMainMenu()
+	{
+		Start();
+		ScoreDialog(1234);
+		Assert.Equal("1234", Text("ShowScoreText"));
+		Assert.NotNull(GameObject.Find("ShowScoreFacebookPanel"));
+
+		Program.Execute("tap ShowScoreHighscore");
+		Assert.NotNull(GameObject.Find("DIALOG_RequireFacebook(Clone)"));
+		Program.Execute("tap RequireFacebookOk");
+		Assert.True(Until(() => _server.Scores.Count == 1));
+		Assert.Equal("100", _server.Scores[0].id_facebook);
+		Assert.Equal(1234, _server.Scores[0].score);
+		Assert.Null(GameObject.Find("ShowScoreFacebookPanel"));
+		Assert.True(Until(() => FB.PostedScores.Count == 1));
+
+		Program.Execute("tap ShowScoreExit");
+		Assert.Null(GameObject.Find("DIALOG_ShowScore(Clone)"));
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void ScoreDialogContinueReloadsTheLevelAndAFailedLoginShowsInfo()
+	{
+		FB.Account = "";
+		Start();
+		string level = Application.loadedLevelName;
+		ScoreDialog(50);
+		Program.Execute("tap ShowScoreFacebook");
+		Assert.True(Until(() => GameObject.Find("DIALOG_Info(Clone)") != null));
+		Assert.StartsWith("Klarte ikke", Text("InfoText"));
+		Program.Execute("tap InfoOk");
+		Assert.Null(GameObject.Find("DIALOG_Info(Clone)"));
+		Assert.Empty(_server.Scores);
+
+		Program.Execute("tap ShowScoreContinue");
+		Assert.Null(GameObject.Find("DIALOG_ShowScore(Clone)"));
+		Assert.Equal(level, Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void ScoreUploadIsSignedAndStaysQueuedWhileTheServerIsDownThenIsSentAtNextStart()
+	{
+		int port = _server.Port;
+		_server.Stop();
+		Start();
+		LogIn();
+		ScoreManager.ReportScore(700, 0f, -1, -1, string.Empty);
+		Engine.Run(5);
+		Until(() => false, 1f);
+
+		_server.Start(port);
+		Start();
+		Assert.True(Until(() => _server.Scores.Count == 1));
+		var sent = _server.Scores[0].fields;
+		Assert.Equal("700", sent["score"]);
+		string expected = ScoreServer.Md5(DialogPrefabs.DefaultSalt + "700" + "0" + "-1" + "-1" + sent["id_facebook"] + sent["id_twitter"]
+			+ sent["id_gamecenter"] + sent["id_ios"] + sent["id_android"] + sent["id_supplied"] + sent["devicetype"] + sent["deviceinfo"]);
+		Assert.Equal(expected, sent["hash"]);
+		Until(() => false, 0.5f);
+		Engine.Reset();
+		Assert.Equal("", PlayerPrefs.GetString("GameServicePendingScores"));
+	}
+
+	[Fact]
+	public void HighscoreListRanksTheServersScoresForAllOrFriendsOnly()
+	{
+		_server.AddScore("100", 300);
+		_server.AddScore("200", 900);
+		_server.AddScore("200", 100);
+		_server.AddScore("300", 600);
+		_server.SetName("200", "Kari");
+		Start();
+		LogIn();
+		bool closed = false;
+		DialogHigscore.Create(() => closed = true);
+		Assert.True(Until(() => Rows().Length == 3));
+		Assert.Equal(new[] { "1 Kari 900", "2 Player 300 600", "3 Player 100 300" }, Rows());
+		var photo = UnityEngine.Object.FindObjectsOfType<RemoteImage>().OrderBy(r => r.GetInstanceID()).First();
+		Assert.Equal("https://graph.facebook.com/200/picture?width=100&height=100", photo.url);
+
+		Program.Execute("tap HighscoreFriends");
+		Assert.True(Until(() => Rows().Length == 2));
+		Assert.Equal(new[] { "1 Kari 900", "2 Player 100 300" }, Rows());
+		Assert.EndsWith("friendIds=100,200", _server.Requests.Last());
+
+		Program.Execute("tap HighscoreExit");
+		Assert.True(closed);
+		Assert.Null(GameObject.Find("DIALOG_Highscore(Clone)"));
+	}
+
+	static string[] Rows()
+	{
+		return UnityEngine.Object.FindObjectsOfType<GUIHightscoreItem>().OrderBy(r => r.GetInstanceID())
+			.Select(r => string.Join(" ", new[] { "HighscoreRank", "HighscoreName", "HighscoreScore" }
+				.Select(n => r.transform.Find(n).GetComponent<BitmapText>().text))).ToArray();
+	}
+
+	[Fact]
+	public void TimedGameplayEventIsRegisteredAfterFiveSecondsAndNotAfterCancel()
+	{
+		Start();
+		EventManager.StartTimedEvent("GAME", "GAMEPLAY");
+		Engine.Run(4 * 60);
+		EventManager.RegisterTimedEventAsync("GAME", "GAMEPLAY", false, "10");
+		EventManager.StartTimedEvent("GAME", "GAMEPLAY");
+		Engine.Run(6 * 60);
+		EventManager.CancelTimedEvent("GAME", "GAMEPLAY");
+		ScoreDialog(20);
+		Until(() => false, 0.5f);
+		Assert.Empty(_server.Events);
+
+		EventManager.StartTimedEvent("GAME", "GAMEPLAY");
+		Engine.Run(6 * 60);
+		ScoreDialog(1234);
+		Assert.True(Until(() => _server.Events.Count == 1));
+		var e = _server.Events[0];
+		Assert.Equal(new[] { "GAME", "GAMEPLAY", "1234" }, new[] { e["type"], e["data1"], e["data2"] });
+		Assert.InRange(float.Parse(e["time"], System.Globalization.CultureInfo.InvariantCulture), 6f, 6.8f);
+	}
+
+	[Fact]
+	public void InfoButtonOpensTheWebViewOnItsPageAndClosesIt()
+	{
+		Start();
+		ScoreDialog(10);
+		Program.Execute("tap ShowScoreInfo");
+		Assert.Equal("http://www.campaign-brand.example/lol/konkurranseinfo", LgWebView.Instance.Url);
+		Assert.Null(GameObject.Find("ShowScoreContent"));
+		Assert.Equal("KONKURRANSEINFO", Text("WebviewHeadline"));
+
+		Program.Execute("tap WebviewExit");
+		Assert.False(LgWebView.Instance.IsOpen);
+		Assert.Null(GameObject.Find("DIALOG_Webview(Clone)"));
+		Assert.NotNull(GameObject.Find("ShowScoreContent"));
+	}
+
+	[Fact]
+	public void FailedRequestsGiveTheirCodeAndTheQueueKeepsOrDropsByIt()
+	{
+		Start();
+		var container = new ObjectContainer<BackendResult>();
+		_server.Stall = true;
+		Backend.Instance.GetHighScoreAsync(false, container);
+		Assert.True(Until(() => container.content != null, 15f));
+		Assert.False(container.content.success);
+		Assert.Equal("TIMEOUT", container.content.code);
+		_server.Stop();
+
+		container.content = null;
+		Backend.Instance.GetHighScoreAsync(false, container);
+		Assert.True(Until(() => container.content != null));
+		Assert.Equal("NETWORK", container.content.code);
+
+		// A score the server refuses for its hash is dropped, not kept for the next start.
+		Engine.Reset();
+		_server.Stall = false;
+		_server.Start(new Uri(Environment.GetEnvironmentVariable("GAME_SERVER_URL")).Port);
+		Environment.SetEnvironmentVariable("GAME_SERVER_SALT", "another salt");
+		Start();
+		LogIn();
+		ScoreManager.ReportScore(900, 0f, -1, -1, string.Empty);
+		Assert.True(Until(() => _server.Requests.Any(r => r.Contains("action=register"))));
+		Until(() => false, 0.5f);
+		Engine.Reset();
+		Assert.Empty(_server.Scores);
+		Assert.Equal("", PlayerPrefs.GetString("GameServicePendingScores"));
+	}
+}
