@@ -32,6 +32,8 @@ public static class DialogPrefabs
 
 	public static void Register()
 	{
+		// The players' pictures, asked of the sign-in service's address, come from the stand-in server.
+		WWW.Redirects["https://graph.facebook.com/"] = ServerUrl + "graph/";
 		// The game's server is the stand-in at the URL setting (Staging and Live both point there).
 		Resources.RegisterPrefab("Backend/Backend", () =>
 		{
@@ -114,7 +116,7 @@ public static class DialogPrefabs
 			var photo = Child("HighscorePhoto", row);
 			photo.transform.localPosition = new Vector3(260f, 0f, 0f);
 			photo.AddComponent<MeshFilter>();
-			photo.AddComponent<MeshRenderer>();
+			photo.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));
 			var image = photo.AddComponent<RemoteImage>();
 			var texture = new ValneZo.TextureImageComponent();
 			texture.size = new Vector2(50f, 50f);

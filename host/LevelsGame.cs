@@ -294,6 +294,7 @@ public static partial class Levels
 	{
 		var text = Child(name, parent, x, y).AddComponent<BitmapText>();
 		text.font = Resources.Load<BitmapFont>("Fonts/PlainFont");
+		text.text = "";
 		return text;
 	}
 

@@ -18,6 +18,9 @@ public static partial class Levels
 			cameraObject.AddComponent<Camera>().orthographic = true;
 			cameraObject.AddComponent<SpriteCamera>();
 			new GameObject("InputDebugger").AddComponent<InputDebugger>();
+			// The remote touch device's server: RPInput listens on TCP 3355 while this level is loaded.
+			new GameObject("RPInput").AddComponent<RPInput>();
+			AddOnlineServices();
 
 			var items = new GameObject("OverlayMenuItems");
 			items.transform.parent = cameraObject.transform;

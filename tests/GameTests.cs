@@ -85,23 +85,22 @@ public class GameTests : HostTest
 	{
 		var game = StartGame();
 		PlayTo(game.crossCountryGameStage);
-		while (!game.skiJumpGameStage.gameObject.activeSelf)
-		{
-			Program.Execute("hold BtnCrossCountryLeft 40");
-			Program.Execute("hold BtnCrossCountryRight 40");
-		}
+		for (int i = 0; !game.skiJumpGameStage.gameObject.activeSelf; i++)
+			Program.Execute(i % 2 == 0 ? "hold BtnCrossCountryLeft 40" : "hold BtnCrossCountryRight 40");
 		Assert.Equal(4, game.finalSpeedIndex);
 
 		var stage = (SkiJumpGameStage)game.skiJumpGameStage;
 		var jumper = stage.character;
 		Assert.True(Engine.RunUntil(() => jumper.isInAir, 600));
 		Program.Execute("stroke 300 500 300 300 300 100 400 100 500 100");
+		Engine.Run(2);
 		Assert.Equal(1, jumper.nrOfTricks);
 		Assert.True(GameObject.Find("GestureFXL").animation.isPlaying);
 		Program.Execute("stroke 300 500 300 300 300 100");
 		Program.Execute("stroke 300 500 200 450 150 300 200 150 300 100 400 150 450 300 400 450 300 500");
 		Program.Execute("stroke 300 500 300 300 300 100");
 		Program.Execute("stroke 300 500 300 100 450 100");
+		Engine.Run(2);
 		Assert.Equal(5, jumper.nrOfTricks);
 		Assert.Equal(3, jumper.nrOfDifferentTricks.Count);
 
@@ -116,7 +115,7 @@ public class GameTests : HostTest
 	}
 
 	[Fact]
-	public void PauseMenuContinueMuteRestartAndExit()
+	public void PauseMenuContinueMuteRestartExitAndPlayAgain()
 	{
 		var game = StartGame();
 		PickUpAndHit(game);
@@ -150,6 +149,8 @@ public class GameTests : HostTest
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 		Assert.Equal("MENU", AudioController.MusicState);
 		Assert.Equal(1f, Time.timeScale);
+		Program.Execute("tap BtnPlay");
+		Assert.Equal("Game", Application.loadedLevelName);
 	}
 
 	class Step : GameAction
@@ -167,7 +168,6 @@ public class GameTests : HostTest
 	[Fact]
 	public void GameActionManagerRunsActionsInTurnAndWaitCountsTime()
 	{
-		Engine.Reset();
 		var log = new List<string>();
 		var manager = new GameActionManager();
 		manager.AddAction(new Step(log, "a", 2));

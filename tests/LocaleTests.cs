@@ -501,7 +501,6 @@ public class LocaleTests : HostTest
 		var dialog = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("GUI/DIALOG_Highscore"));
 		var photo = dialog.GetComponentInChildren<RemoteImage>(true);
 		var renderer = photo.GetComponent<MeshRenderer>();
-		if (renderer.sharedMaterial == null) renderer.sharedMaterial = new Material(Shader.Find("Unlit/Transparent")); // the quad's material
 		photo.LoadImage(_server.Url("/missing.png"));
 		photo.LoadImage(_server.Url("/me.png"));
 		Assert.Equal(_server.Url("/me.png"), photo.url);

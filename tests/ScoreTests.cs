@@ -34,7 +34,6 @@ public class ScoreTests : HostTest
 	static void Start()
 	{
 		Program.Start();
-		if (!SingletonMonoBehaviour<ScoreManager>.IsInstanced) Levels.AddOnlineServices();
 		Engine.Run(2);
 	}
 
@@ -148,11 +147,12 @@ public class ScoreTests : HostTest
 		Assert.Equal(new[] { "1 Kari 900", "2 Player 300 600", "3 Player 100 300" }, Rows());
 		var photo = UnityEngine.Object.FindObjectsOfType<RemoteImage>().OrderBy(r => r.GetInstanceID()).First();
 		Assert.Equal("https://graph.facebook.com/200/picture?width=100&height=100", photo.url);
+		Assert.True(Until(() => photo.GetComponent<MeshRenderer>().material.mainTexture != null));
 
 		Program.Execute("tap HighscoreFriends");
 		Assert.True(Until(() => Rows().Length == 2));
 		Assert.Equal(new[] { "1 Kari 900", "2 Player 100 300" }, Rows());
-		Assert.EndsWith("friendIds=100,200", _server.Requests.Last());
+		Assert.EndsWith("friendIds=100,200", _server.Requests.Last(r => r.Contains("score.php")));
 
 		Program.Execute("tap HighscoreExit");
 		Assert.True(closed);

@@ -436,9 +436,6 @@ public class ToolTests : HostTest
 	public void RPInputTakesTouchesFromTheDeviceAndSendsScreenshotsBack()
 	{
 		Program.Start();
-		// As level 0 holds it (host/LevelsMenu.cs).
-		if (UnityEngine.Object.FindObjectOfType<RPInput>() == null)
-			new GameObject("RPInput").AddComponent<RPInput>();
 		Engine.Step(1f / 60f);
 		var rp = UnityEngine.Object.FindObjectOfType<RPInput>();
 

@@ -16,7 +16,7 @@ public class PointCloudRegognizer : MonoBehaviour
 	public float MinStrokeLength = 40f;
 
 	/// <summary>Largest $P distance still accepted as a match.</summary>
-	public float MaxMatchDistance = 3.5f;
+	public float MaxMatchDistance = 2f;
 
 	public event Action<PointCloudGesture> OnGesture;
 

@@ -120,9 +120,9 @@ public sealed class ScoreServer : IDisposable
 				}
 				int status;
 				string body = Answer(target, out status);
-				byte[] content = Encoding.UTF8.GetBytes(body);
+				byte[] content = body == Picture ? Convert.FromBase64String(BlankPng) : Encoding.UTF8.GetBytes(body);
 				string head = "HTTP/1.1 " + status + (status == 200 ? " OK" : " Not Found") + "\r\nContent-Type: "
-					+ (body.StartsWith("{") ? "application/json" : "text/plain") + "; charset=utf-8\r\nContent-Length: " + content.Length
+					+ (body == Picture ? "image/png" : (body.StartsWith("{") ? "application/json" : "text/plain") + "; charset=utf-8") + "\r\nContent-Length: " + content.Length
 					+ "\r\nConnection: close\r\n\r\n";
 				byte[] headBytes = Encoding.ASCII.GetBytes(head);
 				stream.Write(headBytes, 0, headBytes.Length);
@@ -134,6 +134,10 @@ public sealed class ScoreServer : IDisposable
 		}
 	}
 
+	// A player's picture (graph/<id>/picture, standing in for the sign-in service's): a blank placeholder.
+	const string Picture = "<picture>";
+	const string BlankPng = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==";
+
 	/// The answer to one request target ("/backend/score.php?action=...").
 	public string Answer(string target, out int status)
 	{
@@ -143,6 +147,7 @@ public sealed class ScoreServer : IDisposable
 		var query = ParseQuery(q < 0 ? "" : target.Substring(q + 1));
 		string file = path.Substring(path.LastIndexOf('/') + 1);
 		string action = Get(query, "action");
+		if (file == "picture") return Picture;
 		if (file == "generate_id.php") return GenerateId();
 		if (file == "score.php" && action == "register") return RegisterScore(query);
 		if (file == "score.php" && action == "getAllGameScores") return Ranked(query, false);

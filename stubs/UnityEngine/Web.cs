@@ -28,6 +28,17 @@ namespace UnityEngine
 		Dictionary<string, string> _responseHeaders = new Dictionary<string, string>();
 		AssetBundle _assetBundle;
 
+		/// Host setting (not the engine's API): a URL that starts with a key is fetched from its value instead,
+		/// so that a service the code names by address is reached on this machine.
+		public static readonly Dictionary<string, string> Redirects = new Dictionary<string, string>();
+
+		static string Redirected(string url)
+		{
+			foreach (var pair in Redirects)
+				if (url.StartsWith(pair.Key, StringComparison.Ordinal)) return pair.Value + url.Substring(pair.Key.Length);
+			return url;
+		}
+
 		public WWW(string url) : this(url, null, null) { }
 
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
@@ -129,7 +140,7 @@ namespace UnityEngine
 			try
 			{
 				Uri uri;
-				if (!Uri.TryCreate(_url, UriKind.Absolute, out uri))
+				if (!Uri.TryCreate(Redirected(_url), UriKind.Absolute, out uri))
 				{
 					_error = "<url> malformed";
 				}
