@@ -94,6 +94,7 @@ public static partial class Levels
 		manager.snowballPickups = pickups.ToArray();
 
 		BuildHud(runner);
+		AddAudioEvents();
 	}
 
 	static SkiJumpGameStage BuildSkiJump()
