@@ -6,6 +6,7 @@
 using System;
 using System.Reflection;
 using UnityEngine;
+using static Levels;
 
 public static partial class Levels
 {
@@ -143,46 +144,16 @@ public static class DialogPrefabs
 
 	const int HighscoreRowLayer = 12;
 
-	static GameObject Child(string name, GameObject parent)
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
-
 	// Dialogs open at the world origin, the screen's bottom-left under the SpriteCamera; their controls sit
 	// around the centre of the 960x640 base screen.
 	static readonly Vector3 Centre = new Vector3(480f, 320f, 0f);
 
 	static InputButton Button(string name, GameObject parent, float x, float y)
 	{
-		var go = Child(name, parent);
-		go.transform.position = parent.transform.position + Centre + new Vector3(x, y, 0f);
-		var button = go.AddComponent<InputButton>();
-		button.type = InputButton.ButtonType.OneShot;
-		button.size = new Vector2(160f, 60f);
-		button.offset = new Vector3(-80f, -30f, 0f);
-		Child(name + "Label", go).AddComponent<BitmapText>();
+		var button = Levels.Button(name, parent, Centre.x + x, Centre.y + y, 160f, 60f);
+		Child(name + "Label", button.gameObject).AddComponent<BitmapText>();
 		return button;
 	}
 
-	static BitmapText Text(string name, GameObject parent, float x, float y)
-	{
-		var go = Child(name, parent);
-		go.transform.position = parent.transform.position + Centre + new Vector3(x, y, 0f);
-		return go.AddComponent<BitmapText>();
-	}
-
-	static FieldInfo Field(object target, string name)
-	{
-		for (var type = target.GetType(); type != null; type = type.BaseType)
-		{
-			var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-			if (field != null) return field;
-		}
-		throw new MissingFieldException(target.GetType().Name, name);
-	}
-
-	static void Set(object target, string name, object value) { Field(target, name).SetValue(target, value); }
+	static BitmapText Text(string name, GameObject parent, float x, float y) { return Levels.Text(name, parent, Centre.x + x, Centre.y + y); }
 }

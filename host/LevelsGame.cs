@@ -38,9 +38,9 @@ public static partial class Levels
 			var menu = new GameObject("MainMenu").AddComponent<MainMenu>();
 			menu.gameObject.AddComponent<SetMusicState>().musicState = "MENU";
 			var content = Child("MainMenuContent", hudCamera.gameObject, 0f, 0f);
-			Put(menu, "_content", content);
-			Put(menu, "_btnPlay", Button("BtnPlay", content, 0f, 60f, 240f, 80f));
-			Put(menu, "_btnHighscore", Button("BtnHighscore", content, 0f, -60f, 240f, 80f));
+			Set(menu, "_content", content);
+			Set(menu, "_btnPlay", Button("BtnPlay", content, 0f, 60f, 240f, 80f));
+			Set(menu, "_btnHighscore", Button("BtnHighscore", content, 0f, -60f, 240f, 80f));
 		});
 	}
 
@@ -112,17 +112,17 @@ public static partial class Levels
 		jumper.animator = jumper.gameObject.AddComponent<Animator>();
 		jumper.CowModel = Child("CowModel", jumper.gameObject, 0f, 0f).transform;
 		var model = Anim(jumper.CowModel.gameObject, "CowAnimation", "Trick", 0.5f);
-		Put(jumper, "_animation", model);
-		Put(jumper, "_resetClip", model.clip);
+		Set(jumper, "_animation", model);
+		Set(jumper, "_resetClip", model.clip);
 		stage.character = jumper;
 
 		var recognizer = Child("GestureRecognizer", stage.gameObject, 0f, 0f).AddComponent<PointCloudRegognizer>();
-		Put(jumper, "_recognizer", recognizer);
+		Set(jumper, "_recognizer", recognizer);
 		foreach (var letter in new[] { "L", "I", "T", "A", "G", "O" })
 		{
 			var template = PointCloudGestureTemplate.FromText(letter, Resources.Load<TextAsset>("Gestures/" + letter).text);
 			recognizer.Templates.Add(template);
-			Put(jumper, "_gesture" + letter, new List<PointCloudGestureTemplate> { template });
+			Set(jumper, "_gesture" + letter, new List<PointCloudGestureTemplate> { template });
 		}
 
 		stage.score01 = Judge("Judge1", stage, -6f);
@@ -147,73 +147,73 @@ public static partial class Levels
 		var root = hud.gameObject;
 		var hider = Child("HudHider", root, 0f, 0f);
 		var gui = Child("HudContent", hider, 0f, 0f);
-		Put(hud, "_hiderGUI", hider.AddComponent<Hideable>());
-		Put(hud, "_character", runner);
+		Set(hud, "_hiderGUI", hider.AddComponent<Hideable>());
+		Set(hud, "_character", runner);
 
 		var slalom = Child("HudSlalom", gui, 0f, 0f);
 		var crossCountry = Child("HudCrossCountry", gui, 0f, 0f);
 		var twinTip = Child("HudTwinTip", gui, 0f, 0f);
 		var snowballs = Child("HudSnowballs", gui, -380f, 260f);
-		Put(hud, "_hudSlalom", slalom);
-		Put(hud, "_hudCrossCountry", crossCountry);
-		Put(hud, "_hudTwinTip", twinTip);
-		Put(hud, "_hudSnowballs", snowballs);
-		Put(hud, "_slalomStartCounterAnim", Anim(slalom, "SlalomCountdown", "Countdown", 3f));
+		Set(hud, "_hudSlalom", slalom);
+		Set(hud, "_hudCrossCountry", crossCountry);
+		Set(hud, "_hudTwinTip", twinTip);
+		Set(hud, "_hudSnowballs", snowballs);
+		Set(hud, "_slalomStartCounterAnim", Anim(slalom, "SlalomCountdown", "Countdown", 3f));
 		var slalomTutorial = Anim(slalom, "SlalomTutorial", "SwipeLeft", 1f);
 		slalomTutorial.AddClip(Clip("SwipeRight", 1f), "SwipeRight");
-		Put(hud, "_slalomTutorial", slalomTutorial.gameObject);
+		Set(hud, "_slalomTutorial", slalomTutorial.gameObject);
 
-		Put(hud, "_numScore", Text("ScoreText", gui, 380f, 260f));
+		Set(hud, "_numScore", Text("ScoreText", gui, 380f, 260f));
 		var addScore = Text("AddScoreText", gui, 380f, 200f);
 		Anim(addScore.gameObject, null, "AddScore", 1f);
-		Put(hud, "_numAddScore", addScore);
-		Put(hud, "_numSnowballs", Text("SnowballText", snowballs, 40f, 0f));
-		Put(hud, "_pickupSnowballAnim", Anim(snowballs, "SnowballPulse", "Pulse", 0.5f));
-		Put(hud, "_snowballPickup", Anim(snowballs, "SnowballPickup", "Pickup", 0.5f));
+		Set(hud, "_numAddScore", addScore);
+		Set(hud, "_numSnowballs", Text("SnowballText", snowballs, 40f, 0f));
+		Set(hud, "_pickupSnowballAnim", Anim(snowballs, "SnowballPulse", "Pulse", 0.5f));
+		Set(hud, "_snowballPickup", Anim(snowballs, "SnowballPickup", "Pickup", 0.5f));
 		var snowballHint = Child("SnowballHintHider", gui, 0f, 0f);
-		Put(hud, "_tutorialSnowBallHider", snowballHint.AddComponent<Hideable>());
-		Put(hud, "_tutorialSnowball", Anim(snowballHint, "SnowballHint", "TapHint", 1f).gameObject);
-		Put(hud, "_hitMarker", Anim(root, "HitMarker", "Marker", 1f).gameObject);
+		Set(hud, "_tutorialSnowBallHider", snowballHint.AddComponent<Hideable>());
+		Set(hud, "_tutorialSnowball", Anim(snowballHint, "SnowballHint", "TapHint", 1f).gameObject);
+		Set(hud, "_hitMarker", Anim(root, "HitMarker", "Marker", 1f).gameObject);
 
 		// Cross-country: hold buttons, their sliders (a miss once held past the 1 s clip), flashes and hints.
-		Put(hud, "_btnCrossCountryL", Button("BtnCrossCountryLeft", crossCountry, -300f, -180f, 240f, 240f));
-		Put(hud, "_btnCrossCountryR", Button("BtnCrossCountryRight", crossCountry, 300f, -180f, 240f, 240f));
-		Put(hud, "_txtLeftHoldScore", Text("LeftHoldText", crossCountry, -300f, 0f));
-		Put(hud, "_txtRightHoldScore", Text("RightHoldText", crossCountry, 300f, 0f));
-		Put(hud, "_crossCountryLIndicator", Child("LeftIndicator", crossCountry, -300f, 60f).AddComponent<SpriteImage>());
-		Put(hud, "_crossCountryRIndicator", Child("RightIndicator", crossCountry, 300f, 60f).AddComponent<SpriteImage>());
+		Set(hud, "_btnCrossCountryL", Button("BtnCrossCountryLeft", crossCountry, -300f, -180f, 240f, 240f));
+		Set(hud, "_btnCrossCountryR", Button("BtnCrossCountryRight", crossCountry, 300f, -180f, 240f, 240f));
+		Set(hud, "_txtLeftHoldScore", Text("LeftHoldText", crossCountry, -300f, 0f));
+		Set(hud, "_txtRightHoldScore", Text("RightHoldText", crossCountry, 300f, 0f));
+		Set(hud, "_crossCountryLIndicator", Child("LeftIndicator", crossCountry, -300f, 60f).AddComponent<SpriteImage>());
+		Set(hud, "_crossCountryRIndicator", Child("RightIndicator", crossCountry, 300f, 60f).AddComponent<SpriteImage>());
 		var speedHider = Child("SpeedIndicator", gui, 0f, 240f).AddComponent<Hideable>();
-		Put(hud, "_speedIndicatorHider", speedHider);
-		Put(hud, "_animSpeed", Anim(Child("SpeedGauge", speedHider.gameObject, 0f, 0f), null, "Speed", 1f));
+		Set(hud, "_speedIndicatorHider", speedHider);
+		Set(hud, "_animSpeed", Anim(Child("SpeedGauge", speedHider.gameObject, 0f, 0f), null, "Speed", 1f));
 		var progress = Child("SpeedProgress", speedHider.gameObject, 0f, -30f).AddComponent<MeshRenderer>();
 		progress.sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));
-		Put(hud, "_progressrenderer", progress);
+		Set(hud, "_progressrenderer", progress);
 		foreach (var side in new[] { "Left", "Right" })
 		{
 			var slider = Child("SliderGui" + side, gui, side == "Left" ? -300f : 300f, 100f).AddComponent<Hideable>();
-			Put(hud, "_crossCountrySliderGui" + side, slider);
-			Put(hud, "_sliderAnim" + side, Anim(Child("Slider" + side, slider.gameObject, 0f, 0f), null, "Slide" + side, 1f, WrapMode.ClampForever));
-			Put(hud, "_crossCountry" + side[0] + "Flash", Child("Flash" + side, crossCountry, side == "Left" ? -300f : 300f, -180f));
-			Put(hud, "_crossCountry" + side[0] + "FlashRed", Child("FlashRed" + side, crossCountry, side == "Left" ? -300f : 300f, -180f));
+			Set(hud, "_crossCountrySliderGui" + side, slider);
+			Set(hud, "_sliderAnim" + side, Anim(Child("Slider" + side, slider.gameObject, 0f, 0f), null, "Slide" + side, 1f, WrapMode.ClampForever));
+			Set(hud, "_crossCountry" + side[0] + "Flash", Child("Flash" + side, crossCountry, side == "Left" ? -300f : 300f, -180f));
+			Set(hud, "_crossCountry" + side[0] + "FlashRed", Child("FlashRed" + side, crossCountry, side == "Left" ? -300f : 300f, -180f));
 		}
 		var tutorialCC = Child("TutorialCrossCountry", crossCountry, 0f, 100f).AddComponent<TutorialCrossContry>();
 		foreach (var hint in new[] { "_leftHold", "_leftRelease", "_rightHold", "_rightRelease" })
-			Put(tutorialCC, hint, Child("Hint" + hint, tutorialCC.gameObject, 0f, 0f));
-		Put(hud, "_tutorialCC", tutorialCC);
+			Set(tutorialCC, hint, Child("Hint" + hint, tutorialCC.gameObject, 0f, 0f));
+		Set(hud, "_tutorialCC", tutorialCC);
 
 		// Ski jump: the swipe hint and the letter effects.
-		Put(hud, "_tutorialTT", Child("TutorialTwinTip", twinTip, 0f, 0f));
+		Set(hud, "_tutorialTT", Child("TutorialTwinTip", twinTip, 0f, 0f));
 		foreach (var letter in new[] { "L", "I", "T", "A", "G", "O" })
-			Put(hud, "_gesture" + letter, Anim(twinTip, "GestureFX" + letter, "Gesture" + letter, 1f));
+			Set(hud, "_gesture" + letter, Anim(twinTip, "GestureFX" + letter, "Gesture" + letter, 1f));
 
 		// Pause: the button and the menu it opens.
-		Put(hud, "_btnPause", Button("BtnPause", gui, 420f, 180f, 80f, 80f));
+		Set(hud, "_btnPause", Button("BtnPause", gui, 420f, 180f, 80f, 80f));
 		var pause = Child("PauseMenu", root, 0f, 0f);
-		Put(hud, "_pause", pause);
-		Put(hud, "_btnContinue", Button("BtnContinue", pause, 0f, 120f, 240f, 70f));
-		Put(hud, "_btnRestart", Button("BtnRestart", pause, 0f, 40f, 240f, 70f));
-		Put(hud, "_btnMute", Button("BtnMute", pause, 0f, -40f, 240f, 70f, InputButton.ButtonType.Toggle));
-		Put(hud, "_btnExit", Button("BtnExit", pause, 0f, -120f, 240f, 70f));
+		Set(hud, "_pause", pause);
+		Set(hud, "_btnContinue", Button("BtnContinue", pause, 0f, 120f, 240f, 70f));
+		Set(hud, "_btnRestart", Button("BtnRestart", pause, 0f, 40f, 240f, 70f));
+		Set(hud, "_btnMute", Button("BtnMute", pause, 0f, -40f, 240f, 70f, InputButton.ButtonType.Toggle));
+		Set(hud, "_btnExit", Button("BtnExit", pause, 0f, -120f, 240f, 70f));
 	}
 
 	static Camera GuiCamera()
@@ -244,8 +244,8 @@ public static partial class Levels
 		go.AddComponent<MeshRenderer>();
 		var snowballer = go.AddComponent<Snowballer>();
 		snowballer.jumpDistance = 1.5f;
-		Put(snowballer, "_characterSprite", Child(name + "Sprite", go, 0f, 0f).AddComponent<SpriteImage>());
-		Put(snowballer, "_characterArmSprite", Child(name + "Arm", go, 0f, 0f).AddComponent<SpriteImage>());
+		Set(snowballer, "_characterSprite", Child(name + "Sprite", go, 0f, 0f).AddComponent<SpriteImage>());
+		Set(snowballer, "_characterArmSprite", Child(name + "Arm", go, 0f, 0f).AddComponent<SpriteImage>());
 		snowballer.ball = Child(name + "Ball", go, 0f, 1f).AddComponent<CrossCountrySnowBall>();
 		snowballer.ball.target = stage.stageCamera.transform;
 		return snowballer;
@@ -266,15 +266,6 @@ public static partial class Levels
 		return judge;
 	}
 
-	static GameObject Child(string name, GameObject parent, float x, float y)
-	{
-		var go = new GameObject(name);
-		go.layer = parent.layer;
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = new Vector3(x, y, 0f);
-		return go;
-	}
-
 	static AnimationClip Clip(string name, float length, WrapMode wrap = WrapMode.Default)
 	{
 		var clip = new AnimationClip { name = name, wrapMode = wrap };
@@ -291,33 +282,6 @@ public static partial class Levels
 		return animation;
 	}
 
-	static BitmapText Text(string name, GameObject parent, float x, float y)
-	{
-		var text = Child(name, parent, x, y).AddComponent<BitmapText>();
-		text.font = Resources.Load<BitmapFont>("Fonts/PlainFont");
-		text.text = "";
-		return text;
-	}
-
-	static InputButton Button(string name, GameObject parent, float x, float y, float w, float h,
-		InputButton.ButtonType type = InputButton.ButtonType.OneShot)
-	{
-		var button = Child(name, parent, x, y).AddComponent<InputButton>();
-		button.type = type;
-		button.size = new Vector2(w, h);
-		button.offset = new Vector3(-w / 2f, -h / 2f, 0f);
-		return button;
-	}
-
-	static void Put(object target, string name, object value)
-	{
-		for (var type = target.GetType(); type != null; type = type.BaseType)
-		{
-			var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-			if (field != null) { field.SetValue(target, value); return; }
-		}
-		throw new MissingFieldException(target.GetType().Name, name);
-	}
 }
 
 /// The ski jump hill as the engine's physics would treat it: a line of points the jumper stands on. Each

@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using static Levels;
 
 public static partial class Levels
 {
@@ -92,8 +93,4 @@ public static class LocalePrefabs
 		return group;
 	}
 
-	static void Set(object target, string name, object value)
-	{
-		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-	}
 }

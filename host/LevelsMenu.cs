@@ -25,9 +25,9 @@ public static partial class Levels
 			var items = new GameObject("OverlayMenuItems");
 			items.transform.parent = cameraObject.transform;
 			var prefabMenu = new GameObject("OverlayPrefabMenu").AddComponent<OverlayPrefabMenu>();
-			MenuField(prefabMenu, "_menuItemPrefab", Resources.Load("Debug/OverlayMenuItem"));
-			MenuField(prefabMenu, "_menuItemSize", new Vector2(200f, 40f));
-			MenuField(prefabMenu, "_menuParent", items.transform);
+			Set(prefabMenu, "_menuItemPrefab", Resources.Load("Debug/OverlayMenuItem"));
+			Set(prefabMenu, "_menuItemSize", new Vector2(200f, 40f));
+			Set(prefabMenu, "_menuParent", items.transform);
 		});
 	}
 
@@ -45,8 +45,4 @@ public static partial class Levels
 		});
 	}
 
-	static void MenuField(object target, string name, object value)
-	{
-		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-	}
 }
