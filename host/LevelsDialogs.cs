@@ -48,7 +48,7 @@ public static class DialogPrefabs
 
 		Resources.RegisterPrefab("GUI/DIALOG_ShowScore", () =>
 		{
-			var dialog = new GameObject("DIALOG_ShowScore").AddComponent<DialogShowScore>();
+			var dialog = Dialog<DialogShowScore>("DIALOG_ShowScore");
 			var content = Child("ShowScoreContent", dialog.gameObject);
 			var fb = Child("ShowScoreFacebookPanel", content);
 			Set(dialog, "_content", content);
@@ -65,7 +65,7 @@ public static class DialogPrefabs
 
 		Resources.RegisterPrefab("GUI/DIALOG_RequireFacebook", () =>
 		{
-			var dialog = new GameObject("DIALOG_RequireFacebook").AddComponent<DialogRequireFacebook>();
+			var dialog = Dialog<DialogRequireFacebook>("DIALOG_RequireFacebook");
 			Text("RequireFacebookText", dialog.gameObject, 0f, 100f).text = "Logg inn med Facebook";
 			Set(dialog, "_btnOk", Button("RequireFacebookOk", dialog.gameObject, 150f, -100f));
 			Set(dialog, "_btnCancel", Button("RequireFacebookCancel", dialog.gameObject, -150f, -100f));
@@ -74,7 +74,7 @@ public static class DialogPrefabs
 
 		Resources.RegisterPrefab("GUI/DIALOG_Info", () =>
 		{
-			var dialog = new GameObject("DIALOG_Info").AddComponent<DialogInfo>();
+			var dialog = Dialog<DialogInfo>("DIALOG_Info");
 			Set(dialog, "_txtDesc", Text("InfoText", dialog.gameObject, 0f, 100f));
 			Set(dialog, "_btnOk", Button("InfoOk", dialog.gameObject, 0f, -100f));
 			return dialog.gameObject;
@@ -83,7 +83,7 @@ public static class DialogPrefabs
 		// The web view opens only under an AnchorParent (its inset is scaled by the upscale factor).
 		Resources.RegisterPrefab("GUI/DIALOG_Webview", () =>
 		{
-			var dialog = new GameObject("DIALOG_Webview").AddComponent<DialogWebView>();
+			var dialog = Dialog<DialogWebView>("DIALOG_Webview");
 			dialog.gameObject.AddComponent<AnchorParent>();
 			Set(dialog, "_txtHeadline", Text("WebviewHeadline", dialog.gameObject, 0f, 280f));
 			Set(dialog, "_btnExit", Button("WebviewExit", dialog.gameObject, 400f, 280f));
@@ -93,7 +93,7 @@ public static class DialogPrefabs
 		// The highscore list as a dialog: a list of rows (rank, name, score, picture) made from a template row.
 		Resources.RegisterPrefab("GUI/DIALOG_Highscore", () =>
 		{
-			var dialog = new GameObject("DIALOG_Highscore").AddComponent<DialogHigscore>();
+			var dialog = Dialog<DialogHigscore>("DIALOG_Highscore");
 			var gui = dialog.gameObject.AddComponent<GUIHightscore>();
 			var content = Child("HighscoreContent", dialog.gameObject);
 			var exit = Button("HighscoreExit", content, 400f, 280f);
@@ -147,6 +147,14 @@ public static class DialogPrefabs
 	// Dialogs open at the world origin, the screen's bottom-left under the SpriteCamera; their controls sit
 	// around the centre of the 960x640 base screen.
 	static readonly Vector3 Centre = new Vector3(480f, 320f, 0f);
+
+	// A dialog's root, on the layer the GUI's sprite camera draws.
+	static T Dialog<T>(string name) where T : Component
+	{
+		var go = new GameObject(name);
+		go.layer = GuiLayer;
+		return go.AddComponent<T>();
+	}
 
 	static InputButton Button(string name, GameObject parent, float x, float y)
 	{

@@ -64,14 +64,24 @@ public class ScoreTests : HostTest
 		return dialog;
 	}
 
+	/// The score dialog as it opens after the ski jump (the game level started at its ski-jump stage).
+	static int JumpToScoreDialog()
+	{
+		GameManager.startGameStage = 2;
+		Program.Execute("click \"Start game\"");
+		Assert.True(Until(() => GameObject.Find("DIALOG_ShowScore(Clone)") != null, 30f));
+		Engine.Run(40);
+		return GameManager.Instance.score;
+	}
+
 	static string Text(string name) { return GameObject.Find(name).GetComponent<BitmapText>().text; }
 
 	[Fact]
 	public void ScoreDialogShowsScoreOffersLoginAndReportsOnceLoggedInThenExitLoadsMainMenu()
 	{
 		Start();
-		ScoreDialog(1234);
-		Assert.Equal("1234", Text("ShowScoreText"));
+		int score = JumpToScoreDialog();
+		Assert.Equal(score.ToString(), Text("ShowScoreText"));
 		Assert.NotNull(GameObject.Find("ShowScoreFacebookPanel"));
 
 		Program.Execute("tap ShowScoreHighscore");
@@ -79,7 +89,7 @@ public class ScoreTests : HostTest
 		Program.Execute("tap RequireFacebookOk");
 		Assert.True(Until(() => _server.Scores.Count == 1));
 		Assert.Equal("100", _server.Scores[0].id_facebook);
-		Assert.Equal(1234, _server.Scores[0].score);
+		Assert.Equal(score, _server.Scores[0].score);
 		Assert.Null(GameObject.Find("ShowScoreFacebookPanel"));
 		Assert.True(Until(() => FB.PostedScores.Count == 1));
 
@@ -93,8 +103,7 @@ public class ScoreTests : HostTest
 	{
 		FB.Account = "";
 		Start();
-		string level = Application.loadedLevelName;
-		ScoreDialog(50);
+		JumpToScoreDialog();
 		Program.Execute("tap ShowScoreFacebook");
 		Assert.True(Until(() => GameObject.Find("DIALOG_Info(Clone)") != null));
 		Assert.StartsWith("Klarte ikke", Text("InfoText"));
@@ -102,9 +111,11 @@ public class ScoreTests : HostTest
 		Assert.Null(GameObject.Find("DIALOG_Info(Clone)"));
 		Assert.Empty(_server.Scores);
 
+		var game = GameManager.Instance;
 		Program.Execute("tap ShowScoreContinue");
 		Assert.Null(GameObject.Find("DIALOG_ShowScore(Clone)"));
-		Assert.Equal(level, Application.loadedLevelName);
+		Assert.Equal("Game", Application.loadedLevelName);
+		Assert.NotSame(game, GameManager.Instance);
 	}
 
 	[Fact]
