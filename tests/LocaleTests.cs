@@ -244,13 +244,14 @@ public class LocaleTests : HostTest
 	public void SoundEventsPickClipsByTheirGroupRules()
 	{
 		Program.Start();
-		Levels.AddAudioEvents();
-		Engine.Step(1f / 60f);
+		Program.Execute("click \"Start game\"");
 
-		// What the HUD sends on a miss: the group's clip plays on the voice source.
-		EventDispatcher.SendEvent("SND_Fail_01");
-		Assert.Equal("SND_Fail_01_1", Voice().clip.name);
+		// The HUD's pause sends SND_Pause_ON and its continue SND_Pause_OFF: each group's clip plays on the voice source.
+		Program.Execute("key Escape");
+		Assert.Equal("SND_Pause_ON_1", Voice().clip.name);
 		Assert.True(Voice().isPlaying);
+		Program.Execute("tap BtnContinue");
+		Assert.Equal("SND_Pause_OFF_1", Voice().clip.name);
 
 		// Laughter: a random one of three clips, once, then again after its three second reset.
 		Voice().Stop();
