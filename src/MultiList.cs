@@ -60,11 +60,9 @@ public class MultiList : MonoBehaviour
 
     void OnListToggled(ScrollingContainerInstance scrollingContainer, bool toggle)
     {
-        // Restore before showing and save before hiding, so each set comes back where the user
-        // left it. Positions are clamped to the container limits in both directions.
-        if (toggle)
-            scrollingContainer.LoadPosition(_list);
-        else 
+        // Save before hiding and restore once shown (below, within the shown set's limits), so each
+        // set comes back where the user left it. Positions are clamped to the container limits in both directions.
+        if (!toggle)
             scrollingContainer.SavePosition(_list);
 
         int layer = toggle ?
@@ -78,6 +76,8 @@ public class MultiList : MonoBehaviour
 
         // Runs after the layer change so the container and item positions match the set now shown.
         _list.UpdateContainerPosition();
+        if (toggle)
+            scrollingContainer.LoadPosition(_list);
         _list.UpdateListItemPositions(true);
     }
 

@@ -22,7 +22,7 @@ public class UiTests : HostTest
 	}
 
 	// A SpriteCamera over the default 960x640 screen: world x,y equal screen pixels.
-	static SpriteCamera SpriteCam()
+	internal static SpriteCamera SpriteCam()
 	{
 		var go = new GameObject("SpriteCamera");
 		go.AddComponent<Camera>().orthographic = true;
@@ -31,7 +31,7 @@ public class UiTests : HostTest
 		return cam;
 	}
 
-	static InputButton Button(string name, InputButton.ButtonType type, Vector3 position, Transform parent = null)
+	internal static InputButton Button(string name, InputButton.ButtonType type, Vector3 position, Transform parent = null)
 	{
 		var go = new GameObject(name);
 		if (parent != null) go.transform.parent = parent;
@@ -42,9 +42,9 @@ public class UiTests : HostTest
 		return button;
 	}
 
-	static void Tap(float x, float y) { Program.Tap(new Vector2(x, y), 1); }
+	internal static void Tap(float x, float y) { Program.Tap(new Vector2(x, y), 1); }
 
-	static void Drag(params Vector2[] points) { Program.Stroke(points); }
+	internal static void Drag(params Vector2[] points) { Program.Stroke(points); }
 
 	class Depth : IInputDepth
 	{
@@ -230,7 +230,7 @@ public class UiTests : HostTest
 		Assert.Equal(0, underHits);
 	}
 
-	static T Child<T>(GameObject parent, string name) where T : Component
+	internal static T Child<T>(GameObject parent, string name) where T : Component
 	{
 		var go = new GameObject(name);
 		go.transform.parent = parent.transform;
@@ -238,7 +238,7 @@ public class UiTests : HostTest
 		return go.AddComponent<T>();
 	}
 
-	static void Set(object target, string field, object value)
+	internal static void Set(object target, string field, object value)
 	{
 		var type = target.GetType();
 		System.Reflection.FieldInfo f = null;
@@ -248,7 +248,7 @@ public class UiTests : HostTest
 	}
 
 	// A vertical list centred at (100,100) showing 200x150 (screen 0..200 x 25..175), items 200x50 on layer 8, entries spawned downwards.
-	static SpriteList VerticalList(int count)
+	internal static SpriteList VerticalList(int count)
 	{
 		var go = new GameObject("List");
 		go.SetActive(false);
