@@ -11,7 +11,7 @@ using UnityEngine;
 public static class Program
 {
 	const string Help = "commands: frames [n] | key K | keydown K | keyup K | tap NAME | touch x y | hold NAME [frames] | "
-		+ "stroke x1 y1 x2 y2 ... | click LABEL | type LABEL TEXT | keyboard TEXT | print | quit";
+		+ "stroke x1 y1 x2 y2 ... | click LABEL | type LABEL TEXT | keyboard TEXT | suspend | resume | print | quit";
 
 	public static int Main(string[] args)
 	{
@@ -89,6 +89,11 @@ public static class Program
 				InputFeed.KeyboardType(words.Count > 1 ? words[1] : "", true);
 				Engine.Run(2);
 				return "keyboard done";
+			case "suspend":
+			case "resume":
+				Engine.Broadcast("OnApplicationPause", cmd == "suspend");
+				Engine.Run(1);
+				return cmd == "suspend" ? "application paused" : "application resumed";
 			case "print":
 				return Print();
 			default:

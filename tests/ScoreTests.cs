@@ -198,6 +198,11 @@ public class ScoreTests : HostTest
 		var e = _server.Events[0];
 		Assert.Equal(new[] { "GAME", "GAMEPLAY", "1234" }, new[] { e["type"], e["data1"], e["data2"] });
 		Assert.InRange(float.Parse(e["time"], System.Globalization.CultureInfo.InvariantCulture), 6f, 6.8f);
+
+		// Sent to the background, the play time since launch (IN_GAME) is registered too.
+		Program.Execute("suspend");
+		Assert.True(Until(() => _server.Events.Count == 2));
+		Assert.Equal("IN_GAME", _server.Events[1]["data1"]);
 	}
 
 	[Fact]
