@@ -53,9 +53,4 @@ public class DialogHigscore : MonoBehaviour {
     private void OnDestroy() {
         DialogManager.WindowClosed();
     }
-
-    private void Update() {
-        if (Input.GetKeyUp(KeyCode.Escape))
-            OnExit();
-    }
 }

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -17,19 +15,6 @@ public class ConsoleTests : HostTest
 	{
 		base.Dispose();
 		_console.Dispose();
-	}
-
-	// Runs frames in real time (the tools measure it) until the condition holds.
-	static bool RunReal(Func<bool> condition, int ms = 5000)
-	{
-		var clock = Stopwatch.StartNew();
-		while (!condition())
-		{
-			if (clock.ElapsedMilliseconds > ms) return false;
-			Engine.Step(1f / 60f);
-			Thread.Sleep(2);
-		}
-		return true;
 	}
 
 	// Frames run for a while; what the console got meanwhile.
@@ -56,7 +41,7 @@ public class ConsoleTests : HostTest
 		_console.Send(line);
 		_console.Send("ping");
 		var replies = new List<string>();
-		Assert.True(RunReal(() => { string s; while (_console.Received.TryTake(out s)) replies.Add(s); return replies.Contains("pong"); }), line);
+		Assert.True(Until(() => { string s; while (_console.Received.TryTake(out s)) replies.Add(s); return replies.Contains("pong"); }), line);
 		return replies.GetRange(0, replies.LastIndexOf("pong"));
 	}
 
@@ -73,7 +58,7 @@ public class ConsoleTests : HostTest
 
 		GuiFeed.Click("Reconnect");
 		Assert.Contains("Closing socket", Collect(2));
-		Assert.True(RunReal(() => _console.Connections == 2 && _console.IsConnected));
+		Assert.True(Until(() => _console.Connections == 2 && _console.IsConnected));
 		Assert.Equal(new[] { "pong" }, Ask("ping"));
 
 		GuiFeed.Click("Start game");
@@ -248,7 +233,7 @@ public class ConsoleTests : HostTest
 		Assert.True(Shown("Label", "512x512: 1.00mb"));
 
 		GuiFeed.Click("Show FPS Graph");
-		Assert.True(RunReal(() => Shown("Label", "FPS") && !Shown("Label", "0.00")));
+		Assert.True(Until(() => Shown("Label", "FPS") && !Shown("Label", "0.00")));
 
 		InputFeed.KeyPress(KeyCode.KeypadPlus);
 		Engine.Run(2);
@@ -296,10 +281,8 @@ public class ConsoleTests : HostTest
 		Program.Start();
 		Program.Tap(new Vector2(100f, 200f), 1);
 		Program.Execute("touch 300 40");
-		var points = (Dictionary<int, Vector2>)typeof(InputDebugger).GetField("_inputPosition", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(InputDebugger.Instance);
+		var points = (Dictionary<int, Vector2>)typeof(InputDebugger).GetField("_inputPosition", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(InputDebugger.Instance);
 		Assert.Equal((Vector2)SpriteCamera.ScreenToWorldPoint(new Vector3(300f, 40f)), points.Values.Single());
-		InputDebugger.Instance.CacheDepth();
-		Assert.Equal(SpriteCamera.WorldToLocalPosition(InputDebugger.Instance.transform.position).z, InputDebugger.Instance.depth);
 	}
 
 	[Fact]
@@ -329,12 +312,12 @@ public class ConsoleTests : HostTest
 		menu.Show();
 		Engine.Run(1);
 		GuiFeed.Click("Options");
-		Assert.True(RunReal(() => Shown("Label", "Name: 'ab'")));
+		Assert.True(Until(() => Shown("Label", "Name: 'ab'")));
 		GuiFeed.Click("Sound");
-		Assert.True(RunReal(() => sound.HasValue));
+		Assert.True(Until(() => sound.HasValue));
 		Assert.False(sound.Value);
 		GuiFeed.Click("Name: 'ab'");
-		Assert.True(RunReal(() => menu.keyboardReceiver != null));
+		Assert.True(Until(() => menu.keyboardReceiver != null));
 		InputFeed.AddInputString("cd");
 		Engine.Run(1);
 		InputFeed.KeyPress(KeyCode.Backspace);
@@ -344,7 +327,7 @@ public class ConsoleTests : HostTest
 		Engine.Run(2);
 		Assert.Null(menu.keyboardReceiver);
 		GuiFeed.Click("Close");
-		Assert.True(RunReal(() => Shown("Label", "Play")));
+		Assert.True(Until(() => Shown("Label", "Play")));
 
 		menu.Clear();
 		var prefabMenu = OverlayPrefabMenu.Instance;

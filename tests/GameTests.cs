@@ -13,11 +13,6 @@ public class GameTests : HostTest
 		return GameManager.Instance;
 	}
 
-	static string HudText(string name)
-	{
-		return GameObject.Find(name).GetComponent<BitmapText>().text;
-	}
-
 	/// Steers onto the first snowball, then taps the first snowballer once it has jumped up.
 	static void PickUpAndHit(GameManager game)
 	{
@@ -44,8 +39,8 @@ public class GameTests : HostTest
 		Assert.True(skier.position.x < -10f);
 		Assert.Equal(100, game.score);
 		Assert.Equal(0, game.snowBalls.GetSnowBallCount());
-		Assert.Equal("100", HudText("ScoreText"));
-		Assert.Equal("0", HudText("SnowballText"));
+		Assert.Equal("100", TextOf("ScoreText"));
+		Assert.Equal("0", TextOf("SnowballText"));
 		Assert.True(GameObject.Find("HitMarker").animation.isPlaying);
 
 		Program.Execute("key D");
@@ -111,7 +106,7 @@ public class GameTests : HostTest
 		Assert.True(Engine.RunUntil(() => GameObject.Find("DIALOG_ShowScore(Clone)") != null, 600));
 		Assert.Equal(new[] { "6", "10", "9" }, new[] { stage.score01.text, stage.score02.text, stage.score03.text });
 		Assert.Equal(scoreBeforeRating + 826, game.score);
-		Assert.Equal(game.score.ToString(), HudText("ShowScoreText"));
+		Assert.Equal(game.score.ToString(), TextOf("ShowScoreText"));
 	}
 
 	[Fact]

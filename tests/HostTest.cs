@@ -31,6 +31,58 @@ public abstract class HostTest : IDisposable
 		try { Directory.Delete(DataPath, true); } catch (IOException) { }
 	}
 
+	/// Sets a field as the scene or prefab file holds it (private [SerializeField] ones included), as the host's levels do.
+	protected static void Set(object target, string name, object value)
+	{
+		for (var type = target.GetType(); type != null; type = type.BaseType)
+		{
+			var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+			if (field != null) { field.SetValue(target, value); return; }
+		}
+		throw new MissingFieldException(target.GetType().Name, name);
+	}
+
+	/// A T on a new child of the parent, at its origin.
+	protected static T Child<T>(GameObject parent, string name) where T : Component
+	{
+		var go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
+		return go.AddComponent<T>();
+	}
+
+	/// Frames in real time until the condition holds (sockets and downloads answer on other threads).
+	protected static bool Until(Func<bool> condition, float seconds = 10f)
+	{
+		var end = DateTime.UtcNow.AddSeconds(seconds);
+		while (!condition())
+		{
+			if (DateTime.UtcNow > end) return false;
+			Engine.Step(1f / 60f);
+			System.Threading.Thread.Sleep(2);
+		}
+		return true;
+	}
+
+	protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.001f)
+	{
+		Assert.True((expected - actual).magnitude < tolerance, "expected " + expected + " got " + actual);
+	}
+
+	/// The mesh a component's object draws.
+	protected static Mesh MeshOf(Component c) { return c.GetComponent<MeshFilter>().sharedMesh; }
+
+	/// The text a named object's BitmapText shows.
+	protected static string TextOf(string name) { return GameObject.Find(name).GetComponent<BitmapText>().text; }
+
+	/// An input handler's depth.
+	protected class Depth : ValneZo.IInputDepth
+	{
+		public float value;
+		public void CacheDepth() { }
+		public float depth { get { return value; } }
+	}
+
 	/// Static fields of the game hold singletons, flags and registries: put them back as they were at launch.
 	static void RestoreLaunchStatics()
 	{

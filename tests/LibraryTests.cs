@@ -4,7 +4,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using ValneZo;
 using ValneZo.Dialog;
@@ -12,26 +11,6 @@ using Xunit;
 
 public class LibraryTests : HostTest
 {
-	public override void Dispose()
-	{
-		InputFeed.SetScreen(960, 640, 326f); // the screen outlives Engine.Reset
-		base.Dispose();
-	}
-
-	static void Set(object target, string field, object value)
-	{
-		for (var type = target.GetType(); type != null; type = type.BaseType)
-		{
-			var f = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-			if (f != null) { f.SetValue(target, value); return; }
-		}
-	}
-
-	static void Near(Vector3 expected, Vector3 actual)
-	{
-		Assert.True((expected - actual).magnitude < 0.001f, "expected " + expected + " got " + actual);
-	}
-
 	// ---- Bitmap text ----
 
 	// The shipped plain font: its BMFont description and its sheet, both under Resources/Fonts.
@@ -57,8 +36,6 @@ public class LibraryTests : HostTest
 		Engine.Step(1f / 60f);
 		return label;
 	}
-
-	static Mesh MeshOf(BitmapText label) { return label.GetComponent<MeshFilter>().sharedMesh; }
 
 	[Fact]
 	public void BitmapTextBuildsOneQuadPerVisibleGlyphMeasuredAndAligned()

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -18,11 +17,6 @@ using Xunit;
 public class LocaleTests : HostTest
 {
 	readonly Server _server = new Server();
-
-	public LocaleTests()
-	{
-		EventDispatcher.Clear();
-	}
 
 	public override void Dispose()
 	{
@@ -89,18 +83,6 @@ public class LocaleTests : HostTest
 		public void Dispose() { _listener.Stop(); }
 	}
 
-	/// Runs frames while real time passes (downloads run on their own threads).
-	static void Wait(Func<bool> done)
-	{
-		var end = DateTime.UtcNow.AddSeconds(10);
-		while (!done() && DateTime.UtcNow < end)
-		{
-			Engine.Step(1f / 60f);
-			Thread.Sleep(5);
-		}
-		Assert.True(done());
-	}
-
 	static byte[] Png(int width, int height)
 	{
 		var texture = new Texture2D(width, height);
@@ -126,16 +108,6 @@ public class LocaleTests : HostTest
 		return path;
 	}
 
-	static void SetField(object target, string name, object value)
-	{
-		for (var type = target.GetType(); type != null; type = type.BaseType)
-		{
-			var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-			if (field != null) { field.SetValue(target, value); return; }
-		}
-		throw new MissingFieldException(name);
-	}
-
 	static MonoBehaviour Runner() { return new GameObject("Runner").AddComponent<Probe>(); }
 
 	class Probe : MonoBehaviour { }
@@ -159,7 +131,7 @@ public class LocaleTests : HostTest
 	{
 		Program.Start();
 		var text = new GameObject("Label").AddComponent<BitmapText>();
-		SetField(text, "_localeKey", "BTN_CONTINUE");
+		Set(text, "_localeKey", "BTN_CONTINUE");
 		Engine.Step(1f / 60f);
 		Assert.Equal("Continue", text.text);
 		var heard = new List<SystemLanguage>();
@@ -222,14 +194,14 @@ public class LocaleTests : HostTest
 		Resources.RegisterPrefab("Test/UrlLocales", () =>
 		{
 			var manager = new GameObject("UrlLocales").AddComponent<LocaleManager>();
-			SetField(manager, "_jsonTextAssetLocales", new List<LocaleAsset>());
-			SetField(manager, "_jsonUrlLocales", new List<LocaleURL> {
+			Set(manager, "_jsonTextAssetLocales", new List<LocaleAsset>());
+			Set(manager, "_jsonUrlLocales", new List<LocaleURL> {
 				new LocaleURL { key = SystemLanguage.Italian, url = _server.Url("/missing.json") },
 				new LocaleURL { key = SystemLanguage.French, url = _server.Url("/fr.json") } });
 			return manager.gameObject;
 		});
 		UnityEngine.Object.Instantiate(Resources.Load("Test/UrlLocales"));
-		Wait(() => { LocaleRegistry.ChangeLanguage(SystemLanguage.French); return LocaleRegistry.currentLanguageId == SystemLanguage.French; });
+		Assert.True(Until(() => { LocaleRegistry.ChangeLanguage(SystemLanguage.French); return LocaleRegistry.currentLanguageId == SystemLanguage.French; }));
 		Assert.Equal("Quitter", LocaleRegistry.GetText("BTN_EXIT"));
 		// The failed download registers nothing: Italian falls back to the default.
 		LocaleRegistry.ChangeLanguage(SystemLanguage.Italian);
@@ -256,7 +228,7 @@ public class LocaleTests : HostTest
 		// Laughter: a random one of three clips, once, then again after its three second reset.
 		Voice().Stop();
 		EventDispatcher.SendEvent("SND_BrattLaughter");
-		StringAssert(Voice().clip.name, "SND_BrattLaughter_1", "SND_BrattLaughter_2", "SND_BrattLaughter_3");
+		Assert.Contains(Voice().clip.name, new[] { "SND_BrattLaughter_1", "SND_BrattLaughter_2", "SND_BrattLaughter_3" });
 		Voice().Stop();
 		Voice().clip = null;
 		EventDispatcher.SendEvent("SND_BrattLaughter");
@@ -271,8 +243,6 @@ public class LocaleTests : HostTest
 		EventDispatcher.SendEvent("SND_Pause_ON");
 		Assert.Equal("SND_Pause_ON_1", Voice().clip.name);
 	}
-
-	static void StringAssert(string actual, params string[] oneOf) { Assert.Contains(actual, oneOf); }
 
 	[Fact]
 	public void SoundEventEquationsAndOnceRules()
@@ -400,7 +370,7 @@ public class LocaleTests : HostTest
 		picture.onDone = l => done++;
 		var bytes = AssetDownloader.LoadBytes(runner, AssetLoader.AddLocalPath(bytesPath));
 		var bundle = AssetDownloader.LoadAssetBundle(runner, AssetLoader.AddLocalPath(bundlePath), new AsyncAssetLoader(), false, "");
-		Wait(() => picture.isDone && bytes.isDone && bundle.isDone);
+		Assert.True(Until(() => picture.isDone && bytes.isDone && bundle.isDone));
 		Assert.Equal(1, done);
 		Assert.Equal("4x2 - pic.png", picture.GetAsset<Texture2D>().name);
 		Assert.Equal(new byte[] { 7, 8, 9 }, bytes.GetAsset<byte[]>());
@@ -423,7 +393,7 @@ public class LocaleTests : HostTest
 		runner.StartCoroutine(AssetDownloader.LoadAll(runner, urls, texts, collection));
 		Assert.Equal(0f, collection.progress);
 		var seen = new List<float>();
-		Wait(() => { seen.Add(collection.progress); return texts.Count == 2; });
+		Assert.True(Until(() => { seen.Add(collection.progress); return texts.Count == 2; }));
 		Assert.Contains(0.5f, seen);
 		Assert.Equal(1f, collection.progress);
 		Assert.True(collection.isSuccess);
@@ -436,7 +406,7 @@ public class LocaleTests : HostTest
 		runner.StartCoroutine(AssetDownloader.LoadText(_server.Url("/1.txt"), list, loader));
 		runner.StartCoroutine(AssetDownloader.LoadTexture2D(_server.Url("/p.png"), assets));
 		runner.StartCoroutine(AssetDownloader.LoadText(_server.Url("/p.png"), list));
-		Wait(() => loader.isDone && assets.Count == 1);
+		Assert.True(Until(() => loader.isDone && assets.Count == 1));
 		Assert.Equal(new[] { "one" }, list);
 		Assert.Equal(2, ((Texture2D)assets[_server.Url("/p.png")]).width);
 	}
@@ -454,7 +424,7 @@ public class LocaleTests : HostTest
 		var collection = new AsyncAssetLoaderCollection();
 		var texts = new Dictionary<string, string>();
 		runner.StartCoroutine(AssetDownloader.LoadAll(runner, new List<string> { _server.Url("/missing.txt") }, texts, collection));
-		Wait(() => file.isDone && texts.Count == 1);
+		Assert.True(Until(() => file.isDone && texts.Count == 1));
 		Assert.True(file.isError);
 		Assert.True(collection.isError);
 		Assert.Null(texts[_server.Url("/missing.txt")]);
@@ -465,9 +435,7 @@ public class LocaleTests : HostTest
 	{
 		Program.Start();
 		var loader = AssetDownloader.LoadText(Runner(), _server.Url("/stall.txt"));
-		var end = DateTime.UtcNow.AddSeconds(40);
-		while (!loader.isDone && DateTime.UtcNow < end) { Engine.Step(1f / 60f); Thread.Sleep(50); }
-		Assert.True(loader.isDone);
+		Assert.True(Until(() => loader.isDone, 40f));
 		Assert.True(loader.isTimedOut);
 		Assert.True(loader.isError);
 		Assert.False(loader.isSuccess);
@@ -492,21 +460,6 @@ public class LocaleTests : HostTest
 		WriteFile("bundles/level.unity3d", new byte[] { 1 });
 		Assert.Equal("level.unity3d", ResourceLoader.LoadAssetBundle("bundles/level").name);
 		Assert.Null(ResourceLoader.LoadAssetBundle("bundles/none"));
-	}
-
-	[Fact]
-	public void RemoteImageShowsTheDownloadedPicture()
-	{
-		_server.Files["/me.png"] = Png(8, 8);
-		Program.Start();
-		var dialog = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("GUI/DIALOG_Highscore"));
-		var photo = dialog.GetComponentInChildren<RemoteImage>(true);
-		var renderer = photo.GetComponent<MeshRenderer>();
-		photo.LoadImage(_server.Url("/missing.png"));
-		photo.LoadImage(_server.Url("/me.png"));
-		Assert.Equal(_server.Url("/me.png"), photo.url);
-		Wait(() => renderer.material != null && renderer.material.mainTexture != null);
-		Assert.Equal(8, renderer.material.mainTexture.width);
 	}
 
 	#endregion

@@ -3,7 +3,6 @@
 // server stand-in (stubs/ScoreServer) with the Facebook and web view stand-ins.
 using System;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -37,19 +36,6 @@ public class ScoreTests : HostTest
 		Engine.Run(2);
 	}
 
-	/// Frames in real time until the condition holds (requests answer on other threads).
-	static bool Until(Func<bool> condition, float seconds = 5f)
-	{
-		var end = DateTime.Now.AddSeconds(seconds);
-		while (!condition())
-		{
-			if (DateTime.Now > end) return false;
-			Engine.Step(1f / 60f);
-			Thread.Sleep(2);
-		}
-		return true;
-	}
-
 	static void LogIn()
 	{
 		SingletonMonoBehaviour<FacebookConnect>.Instance.OnLogin();
@@ -74,14 +60,12 @@ public class ScoreTests : HostTest
 		return GameManager.Instance.score;
 	}
 
-	static string Text(string name) { return GameObject.Find(name).GetComponent<BitmapText>().text; }
-
 	[Fact]
 	public void ScoreDialogShowsScoreOffersLoginAndReportsOnceLoggedInThenExitLoadsMainMenu()
 	{
 		Start();
 		int score = JumpToScoreDialog();
-		Assert.Equal(score.ToString(), Text("ShowScoreText"));
+		Assert.Equal(score.ToString(), TextOf("ShowScoreText"));
 		Assert.NotNull(GameObject.Find("ShowScoreFacebookPanel"));
 
 		Program.Execute("tap ShowScoreHighscore");
@@ -106,7 +90,7 @@ public class ScoreTests : HostTest
 		JumpToScoreDialog();
 		Program.Execute("tap ShowScoreFacebook");
 		Assert.True(Until(() => GameObject.Find("DIALOG_Info(Clone)") != null));
-		Assert.StartsWith("Klarte ikke", Text("InfoText"));
+		Assert.StartsWith("Klarte ikke", TextOf("InfoText"));
 		Program.Execute("tap InfoOk");
 		Assert.Null(GameObject.Find("DIALOG_Info(Clone)"));
 		Assert.Empty(_server.Scores);
@@ -213,7 +197,7 @@ public class ScoreTests : HostTest
 		Program.Execute("tap ShowScoreInfo");
 		Assert.Equal("http://www.campaign-brand.example/lol/konkurranseinfo", LgWebView.Instance.Url);
 		Assert.Null(GameObject.Find("ShowScoreContent"));
-		Assert.Equal("KONKURRANSEINFO", Text("WebviewHeadline"));
+		Assert.Equal("KONKURRANSEINFO", TextOf("WebviewHeadline"));
 
 		Program.Execute("tap WebviewExit");
 		Assert.False(LgWebView.Instance.IsOpen);

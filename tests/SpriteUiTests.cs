@@ -10,19 +10,6 @@ using Xunit;
 
 public class SpriteUiTests : HostTest
 {
-	public SpriteUiTests()
-	{
-		InputController.Clear();
-		while (InputController.locks > 0) InputController.PopLock();
-		EventDispatcher.Clear();
-	}
-
-	public override void Dispose()
-	{
-		while (InputController.locks > 0) InputController.PopLock();
-		base.Dispose();
-	}
-
 	// A sprite of the 64x64 sheet: pixel rect x, y, w, h.
 	static SpriteSet.Sprite Sprite(string guid, float x, float y, float w, float h)
 	{
@@ -47,15 +34,11 @@ public class SpriteUiTests : HostTest
 		var go = new GameObject(name);
 		go.SetActive(false);
 		var c = go.AddComponent<T>();
-		if (set != null) UiTests.Set(c, "_spriteSet", set);
+		if (set != null) Set(c, "_spriteSet", set);
 		if (setup != null) setup(c);
 		go.SetActive(true);
 		return c;
 	}
-
-	static Mesh MeshOf(Component c) { return c.GetComponent<MeshFilter>().sharedMesh; }
-
-	static void Tap(float x, float y) { UiTests.Tap(x, y); }
 
 	[Fact]
 	public void SpriteButtonTypesFireSwapTheirSpriteAndCancelWhenReleasedOutside()
@@ -73,11 +56,11 @@ public class SpriteUiTests : HostTest
 		Engine.Run(1);
 		Assert.Equal(0f, MeshOf(toggle).uv[0].x);
 
-		Tap(10, 10); // the toggle flips its bool property and shows the down sprite
+		UiTests.Tap(10, 10); // the toggle flips its bool property and shows the down sprite
 		Assert.True(toggle.down);
 		Assert.True(target.on);
 		Assert.Equal(0.5f, MeshOf(toggle).uv[0].x);
-		Tap(10, 10);
+		UiTests.Tap(10, 10);
 		Assert.False(target.on);
 		Assert.Equal(0f, MeshOf(toggle).uv[0].x);
 
@@ -114,13 +97,13 @@ public class SpriteUiTests : HostTest
 		{
 			var button = UiTests.Button(name, InputButton.ButtonType.OneShot, new Vector3(100, y, 0), form.transform);
 			var f = button.gameObject.AddComponent<InputTextField>();
-			UiTests.Set(f, "_openKeyboardButton", button);
+			Set(f, "_openKeyboardButton", button);
 			var label = button.gameObject.AddComponent<BitmapText>();
-			UiTests.Set(label, "_text", "");
-			UiTests.Set(f, "_bitmapText", label);
-			UiTests.Set(f, "_isPassword", password);
-			UiTests.Set(f, "_emptyText", "tap to type");
-			UiTests.Set(f, "_enterKeyEvent", "ENTERED_" + name);
+			Set(label, "_text", "");
+			Set(f, "_bitmapText", label);
+			Set(f, "_isPassword", password);
+			Set(f, "_emptyText", "tap to type");
+			Set(f, "_enterKeyEvent", "ENTERED_" + name);
 			return f;
 		};
 		var name = field("Name", 100, false);
@@ -132,7 +115,7 @@ public class SpriteUiTests : HostTest
 		var nameText = name.GetComponent<BitmapText>();
 		Assert.Equal("tap to type", nameText.text);
 
-		Tap(110, 110);
+		UiTests.Tap(110, 110);
 		Assert.NotNull(InputFeed.keyboard);
 		Assert.True(TouchScreenKeyboard.visible);
 		Assert.True(InputFeed.KeyboardType("Ola", false));
@@ -145,7 +128,7 @@ public class SpriteUiTests : HostTest
 		Assert.False(TouchScreenKeyboard.visible);
 		Assert.Equal(new[] { "Ola N" }, entered.ToArray());
 
-		Tap(110, 310); // the password field shows stars, the last typed character while typing
+		UiTests.Tap(110, 310); // the password field shows stars, the last typed character while typing
 		InputFeed.KeyboardType("1234", false);
 		Engine.Run(1);
 		Assert.Equal("***4", pin.GetComponent<BitmapText>().text);
@@ -160,7 +143,7 @@ public class SpriteUiTests : HostTest
 	{
 		UiTests.SpriteCam();
 		var list = UiTests.VerticalList(10);
-		UiTests.Set(list, "_isSnap", true);
+		Set(list, "_isSnap", true);
 		list.Setup();
 		var scroll = list.scrollingContainer;
 		Assert.Equal(new Vector2(200, 50), scroll.containerComponentsDistance);
@@ -174,12 +157,6 @@ public class SpriteUiTests : HostTest
 		Assert.InRange(Mathf.Abs(slots - Mathf.Round(slots)) * 50f, 0f, 5f); // within the snap stop distance of a slot
 	}
 
-	static GameObject Item(string name)
-	{
-		var go = new GameObject(name);
-		return go;
-	}
-
 	[Fact]
 	public void MultiListSwitchesItemSetsKeepingEachOnesScroll()
 	{
@@ -187,19 +164,19 @@ public class SpriteUiTests : HostTest
 		var list = UiTests.VerticalList(0);
 		var multi = Make<MultiList>("Multi", null, m =>
 		{
-			UiTests.Set(m, "_list", list);
-			UiTests.Set(m, "_hiddenLayerMask", (LayerMask)(1 << 9));
+			Set(m, "_list", list);
+			Set(m, "_hiddenLayerMask", (LayerMask)(1 << 9));
 		});
 		var scroll = list.scrollingContainer;
 		multi.ChangeList("a");
-		var a = Enumerable.Range(0, 10).Select(i => Item("A" + i)).ToList();
+		var a = Enumerable.Range(0, 10).Select(i => new GameObject("A" + i)).ToList();
 		a.ForEach(go => multi.AddListItem("a", go));
 		float aPos = (scroll.containerMinPos.y + scroll.containerMaxPos.y) / 2f;
 		scroll.PositionContainer(new Vector2(0, aPos));
 
 		Assert.True(multi.ChangeList("b"));
 		Assert.All(a, go => Assert.Equal(9, go.layer)); // hidden
-		var b = Enumerable.Range(0, 4).Select(i => Item("B" + i)).ToList();
+		var b = Enumerable.Range(0, 4).Select(i => new GameObject("B" + i)).ToList();
 		b.ForEach(go => multi.AddListItem("b", go));
 		Assert.Equal(4, list.itemCount);
 		Assert.Equal(4, multi.currentListCount);
@@ -220,12 +197,12 @@ public class SpriteUiTests : HostTest
 	{
 		UiTests.SpriteCam();
 		var list = UiTests.VerticalList(0);
-		var selection = Make<SpriteListSelection>("Selection", null, s => UiTests.Set(s, "_list", list));
+		var selection = Make<SpriteListSelection>("Selection", null, s => Set(s, "_list", list));
 		var pressed = new List<string>();
 		for (int i = 0; i < 5; i++)
 		{
-			var item = Item("Item" + i);
-			var button = UiTests.Child<InputButton>(item, "Button" + i);
+			var item = new GameObject("Item" + i);
+			var button = Child<InputButton>(item, "Button" + i);
 			button.type = InputButton.ButtonType.Toggle;
 			string label = item.name;
 			button.SetHandler(() => pressed.Add(label));
@@ -263,7 +240,7 @@ public class SpriteUiTests : HostTest
 		// tap goes at twice that position.
 		list.transform.position = new Vector3(60, 60, 0);
 		Engine.Run(1);
-		Tap(120, 120);
+		UiTests.Tap(120, 120);
 		Assert.Equal(0, selection.currentSelectedItemIndex);
 	}
 
@@ -274,11 +251,11 @@ public class SpriteUiTests : HostTest
 		var list = UiTests.VerticalList(0);
 		var culling = Make<SpriteListCulling>("Culling", null, c =>
 		{
-			UiTests.Set(c, "_list", list);
-			UiTests.Set(c, "_cullingLayer", (LayerMask)(1 << 10));
+			Set(c, "_list", list);
+			Set(c, "_cullingLayer", (LayerMask)(1 << 10));
 		});
 		Engine.Run(1);
-		for (int i = 0; i < 10; i++) list.AddListItem(Item("Item" + i));
+		for (int i = 0; i < 10; i++) list.AddListItem(new GameObject("Item" + i));
 		var scroll = list.scrollingContainer;
 		Assert.Equal(10, list.itemCount); // culled items still count
 		Func<int[]> shown = () => Enumerable.Range(0, 10).Where(i => list.items[i].gameObject.layer == 8).ToArray();
@@ -307,11 +284,11 @@ public class SpriteUiTests : HostTest
 		var list = UiTests.VerticalList(3);
 		var handler = Make<ListDragHandler>("Drag", null, d =>
 		{
-			UiTests.Set(d, "_spriteList", list);
-			UiTests.Set(d, "_dragLayer", (LayerMask)(1 << 11));
-			UiTests.Set(d, "_dragTargetLayer", (LayerMask)(1 << 12));
-			UiTests.Set(d, "_cancelOnDragThreshold", 2f);
-			UiTests.Set(d, "_dockScaleTween", new FloatTimeTween { min = 1f, max = 1.1f, time = 0.1f });
+			Set(d, "_spriteList", list);
+			Set(d, "_dragLayer", (LayerMask)(1 << 11));
+			Set(d, "_dragTargetLayer", (LayerMask)(1 << 12));
+			Set(d, "_cancelOnDragThreshold", 2f);
+			Set(d, "_dockScaleTween", new FloatTimeTween { min = 1f, max = 1.1f, time = 0.1f });
 		});
 		var ends = new List<int>();
 		handler.onEndDrag += (i, t) => ends.Add(i);
@@ -386,9 +363,9 @@ public class SpriteUiTests : HostTest
 		{
 			n.guids = Enumerable.Range(0, 10).Select(d => "d" + d).ToArray();
 			n.negPrefixGUID = "minus";
-			UiTests.Set(n, "_alignment", HorizontalAlignment.Left);
-			UiTests.Set(n, "_number", -305);
-			UiTests.Set(n, "_maxDigits", 5);
+			Set(n, "_alignment", HorizontalAlignment.Left);
+			Set(n, "_number", -305);
+			Set(n, "_maxDigits", 5);
 		});
 		var mesh = MeshOf(number);
 		Func<int, int> digitAt = q => Mathf.RoundToInt(mesh.uv[q * 4].x * 64f / 6f);
@@ -412,10 +389,10 @@ public class SpriteUiTests : HostTest
 		// 9-slice: 10px borders stay, the middle stretches to 100x60.
 		var split = Make<SplitImage>("Split", set, s =>
 		{
-			UiTests.Set(s, "_spriteGUID", "frame");
-			UiTests.Set(s, "_offsetMin", new Vector2(10, 10));
-			UiTests.Set(s, "_offsetMax", new Vector2(20, 20));
-			UiTests.Set(s, "_size", new Vector2(100, 60));
+			Set(s, "_spriteGUID", "frame");
+			Set(s, "_offsetMin", new Vector2(10, 10));
+			Set(s, "_offsetMax", new Vector2(20, 20));
+			Set(s, "_size", new Vector2(100, 60));
 		});
 		Engine.Run(1);
 		var mesh = MeshOf(split);
@@ -427,8 +404,8 @@ public class SpriteUiTests : HostTest
 		// Tiling: 50x20 of a 20px tile is three tiles, the last one half cut.
 		var tile = Make<SpriteTileImage>("Tile", set, t =>
 		{
-			UiTests.Set(t, "_spriteGUID", "tile");
-			UiTests.Set(t, "_size", new Vector2(50, 20));
+			Set(t, "_spriteGUID", "tile");
+			Set(t, "_size", new Vector2(50, 20));
 		});
 		mesh = MeshOf(tile);
 		Assert.Equal(12, mesh.vertexCount);
@@ -457,11 +434,11 @@ public class SpriteUiTests : HostTest
 		bar.SetActive(false);
 		var progress = bar.AddComponent<ProgressBehaviour>();
 		progress.tween = new TimeTween(TweenType.Lerp, 0.5f);
-		var label = UiTests.Child<BitmapText>(bar, "Percent");
+		var label = Child<BitmapText>(bar, "Percent");
 		var text = label.gameObject.AddComponent<ProgressText>();
-		UiTests.Set(text, "_progress", progress);
-		UiTests.Set(text, "_text", label);
-		UiTests.Set(text, "_format", "{0:0}%");
+		Set(text, "_progress", progress);
+		Set(text, "_text", label);
+		Set(text, "_format", "{0:0}%");
 		bar.SetActive(true);
 		int completed = 0;
 		progress.onCompleted += p => completed++;

@@ -38,7 +38,7 @@ public class StoreTests : HostTest
 	}
 
 	[Fact]
-	public void ProductListAnswersAfterTheWaitWithTheConfiguredProductsMatchingTheIds()
+	public void ProductListAnswersAfterTheWaitWithTheMatchingProductsAndTransactionListWithOwnedOnes()
 	{
 		var store = InitStore();
 		List<Product> received = null;
@@ -51,45 +51,26 @@ public class StoreTests : HostTest
 
 		Assert.Equal(new[] { "remove_ads", "unlock_all" }, received.Select(p => p.productIdentifier));
 		Assert.Equal("Remove ads", received[0].title);
-	}
 
-	[Fact]
-	public void TransactionListAnswersWithOwnedProductsOnly()
-	{
-		var store = InitStore();
-		List<Transaction> received = null;
-		store.onTransactionsReceived = transactions => received = transactions;
+		// The transaction list answers with owned products only; the shipped store owns nothing (the billing side answers unpaid).
+		List<Transaction> owned = null;
+		store.onTransactionsReceived = transactions => owned = transactions;
 		var ids = new List<string> { "unlock_all", "remove_ads" };
-
-		// The shipped store owns nothing: the billing side answers unpaid.
 		store.RequestTransactionList(ids);
-		Assert.True(Engine.RunUntil(() => received != null, 90));
-		Assert.Empty(received);
+		Assert.True(Engine.RunUntil(() => owned != null, 90));
+		Assert.Empty(owned);
 
-		received = null;
+		owned = null;
 		store.settings.debugStoreSettings.purchasedProducts.Add("Remove_Ads");
 		store.RequestTransactionList(ids);
-		Assert.True(Engine.RunUntil(() => received != null, 90));
-		var owned = Assert.Single(received);
-		Assert.Equal("remove_ads", owned.productIdentifier);
-		Assert.Equal("DEBUG_STORE_remove_ads", owned.transactionIdentifier);
+		Assert.True(Engine.RunUntil(() => owned != null, 90));
+		var transaction = Assert.Single(owned);
+		Assert.Equal("remove_ads", transaction.productIdentifier);
+		Assert.Equal("DEBUG_STORE_remove_ads", transaction.transactionIdentifier);
 	}
 
 	[Fact]
-	public void PurchaseRunsTheDebugStoreFlowAndReachesTheHandler()
-	{
-		var store = InitStore();
-		Transaction purchased = null;
-		store.onProductPurchased = transaction => purchased = transaction;
-
-		store.PurchaseProduct("snowball_pack");
-
-		Assert.Equal("snowball_pack", purchased.productIdentifier);
-		Assert.Equal("DEBUG_STORE_snowball_pack", purchased.transactionIdentifier);
-	}
-
-	[Fact]
-	public void PurchaseWhilePaymentIsUnsupportedFailsThroughItsHandler()
+	public void PurchaseRunsTheDebugStoreFlowAndFailsWhilePaymentIsUnsupported()
 	{
 		var store = InitStore();
 		string failed = null;
@@ -97,6 +78,13 @@ public class StoreTests : HostTest
 		store.onProductPurchased = transaction => purchased = transaction;
 		store.onProductPurchasedFailed = error => failed = error;
 
+		store.PurchaseProduct("snowball_pack");
+
+		Assert.Equal("snowball_pack", purchased.productIdentifier);
+		Assert.Equal("DEBUG_STORE_snowball_pack", purchased.transactionIdentifier);
+		Assert.Null(failed);
+
+		purchased = null;
 		store.FirePaymentSupportFailed("billing unavailable");
 		store.PurchaseProduct("unlock_all");
 

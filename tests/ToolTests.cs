@@ -11,24 +11,12 @@ using Xunit;
 
 public class ToolTests : HostTest
 {
-	public ToolTests()
-	{
-		InputController.Clear();
-		while (InputController.locks > 0) InputController.PopLock();
-		InputFeed.SetTouches(new Touch[0]);
-	}
-
 	static Texture2D Filled(int width, int height, Color color)
 	{
 		var texture = new Texture2D(width, height);
 		texture.SetPixels(Enumerable.Repeat(color, width * height).ToArray());
 		texture.Apply();
 		return texture;
-	}
-
-	static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f)
-	{
-		Assert.True((expected - actual).magnitude <= tolerance, "expected " + expected + " got " + actual);
 	}
 
 	static void Near(Color expected, Color actual)
@@ -299,12 +287,6 @@ public class ToolTests : HostTest
 		Assert.False(GizmoManager.Instance.Open(handler));
 	}
 
-	class Depth : IInputDepth
-	{
-		public void CacheDepth() { }
-		public float depth { get { return 0f; } }
-	}
-
 	[Fact]
 	public void InputGizmoManagerPicksTheHandlerUnderATouchKeepsTwoOpenAndMovesItWithTheTouch()
 	{
@@ -412,25 +394,7 @@ public class ToolTests : HostTest
 		Assert.True(top > 5f);
 	}
 
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-	}
-
 	// ---- The remote touch device ----
-
-	// Frames until the condition holds, giving the socket on the other side time to answer.
-	static bool Until(Func<bool> condition)
-	{
-		var until = DateTime.UtcNow.AddSeconds(10);
-		while (DateTime.UtcNow < until)
-		{
-			Engine.Step(1f / 60f);
-			if (condition()) return true;
-			System.Threading.Thread.Sleep(2);
-		}
-		return false;
-	}
 
 	[Fact]
 	public void RPInputTakesTouchesFromTheDeviceAndSendsScreenshotsBack()

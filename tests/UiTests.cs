@@ -8,19 +8,6 @@ using Xunit;
 
 public class UiTests : HostTest
 {
-	public UiTests()
-	{
-		InputController.Clear();
-		while (InputController.locks > 0) InputController.PopLock();
-		EventDispatcher.Clear();
-	}
-
-	public override void Dispose()
-	{
-		InputFeed.SetScreen(960, 640, 326f); // the screen outlives Engine.Reset
-		base.Dispose();
-	}
-
 	// A SpriteCamera over the default 960x640 screen: world x,y equal screen pixels.
 	internal static SpriteCamera SpriteCam()
 	{
@@ -45,13 +32,6 @@ public class UiTests : HostTest
 	internal static void Tap(float x, float y) { Program.Tap(new Vector2(x, y), 1); }
 
 	internal static void Drag(params Vector2[] points) { Program.Stroke(points); }
-
-	class Depth : IInputDepth
-	{
-		public float value;
-		public void CacheDepth() { }
-		public float depth { get { return value; } }
-	}
 
 	[Fact]
 	public void TouchRoutingTakesDepthOrderGroupsLocksAndGlobalHandlers()
@@ -110,6 +90,11 @@ public class UiTests : HostTest
 		public bool On { get { return on; } set { on = value; } }
 	}
 
+	public class Tinted : MonoBehaviour, IColorable
+	{
+		public Color color { get; set; }
+	}
+
 	[Fact]
 	public void InputButtonTypesFireTintAndCancelOutside()
 	{
@@ -127,6 +112,13 @@ public class UiTests : HostTest
 		oneShot.SetCancelHandler(b => cancels++);
 		var activeDown = new GameObject("Pressed");
 		toggle.activeDown = activeDown;
+		var tinted = new GameObject("Tinted");
+		tinted.transform.position = new Vector3(800, 0, 0);
+		var image = tinted.AddComponent<Tinted>();
+		image.color = Color.white;
+		var tinting = tinted.AddComponent<InputButton>();
+		tinting.type = InputButton.ButtonType.OneShot;
+		tinting.imageClrDown = Color.red;
 		Engine.Run(1);
 
 		Tap(10, 10);
@@ -153,28 +145,11 @@ public class UiTests : HostTest
 
 		Program.Tap(new Vector2(610, 10), 10); // fires each frame it is held
 		Assert.True(repeat >= 10);
-	}
 
-	public class Tinted : MonoBehaviour, IColorable
-	{
-		public Color color { get; set; }
-	}
-
-	[Fact]
-	public void InputButtonTintsItsImageWhileDown()
-	{
-		SpriteCam();
-		var go = new GameObject("Tinted");
-		var image = go.AddComponent<Tinted>();
-		image.color = Color.white;
-		var button = go.AddComponent<InputButton>();
-		button.type = InputButton.ButtonType.OneShot;
-		button.imageClrDown = Color.red;
-		Engine.Run(1);
-		InputFeed.TouchBegin(0, new Vector2(10, 10));
+		InputFeed.TouchBegin(0, new Vector2(810, 10)); // tinted while down
 		Engine.Run(1);
 		Assert.Equal(Color.red, image.color);
-		InputFeed.TouchEnd(0, new Vector2(10, 10));
+		InputFeed.TouchEnd(0, new Vector2(810, 10));
 		Engine.Run(2);
 		Assert.Equal(Color.white, image.color);
 	}
@@ -228,23 +203,6 @@ public class UiTests : HostTest
 
 		Tap(20, 570);
 		Assert.Equal(0, underHits);
-	}
-
-	internal static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		return go.AddComponent<T>();
-	}
-
-	internal static void Set(object target, string field, object value)
-	{
-		var type = target.GetType();
-		System.Reflection.FieldInfo f = null;
-		for (; f == null && type != null; type = type.BaseType)
-			f = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-		f.SetValue(target, value);
 	}
 
 	// A vertical list centred at (100,100) showing 200x150 (screen 0..200 x 25..175), items 200x50 on layer 8, entries spawned downwards.

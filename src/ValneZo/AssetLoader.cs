@@ -105,9 +105,7 @@ namespace ValneZo {
 			loader.isTimedOut = false;
 			loader.progress = 0f;
 			loader.timeElapsed = 0f;
-			lock (_lastProgressTimes) {
-				_lastProgressTimes[loader] = 0.0;
-			}
+			_lastProgressTimes[loader] = 0.0;
 			return loader;
 		}
 
@@ -119,12 +117,10 @@ namespace ValneZo {
 		public static bool IsProgressHalted(string url, AsyncAssetLoader loader, Stopwatch play, float progress) {
 			var elapsed = play.Elapsed.TotalSeconds;
 			double lastProgressTime;
-			lock (_lastProgressTimes) {
-				if (!_lastProgressTimes.TryGetValue(loader, out lastProgressTime)) lastProgressTime = 0.0;
-				if (progress > loader.progress) {
-					lastProgressTime = elapsed;
-					_lastProgressTimes[loader] = lastProgressTime;
-				}
+			if (!_lastProgressTimes.TryGetValue(loader, out lastProgressTime)) lastProgressTime = 0.0;
+			if (progress > loader.progress) {
+				lastProgressTime = elapsed;
+				_lastProgressTimes[loader] = lastProgressTime;
 			}
 			loader.progress = progress;
 			loader.timeElapsed = (float)elapsed;
@@ -160,9 +156,7 @@ namespace ValneZo {
 		/// Ends the download: records the time taken and finishes the loader, which makes it done.
 		/// </summary>
 		public static void Finish(AsyncAssetLoader loader, Stopwatch play, WWW www, bool isDebug, string debugText) {
-			lock (_lastProgressTimes) {
-				_lastProgressTimes.Remove(loader);
-			}
+			_lastProgressTimes.Remove(loader);
 			loader.timeElapsed = (float)play.Elapsed.TotalSeconds;
 			if (isDebug) {
 				Debug.Log(debugText + " Finished '" + loader.URL + "' in " + play.ElapsedMilliseconds + "ms" + (string.IsNullOrEmpty(loader.response) ? string.Empty : ": " + loader.response));

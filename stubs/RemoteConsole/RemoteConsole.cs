@@ -35,7 +35,7 @@ public sealed class RemoteConsole : IDisposable
 	/// Starts listening on this machine (127.0.0.1 and the other local addresses).
 	public RemoteConsole(int port = DefaultPort)
 	{
-		_listener = new TcpListener(IPAddress.Any, port);
+		_listener = new TcpListener(IPAddress.Loopback, port);
 		_listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 		_listener.Start();
 		Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
