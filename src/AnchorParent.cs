@@ -10,10 +10,7 @@ public class AnchorParent : MonoBehaviour
 	{
 		get
 		{
-			SpriteCamera scam = SpriteCamera.Instance;
-			if(scam != null)
-				return scam.upscaleFactor;
-			return SpriteCameraSettings.CalculateUpscaleFactor(PlayerInfo.ScreenToVirtual(new Vector2(Screen.width, Screen.height)));
+			return SpriteCamera.Instance.upscaleFactor;
 		}
 	}
 }

@@ -11,8 +11,7 @@ public class BackendResult
 {
 	public bool success;
 	public string code = string.Empty;
-	public string message = string.Empty;
-	public string text = string.Empty;
+	private string message = string.Empty;
 
 	private object _result;
 
@@ -22,7 +21,7 @@ public class BackendResult
 	/// </summary>
 	public static BackendResult CreateFromRequest(WWW __request)
 	{
-		if (__request == null || !__request.isDone)
+		if (!__request.isDone)
 		{
 			return CreateError("TIMEOUT", "The request timed out");
 		}
@@ -35,17 +34,14 @@ public class BackendResult
 		Dictionary<string, object> answer = JSONSerializer.DeserializeObject(__request.text);
 		if (answer == null)
 		{
-			BackendResult invalid = CreateError("INVALID_RESPONSE", "The answer is not a JSON object");
-			invalid.text = __request.text;
-			return invalid;
+			return CreateError("INVALID_RESPONSE", "The answer is not a JSON object");
 		}
 
 		DictionaryReader reader = new DictionaryReader(answer);
 		BackendResult result = new BackendResult();
-		result.text = __request.text;
-		result.success = reader.HasKey("success") && reader.GetBool("success");
-		result.code = reader.HasKey("code") ? reader.GetString("code", string.Empty) : (result.success ? "OK" : "UNKNOWN");
-		result.message = reader.HasKey("message") ? reader.GetString("message", string.Empty) : string.Empty;
+		result.success = reader.GetBool("success");
+		result.code = reader.GetString("code", string.Empty);
+		result.message = reader.GetString("message", string.Empty);
 		answer.TryGetValue("result", out result._result);
 		return result;
 	}
@@ -60,17 +56,12 @@ public class BackendResult
 	}
 
 	/// <summary>
-	/// The result as a list of objects (a highscore list); empty when the result is no list.
+	/// The result as a list of objects (a highscore list).
 	/// </summary>
 	public List<DictionaryReader> GetResultAsReaderList()
 	{
 		List<DictionaryReader> readers = new List<DictionaryReader>();
-		List<object> list = _result as List<object>;
-		if (list == null)
-		{
-			return readers;
-		}
-
+		List<object> list = (List<object>)_result;
 		for (int i = 0; i < list.Count; ++i)
 		{
 			readers.Add(new DictionaryReader(list[i] as Dictionary<string, object>));

@@ -6,7 +6,7 @@ using ValneZo;
 /// a child camera draws those layers only inside the rectangle's area on screen. Modelled on
 /// SubRectCamera, which limits a camera's viewport the same way.
 /// </summary>
-public class ClipRegion : MonoBehaviour, IGameViewChanged
+public class ClipRegion : MonoBehaviour
 {
 	public Vector2 size;
 	public Vector3 offset;
@@ -20,38 +20,13 @@ public class ClipRegion : MonoBehaviour, IGameViewChanged
 	Camera _clipCamera;
 
 	/// <summary>
-	/// The camera drawing the region itself: the SpriteCamera, or else the first camera drawing this
-	/// object's layer.
+	/// The region's rectangle in screen pixels, through the SpriteCamera drawing it.
 	/// </summary>
-	Camera drawingCamera
+	Rect screenRect
 	{
 		get
 		{
-			SpriteCamera scam = SpriteCamera.Instance;
-			if(scam != null && scam.camera != null)
-				return scam.camera;
-
-			Camera[] cameras = Camera.allCameras;
-			for(int i = 0; i < cameras.Length; i++)
-			{
-				if(cameras[i] != _clipCamera && (cameras[i].cullingMask & (1 << gameObject.layer)) != 0)
-					return cameras[i];
-			}
-			return null;
-		}
-	}
-
-	/// <summary>
-	/// The region's rectangle in screen pixels, through the camera drawing it.
-	/// </summary>
-	public Rect screenRect
-	{
-		get
-		{
-			Camera cam = drawingCamera;
-			if(cam == null)
-				return new Rect();
-
+			Camera cam = SpriteCamera.Instance.camera;
 			Vector3 a = cam.WorldToScreenPoint(transform.TransformPoint(offset));
 			Vector3 b = cam.WorldToScreenPoint(transform.TransformPoint(offset + new Vector3(size.x, size.y, 0)));
 			return Rect.MinMaxRect(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y));
@@ -66,11 +41,6 @@ public class ClipRegion : MonoBehaviour, IGameViewChanged
 	void LateUpdate()
 	{
 		// The region moves with its parents, so the viewport follows it each frame.
-		UpdateCamera();
-	}
-
-	public void OnGameViewPresetChanged(Vector2 screenSize)
-	{
 		UpdateCamera();
 	}
 
@@ -89,9 +59,7 @@ public class ClipRegion : MonoBehaviour, IGameViewChanged
 	/// </summary>
 	public void UpdateCamera()
 	{
-		Camera cam = drawingCamera;
-		if(cam == null)
-			return;
+		Camera cam = SpriteCamera.Instance.camera;
 
 		if(_clipCamera == null)
 		{
@@ -122,11 +90,5 @@ public class ClipRegion : MonoBehaviour, IGameViewChanged
 		_clipCamera.ResetProjectionMatrix();
 		_clipCamera.pixelRect = r;
 		_clipCamera.orthographicSize = (cam.transform.InverseTransformPoint(topRight).y - cam.transform.InverseTransformPoint(bottomLeft).y) * 0.5f;
-	}
-
-	void OnDestroy()
-	{
-		if(_clipCamera != null)
-			Destroy(_clipCamera.gameObject);
 	}
 }

@@ -15,7 +15,7 @@ public class DialogHigscore : MonoBehaviour {
     private System.Action _closeCallback;
 
 
-    public static DialogHigscore Create(System.Action __onCloseCallback = null) {
+    public static DialogHigscore Create(System.Action __onCloseCallback) {
         GameObject go = Instantiate(Resources.Load("GUI/DIALOG_Highscore"), Vector3.zero, Quaternion.identity) as GameObject;
         DialogHigscore dh = go.GetComponent<DialogHigscore>();
         dh.Show(__onCloseCallback);
@@ -44,8 +44,7 @@ public class DialogHigscore : MonoBehaviour {
     private void OnExit() {
         EventDispatcher.SendEvent("SND_Click_01", null);
 
-        if (_closeCallback != null)
-            _closeCallback();
+        _closeCallback();
 
         Destroy(gameObject);
     }

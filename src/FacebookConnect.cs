@@ -26,17 +26,6 @@ public class FacebookConnect : SingletonMonoBehaviour<FacebookConnect>
 	{
 		base.Awake();
 		DontDestroyOnLoad(gameObject);
-
-		FB.Init(OnInitComplete);
-	}
-
-	private void OnInitComplete()
-	{
-		// A login kept from an earlier session needs its friends again.
-		if (FB.IsLoggedIn)
-		{
-			RequestFriends();
-		}
 	}
 
 	public static bool IsLoggedIn()
@@ -49,10 +38,6 @@ public class FacebookConnect : SingletonMonoBehaviour<FacebookConnect>
 	/// </summary>
 	public static string GetFriendsUIDs()
 	{
-		if (!IsInstanced || !FB.IsLoggedIn)
-		{
-			return string.Empty;
-		}
 		return string.Join(",", Instance._friendIds.ToArray());
 	}
 
@@ -61,18 +46,11 @@ public class FacebookConnect : SingletonMonoBehaviour<FacebookConnect>
 	/// </summary>
 	public static void UpdateScore(int __score, Action<bool> __callback)
 	{
-		if (!FB.IsLoggedIn)
-		{
-			if (__callback != null)
-				__callback(false);
-			return;
-		}
-
 		Dictionary<string, string> form = new Dictionary<string, string>();
 		form["score"] = __score.ToString();
 		FB.API("/me/scores", HttpMethod.POST, delegate(FBResult result) {
 			bool success = string.IsNullOrEmpty(result.Error);
-			if (!success && IsInstanced)
+			if (!success)
 				Instance.DebugOutput("UpdateScore failed: " + result.Error);
 			if (__callback != null)
 				__callback(success);
@@ -81,10 +59,6 @@ public class FacebookConnect : SingletonMonoBehaviour<FacebookConnect>
 
 	public void OnLogin()
 	{
-		if (loginDialogOpen)
-		{
-			return;
-		}
 		StartCoroutine(Login());
 	}
 

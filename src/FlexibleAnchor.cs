@@ -10,23 +10,16 @@ public class FlexibleAnchor : MonoBehaviour
 	public int priority;
 	public Transform target;
 	public Vector3 offset;
-	public bool followX = true;
-	public bool followY = true;
 
 	/// <summary>
-	/// The followed axes take the target's world position plus offset; the others are kept.
+	/// x and y take the target's world position plus offset; z is kept.
 	/// </summary>
 	public void UpdatePosition()
 	{
-		if(target == null)
-			return;
-
 		Vector3 position = transform.position;
 		Vector3 targetPosition = target.position + offset;
-		if(followX)
-			position.x = targetPosition.x;
-		if(followY)
-			position.y = targetPosition.y;
+		position.x = targetPosition.x;
+		position.y = targetPosition.y;
 		transform.position = position;
 	}
 }

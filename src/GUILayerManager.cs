@@ -13,9 +13,6 @@ public class GUILayerManager : MonoBehaviour
 	{
 		for(int i = 0; i < layers.Length; i++)
 		{
-			if(layers[i] == null)
-				continue;
-
 			Vector3 position = layers[i].localPosition;
 			position.z = -i * layerDistance;
 			layers[i].localPosition = position;

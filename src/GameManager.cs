@@ -21,16 +21,16 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
 	public SlalomCharacter slalomCharacter;
 	public CrossCountryCharacter crossCountryCharacter;
-	public float slalomCountdown = 3f;
+	private float slalomCountdown = 3f;
 	public float slalomLength = 60f;
 	public float crossCountryLength = 60f;
 
 	public Snowballer[] snowballers;
-	public float snowballerRange = 12f;
+	private float snowballerRange = 12f;
 	public GameObject[] snowballPickups;
-	public float pickupRadius = 1f;
-	public float hitRadius = 60f;
-	public int hitScore = 100;
+	private float pickupRadius = 1f;
+	private float hitRadius = 60f;
+	private int hitScore = 100;
 
 	public SnowBalls snowBalls = new SnowBalls();
 	public int score;
@@ -189,12 +189,8 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 				snowballer.Hit();
 				AddToScore(hitScore);
 
-				SpriteCamera hudCamera = SingletonMonoBehaviour<SpriteCamera>.Instance;
-				if (hudCamera != null)
-				{
-					Vector3 world = hudCamera.camera.ScreenToWorldPoint(__screenPoint);
-					GameHUD.SetMarker(GameHUD.Instance.transform.InverseTransformPoint(world));
-				}
+				Vector3 world = SingletonMonoBehaviour<SpriteCamera>.Instance.camera.ScreenToWorldPoint(__screenPoint);
+				GameHUD.SetMarker(GameHUD.Instance.transform.InverseTransformPoint(world));
 				return;
 			}
 		}

@@ -9,38 +9,20 @@ public class RemoteImage : MonoBehaviour
 	[SerializeField]
 	private TextureImageComponent _image = new TextureImageComponent();
 
-	private AsyncAssetLoader _loader;
-
-	/// <summary>
-	/// The picture asked for last.
-	/// </summary>
-	public string url { get { return _loader != null ? _loader.URL : null; } }
-
 	private void Awake()
 	{
-		if (_image.transform == null)
-			_image.transform = transform;
-		if (_image.meshRenderer == null)
-			_image.meshRenderer = GetComponent<MeshRenderer>();
-		if (_image.meshFilter == null)
-			_image.meshFilter = GetComponent<MeshFilter>();
+		_image.transform = transform;
+		_image.meshRenderer = GetComponent<MeshRenderer>();
+		_image.meshFilter = GetComponent<MeshFilter>();
 	}
 
-	/// <summary>
-	/// Starts loading; a later call replaces an earlier one still loading.
-	/// </summary>
 	public void LoadImage(string __url)
 	{
-		AsyncAssetLoader loader = AssetDownloader.LoadTexture2D(this, __url);
-		_loader = loader;
-		loader.onDone = OnLoaded;
+		AssetDownloader.LoadTexture2D(this, __url).onDone = OnLoaded;
 	}
 
 	private void OnLoaded(AsyncAssetLoader __loader)
 	{
-		if (__loader != _loader)
-			return;
-
 		Texture2D texture = __loader.GetAsset<Texture2D>();
 		if (__loader.isError || texture == null)
 		{

@@ -11,10 +11,6 @@ public class VoiceAudioManager : MonoBehaviour
 
 	public static void PlayVoice(AudioClip __clip, bool __stopCurrent)
 	{
-		if (__clip == null)
-		{
-			return;
-		}
 		if (instance == null)
 		{
 			GameObject go = new GameObject("VoiceAudioManager");

@@ -141,8 +141,8 @@ public class ScoreTests : HostTest
 		Assert.True(Until(() => Rows().Length == 3));
 		Assert.Equal(new[] { "1 Kari 900", "2 Player 300 600", "3 Player 100 300" }, Rows());
 		var photo = UnityEngine.Object.FindObjectsOfType<RemoteImage>().OrderBy(r => r.GetInstanceID()).First();
-		Assert.Equal("https://graph.facebook.com/200/picture?width=100&height=100", photo.url);
 		Assert.True(Until(() => photo.GetComponent<MeshRenderer>().material.mainTexture != null));
+		Assert.Contains("/graph/200/picture?width=100&height=100", _server.Requests);
 
 		Program.Execute("tap HighscoreFriends");
 		Assert.True(Until(() => Rows().Length == 2));

@@ -63,7 +63,6 @@ namespace ValneZo {
 		/// Compares the extension of the url's path, ignoring case and any query or fragment.
 		/// </summary>
 		private static bool HasExtension(string url, string[] extensions) {
-			if (string.IsNullOrEmpty(url)) return false;
 			var path = url;
 			var end = path.IndexOfAny(new[] { '?', '#' });
 			if (end >= 0) path = path.Substring(0, end);
@@ -86,9 +85,7 @@ namespace ValneZo {
 		/// "file:///data/a.unity3d".
 		/// </summary>
 		public static string AddLocalPath(string path) {
-			var fullPath = Path.GetFullPath(path).Replace('\\', '/');
-			if (!fullPath.StartsWith("/")) fullPath = "/" + fullPath;
-			return "file://" + fullPath;
+			return "file://" + Path.GetFullPath(path);
 		}
 
 		#endregion
@@ -116,8 +113,7 @@ namespace ValneZo {
 		/// </summary>
 		public static bool IsProgressHalted(string url, AsyncAssetLoader loader, Stopwatch play, float progress) {
 			var elapsed = play.Elapsed.TotalSeconds;
-			double lastProgressTime;
-			if (!_lastProgressTimes.TryGetValue(loader, out lastProgressTime)) lastProgressTime = 0.0;
+			var lastProgressTime = _lastProgressTimes[loader];
 			if (progress > loader.progress) {
 				lastProgressTime = elapsed;
 				_lastProgressTimes[loader] = lastProgressTime;

@@ -7,8 +7,8 @@ namespace ValneZo
 	/// </summary>
 	public struct Line2
 	{
-		public Vector2 start;
-		public Vector2 end;
+		private Vector2 start;
+		private Vector2 end;
 
 		public Line2( Vector2 start, Vector2 end )
 		{
@@ -17,8 +17,7 @@ namespace ValneZo
 		}
 
 		/// <summary>
-		/// Distance of the point from the infinite line; when both points coincide, the distance
-		/// to that point.
+		/// Distance of the point from the infinite line.
 		/// </summary>
 		public static float InfLinePointDistance( Line2 line, Vector2 point )
 		{
@@ -30,11 +29,6 @@ namespace ValneZo
 			var direction = line.end - line.start;
 			var offset = point - line.start;
 			var lengthSquared = direction.x * direction.x + direction.y * direction.y;
-
-			if( lengthSquared <= 0f )
-			{
-				return offset.x * offset.x + offset.y * offset.y;
-			}
 
 			// The 2D cross product is the parallelogram area; divided by the base it is the height.
 			var cross = direction.x * offset.y - direction.y * offset.x;

@@ -106,12 +106,7 @@ namespace ValneZo
 				start.w * weightStart + end.w * weightEnd );
 
 			var length = Mathf.Sqrt( result.x * result.x + result.y * result.y + result.z * result.z + result.w * result.w );
-			if( length > 0f )
-			{
-				result = new Quaternion( result.x / length, result.y / length, result.z / length, result.w / length );
-			}
-
-			return result;
+			return new Quaternion( result.x / length, result.y / length, result.z / length, result.w / length );
 		}
 
 		public static Vector3 Vector3Lerp( Vector3 start, Vector3 end, float t )
@@ -182,16 +177,11 @@ namespace ValneZo
 		}
 
 		/// <summary>
-		/// Average of the points; an empty array gives zero.
+		/// Average of the points.
 		/// </summary>
 		public static Vector3 CenterOfPoints( Vector3[] points )
 		{
 			var center = Vector3.zero;
-			if( points == null || points.Length == 0 )
-			{
-				return center;
-			}
-
 			for( int i = 0; i < points.Length; i++ )
 			{
 				center += points[ i ];

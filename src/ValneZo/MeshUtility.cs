@@ -16,16 +16,12 @@ namespace ValneZo {
 
         /// <summary>
         /// The texture keeps its aspect ratio and is scaled up or down to fit inside size; the
-        /// whole texture is shown. A zero texture size fills size.
+        /// whole texture is shown.
         /// </summary>
         public static Mesh CreateCenteredScaledMesh(Vector2 size, Vector2 textureSize, string name) {
-            var quadSize = size;
-            if (textureSize.x > 0 && textureSize.y > 0) {
-                var ratio = Mathf.Min(size.x / textureSize.x, size.y / textureSize.y);
-                quadSize = textureSize * ratio;
-            }
+            var ratio = Mathf.Min(size.x / textureSize.x, size.y / textureSize.y);
 
-            return CreateCenteredQuad(quadSize, UVUtility.CreateStretchedUV(), name);
+            return CreateCenteredQuad(textureSize * ratio, UVUtility.CreateStretchedUV(), name);
         }
 
         /// <summary>
@@ -33,11 +29,7 @@ namespace ValneZo {
         /// equally from both sides.
         /// </summary>
         public static Mesh CreateCenteredClippedMesh(Vector2 size, Vector2 textureSize, string name) {
-            var uv = (textureSize.x > 0 && textureSize.y > 0 && size.x > 0 && size.y > 0)
-                ? UVUtility.CreateCenterClippedUV(textureSize, size)
-                : UVUtility.CreateStretchedUV();
-
-            return CreateCenteredQuad(size, uv, name);
+            return CreateCenteredQuad(size, UVUtility.CreateCenterClippedUV(textureSize, size), name);
         }
 
         private static Mesh CreateCenteredQuad(Vector2 size, Vector2[] uv, string name) {

@@ -3,11 +3,11 @@ namespace ValneZo
 	public static class StringExtension
 	{
 		/// <summary>
-		/// Cuts the text to at most length characters; null stays null.
+		/// Cuts the text to at most length characters.
 		/// </summary>
 		public static string Clamp( this string value, int length )
 		{
-			if( value == null || value.Length <= length )
+			if( value.Length <= length )
 			{
 				return value;
 			}

@@ -11,7 +11,7 @@ namespace ValneZo {
     public int x;
     public int y;
 
-    public Vector2I(int x = 0, int y = 0) {
+    public Vector2I(int x, int y) {
       this.x = x;
       this.y = y;
     }
@@ -25,10 +25,6 @@ namespace ValneZo {
     /// </summary>
     public int magnitude {
       get { return (int)Mathf.Sqrt(x * x + y * y); }
-    }
-
-    public override string ToString() {
-      return x + "," + y;
     }
 
     public static implicit operator Vector2(Vector2I v) {

@@ -11,7 +11,7 @@ namespace ValneZo {
     public int y;
     public int z;
 
-    public Vector3I(int x = 0, int y = 0, int z = 0) {
+    public Vector3I(int x, int y, int z) {
       this.x = x;
       this.y = y;
       this.z = z;
@@ -26,10 +26,6 @@ namespace ValneZo {
     /// </summary>
     public int magnitude {
       get { return (int)Mathf.Sqrt(x * x + y * y + z * z); }
-    }
-
-    public override string ToString() {
-      return x + "," + y + "," + z;
     }
 
     public static Vector3I operator +(Vector3I a, Vector3I b) {

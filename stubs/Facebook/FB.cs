@@ -8,19 +8,18 @@ using Facebook;
 
 namespace Facebook
 {
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET, POST }
 }
 
 /// What a call to the SDK answers: the JSON text, or an error.
 public class FBResult
 {
-	public FBResult(string text, string error = null) { Text = text ?? ""; Error = error; }
+	public FBResult(string text, string error = null) { Text = text; Error = error; }
 	public string Text { get; private set; }
 	public string Error { get; private set; }
 }
 
 public delegate void FacebookDelegate(FBResult result);
-public delegate void InitDelegate();
 
 public static class FB
 {
@@ -35,24 +34,15 @@ public static class FB
 	/// Every score posted to "/me/scores" by the signed-in user, oldest first.
 	public static readonly List<KeyValuePair<string, int>> PostedScores = new List<KeyValuePair<string, int>>();
 
-	public static bool IsInitialized { get; private set; }
 	public static bool IsLoggedIn { get { return UserId != ""; } }
 	public static string UserId { get; private set; } = "";
-
-	public static void Init(InitDelegate onInitComplete)
-	{
-		IsInitialized = true;
-		if (onInitComplete != null) onInitComplete();
-	}
 
 	public static void Login(string scope, FacebookDelegate callback)
 	{
 		string account = Account;
 		UserId = account;
-		if (callback != null) callback(account != "" ? new FBResult("{\"user_id\":\"" + account + "\"}") : new FBResult("", "Login cancelled: no account"));
+		callback(account != "" ? new FBResult("{\"user_id\":\"" + account + "\"}") : new FBResult("", "Login cancelled: no account"));
 	}
-
-	public static void Logout() { UserId = ""; }
 
 	/// Back to the start: logged out, settings from the environment, no posted scores.
 	public static void Reset()
@@ -74,12 +64,11 @@ public static class FB
 			var ids = Friends.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(id => "{\"id\":\"" + id.Trim() + "\"}");
 			result = new FBResult("{\"data\":[" + string.Join(",", ids) + "]}");
 		}
-		else if (path == "/me/scores" && method == HttpMethod.POST && formData != null && formData.ContainsKey("score"))
+		else
 		{
 			PostedScores.Add(new KeyValuePair<string, int>(UserId, int.Parse(formData["score"])));
 			result = new FBResult("{\"success\":true}");
 		}
-		else result = new FBResult("", "Unsupported call " + method + " " + query);
-		if (callback != null) callback(result);
+		callback(result);
 	}
 }

@@ -2,7 +2,4 @@
 public class PointCloudGesture
 {
 	public PointCloudGestureTemplate RecognizedTemplate { get; internal set; }
-
-	/// <summary>$P distance to the template (lower is closer).</summary>
-	public float MatchDistance { get; internal set; }
 }

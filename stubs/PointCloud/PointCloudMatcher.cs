@@ -75,7 +75,7 @@ internal static class PointCloudMatcher
 		{
 			if (src[i].stroke != src[i - 1].stroke) continue;
 			float step = Distance(src[i - 1], src[i]);
-			if (interval > 0f && d + step >= interval)
+			if (d + step >= interval)
 			{
 				float t = (interval - d) / step;
 				var q = new Point(src[i - 1].x + t * (src[i].x - src[i - 1].x), src[i - 1].y + t * (src[i].y - src[i - 1].y), src[i].stroke);
@@ -102,7 +102,6 @@ internal static class PointCloudMatcher
 			maxX = Math.Max(maxX, q.x); maxY = Math.Max(maxY, q.y);
 		}
 		float size = Math.Max(maxX - minX, maxY - minY);
-		if (size <= 0f) size = 1f;
 		for (int i = 0; i < p.Length; i++) p[i] = new Point((p[i].x - minX) / size, (p[i].y - minY) / size, p[i].stroke);
 	}
 

@@ -10,13 +10,13 @@ public class PointCloudRegognizer : MonoBehaviour
 	public List<PointCloudGestureTemplate> Templates = new List<PointCloudGestureTemplate>();
 
 	/// <summary>Screen pixels a touch must move before another point is sampled.</summary>
-	public float MinDistanceBetweenSamples = 5f;
+	private float MinDistanceBetweenSamples = 5f;
 
 	/// <summary>Shortest stroke in screen pixels that is recognized (a tap is no gesture).</summary>
-	public float MinStrokeLength = 40f;
+	private float MinStrokeLength = 40f;
 
 	/// <summary>Largest $P distance still accepted as a match.</summary>
-	public float MaxMatchDistance = 2f;
+	private float MaxMatchDistance = 2f;
 
 	public event Action<PointCloudGesture> OnGesture;
 
@@ -63,7 +63,7 @@ public class PointCloudRegognizer : MonoBehaviour
 	{
 		float length = 0f;
 		for (int i = 1; i < stroke.Count; i++) length += (new Vector2(stroke[i].x - stroke[i - 1].x, stroke[i].y - stroke[i - 1].y)).magnitude;
-		if (length < MinStrokeLength || Templates.Count == 0) return;
+		if (length < MinStrokeLength) return;
 		PointCloudMatcher.Point[] cloud = PointCloudMatcher.Normalize(stroke);
 		PointCloudGestureTemplate best = null;
 		float bestDistance = float.MaxValue;
@@ -72,9 +72,8 @@ public class PointCloudRegognizer : MonoBehaviour
 			float distance = PointCloudMatcher.GreedyCloudMatch(cloud, template.normalized);
 			if (distance < bestDistance) { bestDistance = distance; best = template; }
 		}
-		Debug.Log("PointCloudRegognizer: " + (best != null ? best.name : "none") + " at " + bestDistance.ToString("0.00"));
-		if (best == null || bestDistance > MaxMatchDistance) return;
-		var handler = OnGesture;
-		if (handler != null) handler(new PointCloudGesture { RecognizedTemplate = best, MatchDistance = bestDistance });
+		Debug.Log("PointCloudRegognizer: " + best.name + " at " + bestDistance.ToString("0.00"));
+		if (bestDistance > MaxMatchDistance) return;
+		OnGesture(new PointCloudGesture { RecognizedTemplate = best });
 	}
 }

@@ -11,7 +11,7 @@ using System.Threading;
 
 public sealed class RemoteConsole : IDisposable
 {
-	public const int DefaultPort = 4499;
+	const int DefaultPort = 4499;
 
 	readonly TcpListener _listener;
 	readonly Thread _thread;
@@ -99,7 +99,6 @@ public sealed class RemoteConsole : IDisposable
 		Socket s = _client;
 		if (s == null) return false;
 		byte[] body = Encoding.UTF8.GetBytes(line);
-		if (body.Length > ushort.MaxValue) throw new ArgumentException("line too long");
 		byte[] frame = new byte[body.Length + 2];
 		frame[0] = (byte)(body.Length >> 8);
 		frame[1] = (byte)body.Length;

@@ -12,14 +12,13 @@ using System.Threading;
 
 public sealed class RemoteTouchDevice : IDisposable
 {
-	public const int DefaultPort = 3355;
+	const int DefaultPort = 3355;
 
-	public const byte TouchBegin = 1;
-	public const byte TouchMove = 2;
-	public const byte TouchEnd = 3;
-	public const byte ScreenRes = 5;
-	public const byte Screenshot = 6;
-	public const byte ScreenshotPng = 7;
+	const byte TouchBegin = 1;
+	const byte TouchMove = 2;
+	const byte TouchEnd = 3;
+	const byte ScreenRes = 5;
+	const byte Screenshot = 6;
 
 	/// One screenshot the game sent: grey pixels (rows from the bottom), or PNG bytes.
 	public sealed class Shot
@@ -41,8 +40,6 @@ public sealed class RemoteTouchDevice : IDisposable
 	/// Called on the reader's thread for each screenshot (the program prints them).
 	public event Action<Shot> OnScreenshot;
 
-	public int Width { get; private set; }
-	public int Height { get; private set; }
 	public bool IsConnected { get { return _client.Connected && !_closed; } }
 	volatile bool _closed;
 
@@ -75,8 +72,6 @@ public sealed class RemoteTouchDevice : IDisposable
 	/// Tells the game the device's screen size, which touch positions are measured in.
 	public void SetScreen(int width, int height)
 	{
-		Width = width;
-		Height = height;
 		Send(new byte[] { ScreenRes, (byte)width, (byte)(width >> 8), (byte)height, (byte)(height >> 8) });
 	}
 
@@ -111,22 +106,15 @@ public sealed class RemoteTouchDevice : IDisposable
 					shot.Pixels = new byte[shot.Width * shot.Height];
 					if (!ReadExactly(shot.Pixels)) break;
 				}
-				else if (type[0] == ScreenshotPng)
+				else
 				{
 					byte[] length = new byte[4];
 					if (!ReadExactly(length)) break;
 					shot.Png = new byte[length[0] + (length[1] << 8) + (length[2] << 16) + (length[3] << 24)];
 					if (!ReadExactly(shot.Png)) break;
 					// The PNG header holds the size (big-endian, at bytes 16..23).
-					if (shot.Png.Length >= 24)
-					{
-						shot.Width = (shot.Png[16] << 24) + (shot.Png[17] << 16) + (shot.Png[18] << 8) + shot.Png[19];
-						shot.Height = (shot.Png[20] << 24) + (shot.Png[21] << 16) + (shot.Png[22] << 8) + shot.Png[23];
-					}
-				}
-				else
-				{
-					throw new InvalidDataException("unknown message from the game: " + type[0]);
+					shot.Width = (shot.Png[16] << 24) + (shot.Png[17] << 16) + (shot.Png[18] << 8) + shot.Png[19];
+					shot.Height = (shot.Png[20] << 24) + (shot.Png[21] << 16) + (shot.Png[22] << 8) + shot.Png[23];
 				}
 				Screenshots.Add(shot);
 				if (OnScreenshot != null) OnScreenshot(shot);
@@ -135,7 +123,6 @@ public sealed class RemoteTouchDevice : IDisposable
 		catch (IOException) { }
 		catch (SocketException) { }
 		catch (ObjectDisposedException) { }
-		catch (InvalidDataException e) { Console.Error.WriteLine("[" + e.Message + "]"); }
 		_closed = true;
 	}
 

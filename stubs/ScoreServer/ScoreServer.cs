@@ -23,8 +23,8 @@ using System.Threading.Tasks;
 public sealed class ScoreServer : IDisposable
 {
 	/// The salt the game's Backend/Backend resource signs with unless GAME_SERVER_SALT says otherwise.
-	public const string DefaultSalt = "winter-games-salt";
-	public const int DefaultPort = 8765;
+	const string DefaultSalt = "winter-games-salt";
+	const int DefaultPort = 8765;
 
 	public class Entry
 	{
@@ -45,7 +45,7 @@ public sealed class ScoreServer : IDisposable
 	public ScoreServer() : this(Environment.GetEnvironmentVariable("GAME_SERVER_SALT") ?? DefaultSalt) { }
 	public ScoreServer(string salt) { Salt = salt; }
 
-	public string Salt { get; private set; }
+	string Salt { get; set; }
 	public int Port { get; private set; }
 	public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
 	/// While set, requests are read but never answered (the game's request times out).
@@ -139,7 +139,7 @@ public sealed class ScoreServer : IDisposable
 	const string BlankPng = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==";
 
 	/// The answer to one request target ("/backend/score.php?action=...").
-	public string Answer(string target, out int status)
+	string Answer(string target, out int status)
 	{
 		status = 200;
 		int q = target.IndexOf('?');

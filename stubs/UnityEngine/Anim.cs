@@ -39,8 +39,6 @@ namespace UnityEngine
 			if (curve == null) return;
 			for (int i = 0; i < curve.length; i++) if (curve[i].time > _length) _length = curve[i].time;
 		}
-
-		public void ClearCurves() { _length = 0f; }
 	}
 
 	public sealed class AnimationState
@@ -80,18 +78,6 @@ namespace UnityEngine
 			set { _enabled = value; }
 		}
 
-		public float normalizedTime
-		{
-			get { return length > 0f ? time / length : 0f; }
-			set { time = value * length; }
-		}
-
-		public float normalizedSpeed
-		{
-			get { return length > 0f ? speed / length : 0f; }
-			set { speed = value * length; }
-		}
-
 		internal WrapMode EffectiveWrapMode()
 		{
 			if (wrapMode != WrapMode.Default) return wrapMode;
@@ -123,7 +109,6 @@ namespace UnityEngine
 
 		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
-		public bool animatePhysics { get; set; }
 
 		// The default clip; setting one also makes a state for it, as the engine's clip list would have.
 		public AnimationClip clip
@@ -161,25 +146,6 @@ namespace UnityEngine
 			_states.Add(new AnimationState(this, clip, newName));
 		}
 
-		public void RemoveClip(string clipName)
-		{
-			var state = Find(clipName);
-			if (state != null) _states.Remove(state);
-		}
-
-		public void RemoveClip(AnimationClip clip)
-		{
-			_states.RemoveAll(s => s.clip == clip);
-		}
-
-		public int GetClipCount() { return _states.Count; }
-
-		public AnimationClip GetClip(string name)
-		{
-			var state = Find(name);
-			return state != null ? state.clip : null;
-		}
-
 		public bool Play() { return Play(PlayMode.StopSameLayer); }
 
 		public bool Play(PlayMode mode)
@@ -210,10 +176,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public void CrossFade(string animation) { CrossFade(animation, 0.3f, PlayMode.StopSameLayer); }
-		public void CrossFade(string animation, float fadeLength) { CrossFade(animation, fadeLength, PlayMode.StopSameLayer); }
-		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
-
 		static void StopState(AnimationState state)
 		{
 			state.enabled = false;
@@ -226,31 +188,11 @@ namespace UnityEngine
 			for (int i = 0; i < _states.Count; i++) StopState(_states[i]);
 		}
 
-		public void Stop(string name)
-		{
-			var state = Find(name);
-			if (state != null) StopState(state);
-		}
-
-		public void Rewind()
-		{
-			for (int i = 0; i < _states.Count; i++) _states[i].time = 0f;
-		}
-
-		public void Rewind(string name)
-		{
-			var state = Find(name);
-			if (state != null) state.time = 0f;
-		}
-
 		public bool IsPlaying(string name)
 		{
 			var state = Find(name);
 			return state != null && state.enabled;
 		}
-
-		// Applying the states to the objects: nothing is sampled here.
-		public void Sample() { }
 
 		public IEnumerator GetEnumerator() { return new List<AnimationState>(_states).GetEnumerator(); }
 
@@ -283,41 +225,12 @@ namespace UnityEngine
 		Dictionary<string, int> _ints = new Dictionary<string, int>();
 		HashSet<string> _triggers = new HashSet<string>();
 
-		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
-
-		// The state last asked for with Play.
-		internal string currentState;
-
 		public void SetBool(string name, bool value) { _bools[name] = value; }
-		public bool GetBool(string name)
-		{
-			bool value;
-			return _bools.TryGetValue(name, out value) ? value : _triggers.Contains(name);
-		}
 
 		public void SetFloat(string name, float value) { _floats[name] = value; }
-		public void SetFloat(string name, float value, float dampTime, float deltaTime) { _floats[name] = value; }
-		public float GetFloat(string name)
-		{
-			float value;
-			return _floats.TryGetValue(name, out value) ? value : 0f;
-		}
-
-		public void SetInteger(string name, int value) { _ints[name] = value; }
-		public int GetInteger(string name)
-		{
-			int value;
-			return _ints.TryGetValue(name, out value) ? value : 0;
-		}
 
 		// A trigger stays set until a transition would use it; none run here, so until ResetTrigger.
 		public void SetTrigger(string name) { _triggers.Add(name); }
-		public void ResetTrigger(string name) { _triggers.Remove(name); }
-
-		public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
-		public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
-		public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName; }
 
 		internal override void EngineCloned()
 		{

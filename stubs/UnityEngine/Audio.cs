@@ -30,10 +30,8 @@ namespace UnityEngine
 		internal AudioClip() { }
 
 		public float length { get { return _frequency > 0 ? (float)_samples / _frequency : 0f; } }
-		public int samples { get { return _samples; } }
 		public int channels { get { return _channels; } }
 		public int frequency { get { return _frequency; } }
-		public bool isReadyToPlay { get { return true; } }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
 		{
@@ -93,17 +91,9 @@ namespace UnityEngine
 		public float volume { get { return _volume; } set { _volume = Mathf.Clamp01(value); } }
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
-		public int priority { get; set; } = 128;
 
 		public bool isPlaying { get { return (_playing && !_paused) || _oneShotLeft > 0f; } }
-
-		public float time
-		{
-			get { return _time; }
-			set { _time = value < 0f ? 0f : value; }
-		}
 
 		public void Play()
 		{
@@ -114,19 +104,6 @@ namespace UnityEngine
 			_delay = 0f;
 		}
 
-		// The delay is in samples at 44.1 kHz, as the engine counts it.
-		public void Play(ulong delay)
-		{
-			Play();
-			_delay = delay / 44100f;
-		}
-
-		public void PlayDelayed(float delay)
-		{
-			Play();
-			_delay = Math.Max(0f, delay);
-		}
-
 		public void Stop()
 		{
 			_playing = false;
@@ -135,13 +112,6 @@ namespace UnityEngine
 			_delay = 0f;
 			_oneShotLeft = 0f;
 		}
-
-		public void Pause()
-		{
-			if (_playing) _paused = true;
-		}
-
-		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
 
 		public void PlayOneShot(AudioClip clip, float volumeScale)
 		{
@@ -196,6 +166,5 @@ namespace UnityEngine
 		static float _volume = 1f;
 
 		public static float volume { get { return _volume; } set { _volume = Mathf.Clamp01(value); } }
-		public static bool pause { get; set; }
 	}
 }

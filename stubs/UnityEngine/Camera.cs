@@ -41,9 +41,6 @@ namespace UnityEngine
 		public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0.019607844f);
 		public RenderTexture targetTexture { get; set; }
 
-		// The camera rendering now: none outside rendering, and nothing renders here.
-		public static Camera current { get { return null; } }
-
 		public static Camera main
 		{
 			get
@@ -60,7 +57,6 @@ namespace UnityEngine
 		}
 
 		public static Camera[] allCameras { get { return _enabledCameras.ToArray(); } }
-		public static int allCamerasCount { get { return _enabledCameras.Count; } }
 
 		internal override void EngineEnable()
 		{
@@ -96,9 +92,6 @@ namespace UnityEngine
 			set { rect = new Rect(value.x / TargetWidth, value.y / TargetHeight, value.width / TargetWidth, value.height / TargetHeight); }
 		}
 
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
-
 		public float aspect
 		{
 			get
@@ -115,11 +108,6 @@ namespace UnityEngine
 				_aspect = value;
 				_customAspect = true;
 			}
-		}
-
-		public void ResetAspect()
-		{
-			_customAspect = false;
 		}
 
 		// A matrix set here is used until ResetProjectionMatrix.
@@ -167,11 +155,6 @@ namespace UnityEngine
 				_worldToCamera = value;
 				_customWorldToCamera = true;
 			}
-		}
-
-		public void ResetWorldToCameraMatrix()
-		{
-			_customWorldToCamera = false;
 		}
 
 		public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }

@@ -19,15 +19,11 @@ namespace UnityEngine
 		internal float waitUntil;
 		internal int readyFrame;
 		internal bool done;
-		internal bool Runs(IEnumerator routine) { return ReferenceEquals(first, routine); }
 	}
 
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public static class Engine
@@ -85,19 +81,6 @@ namespace UnityEngine
 			var arr = (Object[])Array.CreateInstance(type, list.Count);
 			for (int i = 0; i < list.Count; i++) arr[i] = list[i];
 			return arr;
-		}
-
-		internal static Type FindType(string name)
-		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-				foreach (var t in SafeTypes(asm))
-					if ((t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t)) return t;
-			return null;
-		}
-
-		static Type[] SafeTypes(Assembly asm)
-		{
-			try { return asm.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
 		}
 
 		// Lifecycle
@@ -207,12 +190,6 @@ namespace UnityEngine
 			if (m == null) return false;
 			Invoke(target, m, arg);
 			return true;
-		}
-
-		internal static object CallForResult(object target, string name, object arg)
-		{
-			var m = Method(target.GetType(), name);
-			return m == null ? null : Invoke(target, m, arg);
 		}
 
 		static object Invoke(object target, MethodInfo m, object arg)
@@ -332,11 +309,6 @@ namespace UnityEngine
 		internal static void CancelInvoke(MonoBehaviour target, string name)
 		{
 			_invokes.RemoveAll(i => ReferenceEquals(i.target, target) && (name == null || i.name == name));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour target, string name)
-		{
-			return _invokes.Any(i => ReferenceEquals(i.target, target) && (name == null || i.name == name));
 		}
 
 		static void RunInvokes()

@@ -29,7 +29,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 
 		internal void AttachComponent(Component c)
 		{
@@ -38,11 +37,6 @@ namespace UnityEngine
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(string className)
-		{
-			var type = Engine.FindType(className);
-			return type == null ? null : AddComponent(type);
-		}
 		public Component AddComponent(Type componentType)
 		{
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
@@ -65,21 +59,12 @@ namespace UnityEngine
 		public Component[] GetComponents(Type type) { return (Component[])ToArray<Component>(components.Where(c => type.IsInstanceOfType(c) && IsAlive(c)), ComponentType(type)); }
 		public T[] GetComponents<T>() { return (T[])(object)ToArray<T>(components.Where(c => c is T && IsAlive(c)), typeof(T)); }
 
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 		public Component GetComponentInChildren(Type type, bool includeInactive) { return Tree(includeInactive).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null); }
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
 		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return (Component[])ToArray<Component>(Tree(includeInactive).SelectMany(g => g.GetComponents(type)), ComponentType(type)); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return (T[])(object)ToArray<T>(Tree(includeInactive).SelectMany(g => g.GetComponents(typeof(T))), typeof(T)); }
-
-		public Component GetComponentInParent(Type type) { return Ancestors().Where(g => g.activeInHierarchy).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null); }
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-		public Component[] GetComponentsInParent(Type type) { return GetComponentsInParent(type, false); }
-		public Component[] GetComponentsInParent(Type type, bool includeInactive) { return (Component[])ToArray<Component>(Ancestors().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents(type)), ComponentType(type)); }
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-		public T[] GetComponentsInParent<T>(bool includeInactive) { return (T[])(object)ToArray<T>(Ancestors().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents(typeof(T))), typeof(T)); }
 
 		// Arrays have the runtime element type asked for, as the engine gives them.
 		static Type ComponentType(Type type) { return typeof(Component).IsAssignableFrom(type) ? type : typeof(Component); }
@@ -100,11 +85,6 @@ namespace UnityEngine
 				foreach (var g in child.gameObject.Tree(includeInactive)) yield return g;
 		}
 
-		IEnumerable<GameObject> Ancestors()
-		{
-			for (var t = transform; t != null; t = t.parent) yield return t.gameObject;
-		}
-
 		// Activation
 		public bool activeSelf { get { return activeSelfRaw; } }
 		public bool activeInHierarchy { get { return activeSelfRaw && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
@@ -123,12 +103,7 @@ namespace UnityEngine
 			SetActive(state);
 		}
 
-		public bool CompareTag(string tag) { return this.tag == tag; }
-
 		// Messages
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
@@ -137,24 +112,10 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (var g in Ancestors().ToList()) g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (var g in Tree(false).ToList()) g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-		}
 
 		// Legacy shortcuts
 		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		// Finds (active scene objects)
 		public static GameObject Find(string name)
@@ -172,8 +133,5 @@ namespace UnityEngine
 			}
 			return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag) { return Engine.Live().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.Live().Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
 	}
 }

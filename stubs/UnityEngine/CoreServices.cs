@@ -36,7 +36,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : _frameDelta; } }
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float smoothDeltaTime { get { return _frameDelta; } }
 		public static float fixedTime { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float maximumDeltaTime { get; set; } = 0.3333333f;
@@ -87,19 +86,12 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isWebPlayer { get { return false; } }
-		public static bool isMobilePlatform { get { return false; } }
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static int loadedLevel { get; internal set; } = -1;
 		public static string loadedLevelName { get; internal set; } = "";
-		public static int levelCount { get { return Engine.Levels.Count; } }
-		public static string unityVersion { get { return "4.6.0"; } }
-		public static string bundleIdentifier { get; set; } = "com.example.wintergame";
 		public static string productName { get; set; } = "WinterGame";
-		public static bool isQuitting { get; private set; }
-		public static string lastOpenedURL { get; private set; }
 
 		/// A real, writable folder: set by the host or a test; by default under the user's local data.
 		public static string persistentDataPath
@@ -120,16 +112,11 @@ namespace UnityEngine
 			}
 		}
 		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
-		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
 		public static void LoadLevel(int index) { Engine.RequestLevel(index); }
 		public static void LoadLevel(string name) { Engine.RequestLevel(Engine.LevelIndex(name)); }
-		public static void Quit() { isQuitting = true; }
-		public static void OpenURL(string url) { lastOpenedURL = url; }
 
 		public static void RegisterLogCallback(LogCallback handler) { _logCallback = handler; }
-		public static void RegisterLogCallbackThreaded(LogCallback handler) { _logCallback = handler; }
 
 		internal static void Logged(string condition, string stackTrace, LogType type)
 		{
@@ -143,8 +130,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
-
 		static void Write(LogType type, object message, Object context)
 		{
 			string text = message == null ? "Null" : message.ToString();
@@ -166,12 +151,7 @@ namespace UnityEngine
 		}
 		public static void Break() { }
 		public static void DebugBreak() { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 	}
 
 	public static class PlayerPrefs
@@ -238,12 +218,10 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 		public static int GetInt(string key) { return Get(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-		public static float GetFloat(string key) { return Get(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
 		public static string GetString(string key) { return Get(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
 		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 
@@ -327,8 +305,6 @@ namespace UnityEngine
 			return new TextAsset(bytes);
 		}
 
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-		public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
 			var found = new List<Object>();
@@ -354,7 +330,6 @@ namespace UnityEngine
 
 		/// Every object, inactive ones and assets included.
 		public static Object[] FindObjectsOfTypeAll(Type type) { return Engine.Find(type, true); }
-		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return (T[])Engine.Find(typeof(T), true); }
 
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 		public static void UnloadAsset(Object assetToUnload) { }

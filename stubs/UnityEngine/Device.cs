@@ -47,7 +47,7 @@ namespace UnityEngine
 	public class TouchScreenKeyboard
 	{
 		internal static TouchScreenKeyboard last;
-		internal bool doneRaw, wasCanceledRaw;
+		internal bool doneRaw;
 		readonly TouchScreenKeyboardType _type;
 
 		TouchScreenKeyboard(string text, TouchScreenKeyboardType type)
@@ -73,7 +73,6 @@ namespace UnityEngine
 		public string text { get; set; }
 		public bool active { get; set; }
 		public bool done { get { return doneRaw; } }
-		public bool wasCanceled { get { return wasCanceledRaw; } }
 
 		public override string ToString()
 		{

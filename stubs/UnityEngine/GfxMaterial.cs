@@ -41,8 +41,6 @@ namespace UnityEngine
 
 		// Geometry queue; shaders are not parsed, so no Tags decide otherwise.
 		public int renderQueue { get { return 2000; } }
-
-		public bool isSupported { get { return true; } }
 	}
 
 	public class Material : Object
@@ -96,20 +94,10 @@ namespace UnityEngine
 
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-
 		public int renderQueue
 		{
 			get { return _renderQueue >= 0 ? _renderQueue : (_shader != null ? _shader.renderQueue : 2000); }
 			set { _renderQueue = value; }
-		}
-
-		public bool HasProperty(string propertyName)
-		{
-			return _colors.ContainsKey(propertyName) || _floats.ContainsKey(propertyName) || _vectors.ContainsKey(propertyName)
-				|| _textures.ContainsKey(propertyName) || propertyName == "_Color" || propertyName == "_MainTex";
 		}
 
 		// An unset colour reads as white, the default of the shaders' colour properties.
@@ -121,25 +109,7 @@ namespace UnityEngine
 
 		public void SetColor(string propertyName, Color color) { _colors[propertyName] = color; }
 
-		public float GetFloat(string propertyName)
-		{
-			float value;
-			return _floats.TryGetValue(propertyName, out value) ? value : 0f;
-		}
-
 		public void SetFloat(string propertyName, float value) { _floats[propertyName] = value; }
-
-		public int GetInt(string propertyName) { return (int)GetFloat(propertyName); }
-
-		public void SetInt(string propertyName, int value) { SetFloat(propertyName, value); }
-
-		public Vector4 GetVector(string propertyName)
-		{
-			Vector4 value;
-			return _vectors.TryGetValue(propertyName, out value) ? value : Vector4.zero;
-		}
-
-		public void SetVector(string propertyName, Vector4 vector) { _vectors[propertyName] = vector; }
 
 		public Texture GetTexture(string propertyName)
 		{
@@ -156,14 +126,6 @@ namespace UnityEngine
 		}
 
 		public void SetTextureOffset(string propertyName, Vector2 offset) { _offsets[propertyName] = offset; }
-
-		public Vector2 GetTextureScale(string propertyName)
-		{
-			Vector2 value;
-			return _scales.TryGetValue(propertyName, out value) ? value : Vector2.one;
-		}
-
-		public void SetTextureScale(string propertyName, Vector2 scale) { _scales[propertyName] = scale; }
 
 		// Drawing is inert: the pass is "set" and nothing is drawn with it.
 		public bool SetPass(int pass) { return true; }

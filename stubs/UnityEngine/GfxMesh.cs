@@ -6,14 +6,7 @@ namespace UnityEngine
 {
 	public struct BoneWeight
 	{
-		public float weight0;
-		public float weight1;
-		public float weight2;
-		public float weight3;
 		public int boneIndex0;
-		public int boneIndex1;
-		public int boneIndex2;
-		public int boneIndex3;
 	}
 
 	public sealed class Mesh : Object

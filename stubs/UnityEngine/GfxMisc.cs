@@ -9,8 +9,6 @@ namespace UnityEngine
 	public sealed class Light : Behaviour
 	{
 		public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
-		public float intensity { get; set; } = 1f;
-		public float range { get; set; } = 10f;
 	}
 
 	public sealed class ParticleSystem : Component
@@ -19,10 +17,6 @@ namespace UnityEngine
 
 		public bool enableEmission { get; set; } = true;
 		public bool playOnAwake { get; set; } = true;
-		public bool loop { get; set; } = true;
-		public bool isPlaying { get { return _playing; } }
-		public bool isStopped { get { return !_playing; } }
-		public int particleCount { get { return 0; } }
 
 		public void Play() { Play(true); }
 		public void Play(bool withChildren)
@@ -38,9 +32,6 @@ namespace UnityEngine
 			if (withChildren) ForChildren(p => p._playing = false);
 		}
 
-		public void Clear() { }
-		public void Clear(bool withChildren) { }
-
 		void ForChildren(Action<ParticleSystem> action)
 		{
 			foreach (var p in GetComponentsInChildren<ParticleSystem>(true)) if (!ReferenceEquals(p, this)) action(p);
@@ -55,9 +46,6 @@ namespace UnityEngine
 	public sealed class TextMesh : Component
 	{
 		public string text { get; set; } = "Hello World";
-		public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
-		public float characterSize { get; set; } = 1f;
-		public int fontSize { get; set; }
 	}
 
 	public sealed class Gizmos
@@ -68,15 +56,11 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 		public static void DrawSphere(Vector3 center, float radius) { }
 		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
-		public static void DrawRay(Vector3 from, Vector3 direction) { }
 	}
 
 	public sealed class GL
 	{
-		public const int TRIANGLES = 4;
-		public const int TRIANGLE_STRIP = 5;
 		public const int QUADS = 7;
 		public const int LINES = 1;
 
@@ -84,10 +68,6 @@ namespace UnityEngine
 		public static void End() { }
 		public static void Color(Color c) { }
 		public static void Vertex3(float x, float y, float z) { }
-		public static void Vertex(Vector3 v) { }
-		public static void PushMatrix() { }
-		public static void PopMatrix() { }
-		public static void LoadOrtho() { }
 	}
 
 	public sealed class Graphics
@@ -121,29 +101,18 @@ namespace UnityEngine
 	{
 		public static bool fog { get; set; }
 		public static Color fogColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
-		public static float fogDensity { get; set; } = 0.01f;
 		public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
 	}
 
 	// No bundle format is read: a bundle holds nothing, so every load gives null.
 	public sealed class AssetBundle : Object
 	{
-		public Object mainAsset { get { return null; } }
-
 		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)
 		{
 			return new AssetBundleCreateRequest(new AssetBundle());
 		}
 
 		public Object Load(string name) { return null; }
-		public Object Load(string name, Type type) { return null; }
-		public Object LoadAsset(string name) { return null; }
-		public Object LoadAsset(string name, Type type) { return null; }
-		public T LoadAsset<T>(string name) where T : Object { return null; }
-		public bool Contains(string name) { return false; }
-		public Object[] LoadAll() { return new Object[0]; }
-
-		public void Unload(bool unloadAllLoadedObjects) { Destroy(this); }
 	}
 
 	public sealed class AssetBundleCreateRequest : YieldInstruction
@@ -157,7 +126,6 @@ namespace UnityEngine
 
 		public AssetBundle assetBundle { get { return _bundle; } }
 		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
 	}
 
 	public class TextAsset : Object
@@ -165,11 +133,6 @@ namespace UnityEngine
 		readonly byte[] _bytes;
 
 		public TextAsset() : this(new byte[0]) { }
-
-		public TextAsset(string text)
-		{
-			_bytes = Encoding.UTF8.GetBytes(text ?? "");
-		}
 
 		public TextAsset(byte[] bytes)
 		{
@@ -184,8 +147,6 @@ namespace UnityEngine
 				return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
 			}
 		}
-
-		public byte[] bytes { get { return (byte[])_bytes.Clone(); } }
 
 		public override string ToString() { return text; }
 	}

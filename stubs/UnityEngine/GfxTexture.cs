@@ -124,17 +124,6 @@ namespace UnityEngine
 
 		public TextureFormat format { get { return _format; } }
 
-		public int mipmapCount
-		{
-			get
-			{
-				if (!_mipmap) return 1;
-				int count = 1;
-				for (int size = Math.Max(_width, _height); size > 1; size >>= 1) count++;
-				return count;
-			}
-		}
-
 		void Allocate(int w, int h)
 		{
 			if (w < 0 || h < 0) throw new ArgumentException("Texture dimensions must not be negative");
@@ -246,21 +235,6 @@ namespace UnityEngine
 		public void Apply(bool updateMipmaps) { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
-		// As in the engine, the contents are undefined after a resize; here they are cleared.
-		public bool Resize(int width, int height)
-		{
-			Allocate(width, height);
-			return true;
-		}
-
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-		{
-			_format = format;
-			_mipmap = hasMipMap;
-			Allocate(width, height);
-			return true;
-		}
-
 		// Reads from RenderTexture.active, or from the screen (which nothing draws to: opaque black).
 		public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, true); }
 
@@ -366,16 +340,6 @@ namespace UnityEngine
 		public RenderTextureFormat format { get; set; }
 
 		public static RenderTexture active { get; set; }
-
-		public bool Create()
-		{
-			EnsurePixels();
-			return true;
-		}
-
-		public void Release() { _pixels = null; }
-
-		public bool IsCreated() { return _pixels != null; }
 
 		void EnsurePixels()
 		{

@@ -134,7 +134,6 @@ namespace UnityEngine
 			_reset = false;
 		}
 
-		internal static bool KeyWentDown(KeyCode key) { return _down.Contains(key); }
 		internal static IEnumerable<KeyCode> KeysDown { get { return _down; } }
 
 		// Called by the frame runner once per frame, after OnGUI: ends the one-frame state.
@@ -175,12 +174,6 @@ namespace UnityEngine
 	/// </summary>
 	public static class InputFeed
 	{
-		public static void SetTouches(Touch[] touches)
-		{
-			Input.touchList.Clear();
-			Input.touchList.AddRange(touches);
-		}
-
 		public static void TouchBegin(int fingerId, Vector2 position)
 		{
 			SetTouch(fingerId, position, TouchPhase.Began);
@@ -194,17 +187,6 @@ namespace UnityEngine
 		public static void TouchEnd(int fingerId, Vector2 position)
 		{
 			SetTouch(fingerId, position, TouchPhase.Ended);
-		}
-
-		public static void TouchCancel(int fingerId)
-		{
-			int i = FindTouch(fingerId);
-			if (i >= 0)
-			{
-				Touch touch = Input.touchList[i];
-				touch.phase = TouchPhase.Canceled;
-				Input.touchList[i] = touch;
-			}
 		}
 
 		static int FindTouch(int fingerId)
@@ -243,26 +225,6 @@ namespace UnityEngine
 		// Down this frame, released (Up) on the next.
 		public static void KeyPress(KeyCode key) { Input.Tap(key); }
 
-		// position in screen pixels (origin bottom left); buttons: bit 0 left, bit 1 right, bit 2 middle.
-		public static void SetMouse(Vector3 position, int buttons)
-		{
-			Input.mouseDelta += position - Input.mousePositionRaw;
-			Input.mousePositionRaw = position;
-			for (int b = 0; b < 3; b++)
-			{
-				if ((buttons & (1 << b)) != 0)
-				{
-					Input.Press(KeyCode.Mouse0 + b);
-				}
-				else
-				{
-					Input.Release(KeyCode.Mouse0 + b);
-				}
-			}
-		}
-
-		public static void Scroll(float delta) { Input.scroll += delta; }
-
 		public static void AddInputString(string text) { Input.typed += text; }
 
 		public static void SetAcceleration(Vector3 acceleration) { Input.accelerationRaw = acceleration; }
@@ -290,18 +252,6 @@ namespace UnityEngine
 			{
 				k.doneRaw = true;
 			}
-			return true;
-		}
-
-		public static bool KeyboardCancel()
-		{
-			TouchScreenKeyboard k = TouchScreenKeyboard.last;
-			if (k == null || !k.active)
-			{
-				return false;
-			}
-			k.wasCanceledRaw = true;
-			k.active = false;
 			return true;
 		}
 	}

@@ -81,51 +81,6 @@ namespace UnityEngine
 				m_Keys.Add(arr[order[i]]);
 		}
 
-		/// Adds a key; returns its index, or -1 when a key already sits at that time.
-		public int AddKey(Keyframe key)
-		{
-			for (int i = 0; i < m_Keys.Count; i++)
-			{
-				if (m_Keys[i].time == key.time)
-					return -1;
-			}
-			int index = 0;
-			while (index < m_Keys.Count && m_Keys[index].time < key.time)
-				index++;
-			m_Keys.Insert(index, key);
-			return index;
-		}
-
-		/// Adds a key whose tangents follow the curve's slope there (as the editor's smooth keys do).
-		public int AddKey(float time, float value)
-		{
-			float slope = 0f;
-			if (m_Keys.Count > 0)
-			{
-				const float h = 0.0001f;
-				slope = (Evaluate(time + h) - Evaluate(time - h)) / (2f * h);
-			}
-			return AddKey(new Keyframe(time, value, slope, slope));
-		}
-
-		public int MoveKey(int index, Keyframe key)
-		{
-			m_Keys.RemoveAt(index);
-			int newIndex = AddKey(key);
-			if (newIndex == -1)
-			{
-				m_Keys.Insert(index, key);
-				SortKeys();
-				return m_Keys.IndexOf(key);
-			}
-			return newIndex;
-		}
-
-		public void RemoveKey(int index)
-		{
-			m_Keys.RemoveAt(index);
-		}
-
 		public float Evaluate(float time)
 		{
 			int count = m_Keys.Count;
@@ -178,36 +133,10 @@ namespace UnityEngine
 			return a * lhs.value + b * m1 + c * m2 + d * rhs.value;
 		}
 
-		public void SmoothTangents(int index, float weight)
-		{
-			if (index < 0 || index >= m_Keys.Count)
-				return;
-			Keyframe key = m_Keys[index];
-			float slope = 0f;
-			if (index > 0 && index < m_Keys.Count - 1)
-			{
-				Keyframe prev = m_Keys[index - 1];
-				Keyframe next = m_Keys[index + 1];
-				float dx1 = key.time - prev.time;
-				float dx2 = next.time - key.time;
-				float s1 = dx1 != 0f ? (key.value - prev.value) / dx1 : 0f;
-				float s2 = dx2 != 0f ? (next.value - key.value) / dx2 : 0f;
-				slope = (s1 + s2) * 0.5f;
-			}
-			key.inTangent = slope;
-			key.outTangent = slope;
-			m_Keys[index] = key;
-		}
-
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 	}
 }

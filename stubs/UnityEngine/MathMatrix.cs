@@ -26,14 +26,6 @@ namespace UnityEngine
 		public float m23;
 		public float m33;
 
-		public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-		{
-			m00 = column0.x; m01 = column1.x; m02 = column2.x; m03 = column3.x;
-			m10 = column0.y; m11 = column1.y; m12 = column2.y; m13 = column3.y;
-			m20 = column0.z; m21 = column1.z; m22 = column2.z; m23 = column3.z;
-			m30 = column0.w; m31 = column1.w; m32 = column2.w; m33 = column3.w;
-		}
-
 		public float this[int row, int column]
 		{
 			get { return this[row + column * 4]; }
@@ -90,8 +82,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
-
 		public static Matrix4x4 identity
 		{
 			get
@@ -102,32 +92,9 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isIdentity { get { return this == identity; } }
-
 		public Vector4 GetColumn(int index)
 		{
 			return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-		}
-
-		public Vector4 GetRow(int index)
-		{
-			return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-		}
-
-		public void SetColumn(int index, Vector4 column)
-		{
-			this[0, index] = column.x;
-			this[1, index] = column.y;
-			this[2, index] = column.z;
-			this[3, index] = column.w;
-		}
-
-		public void SetRow(int index, Vector4 row)
-		{
-			this[index, 0] = row.x;
-			this[index, 1] = row.y;
-			this[index, 2] = row.z;
-			this[index, 3] = row.w;
 		}
 
 		public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
@@ -178,26 +145,6 @@ namespace UnityEngine
 			return res;
 		}
 
-		public Vector3 MultiplyVector(Vector3 vector)
-		{
-			Vector3 res;
-			res.x = m00 * vector.x + m01 * vector.y + m02 * vector.z;
-			res.y = m10 * vector.x + m11 * vector.y + m12 * vector.z;
-			res.z = m20 * vector.x + m21 * vector.y + m22 * vector.z;
-			return res;
-		}
-
-		public Matrix4x4 transpose { get { return Transpose(this); } }
-
-		public static Matrix4x4 Transpose(Matrix4x4 m)
-		{
-			Matrix4x4 res = new Matrix4x4();
-			for (int r = 0; r < 4; r++)
-				for (int c = 0; c < 4; c++)
-					res[r, c] = m[c, r];
-			return res;
-		}
-
 		public Matrix4x4 inverse { get { return Inverse(this); } }
 
 		/// General inverse; a singular matrix gives the zero matrix, as in Unity.
@@ -235,21 +182,6 @@ namespace UnityEngine
 			return res;
 		}
 
-		public float determinant
-		{
-			get
-			{
-				double[] a = new double[16];
-				for (int i = 0; i < 16; i++)
-					a[i] = this[i / 4, i % 4];
-				double c0 = a[5] * a[10] * a[15] - a[5] * a[11] * a[14] - a[9] * a[6] * a[15] + a[9] * a[7] * a[14] + a[13] * a[6] * a[11] - a[13] * a[7] * a[10];
-				double c4 = -a[4] * a[10] * a[15] + a[4] * a[11] * a[14] + a[8] * a[6] * a[15] - a[8] * a[7] * a[14] - a[12] * a[6] * a[11] + a[12] * a[7] * a[10];
-				double c8 = a[4] * a[9] * a[15] - a[4] * a[11] * a[13] - a[8] * a[5] * a[15] + a[8] * a[7] * a[13] + a[12] * a[5] * a[11] - a[12] * a[7] * a[9];
-				double c12 = -a[4] * a[9] * a[14] + a[4] * a[10] * a[13] + a[8] * a[5] * a[14] - a[8] * a[6] * a[13] - a[12] * a[5] * a[10] + a[12] * a[6] * a[9];
-				return (float)(a[0] * c0 + a[1] * c4 + a[2] * c8 + a[3] * c12);
-			}
-		}
-
 		public static Matrix4x4 Scale(Vector3 vector)
 		{
 			Matrix4x4 m = new Matrix4x4();
@@ -257,15 +189,6 @@ namespace UnityEngine
 			m.m11 = vector.y;
 			m.m22 = vector.z;
 			m.m33 = 1f;
-			return m;
-		}
-
-		public static Matrix4x4 Translate(Vector3 vector)
-		{
-			Matrix4x4 m = identity;
-			m.m03 = vector.x;
-			m.m13 = vector.y;
-			m.m23 = vector.z;
 			return m;
 		}
 
@@ -301,36 +224,6 @@ namespace UnityEngine
 			m.m02 *= s.z; m.m12 *= s.z; m.m22 *= s.z;
 			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
 			return m;
-		}
-
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-		{
-			this = TRS(pos, q, s);
-		}
-
-		/// The rotation part (the matrix is assumed to be a TRS without skew).
-		public Quaternion rotation
-		{
-			get
-			{
-				Vector3 c0 = new Vector3(m00, m10, m20).normalized;
-				Vector3 c1 = new Vector3(m01, m11, m21).normalized;
-				Vector3 c2 = new Vector3(m02, m12, m22).normalized;
-				if (Vector3.Dot(Vector3.Cross(c0, c1), c2) < 0f)
-					c0 = -c0;
-				return Quaternion.FromRotationColumns(c0, c1, c2);
-			}
-		}
-
-		public Vector3 lossyScale
-		{
-			get
-			{
-				float sx = new Vector3(m00, m10, m20).magnitude;
-				if (determinant < 0f)
-					sx = -sx;
-				return new Vector3(sx, new Vector3(m01, m11, m21).magnitude, new Vector3(m02, m12, m22).magnitude);
-			}
 		}
 
 		/// OpenGL-style orthographic projection (clip z from -1 at near to 1 at far).

@@ -23,41 +23,7 @@ namespace UnityEngine
 			this.w = w;
 		}
 
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return x;
-					case 1: return y;
-					case 2: return z;
-					case 3: return w;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					case 2: z = value; break;
-					case 3: w = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-		}
-
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
-
-		public void Set(float newX, float newY, float newZ, float newW)
-		{
-			x = newX;
-			y = newY;
-			z = newZ;
-			w = newW;
-		}
 
 		public static float Dot(Quaternion a, Quaternion b)
 		{
@@ -83,13 +49,6 @@ namespace UnityEngine
 			return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
 		}
 
-		public void Normalize()
-		{
-			this = Normalize(this);
-		}
-
-		public Quaternion normalized { get { return Normalize(this); } }
-
 		public static Quaternion Inverse(Quaternion rotation)
 		{
 			float sqr = Dot(rotation, rotation);
@@ -106,18 +65,6 @@ namespace UnityEngine
 			double half = angle * Mathf.Deg2Rad * 0.5;
 			double s = Math.Sin(half) / mag;
 			return new Quaternion((float)(axis.x * s), (float)(axis.y * s), (float)(axis.z * s), (float)Math.Cos(half));
-		}
-
-		public void ToAngleAxis(out float angle, out Vector3 axis)
-		{
-			Quaternion q = Normalize(this);
-			double w = Math.Max(-1.0, Math.Min(1.0, (double)q.w));
-			angle = (float)(2.0 * Math.Acos(w)) * Mathf.Rad2Deg;
-			double s = Math.Sqrt(1.0 - w * w);
-			if (s < 1e-6)
-				axis = new Vector3(1f, 0f, 0f);
-			else
-				axis = new Vector3((float)(q.x / s), (float)(q.y / s), (float)(q.z / s));
 		}
 
 		/// Rotation by z degrees around the z axis, then x degrees around the x axis, then y degrees around the y axis.
@@ -255,81 +202,6 @@ namespace UnityEngine
 			return Normalize(r);
 		}
 
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			if (angle == 0f)
-				return to;
-			return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
-		}
-
-		// Quaternion of an orthonormal basis (columns right, up, forward).
-		static Quaternion FromBasis(Vector3 right, Vector3 up, Vector3 forward)
-		{
-			double m00 = right.x, m01 = up.x, m02 = forward.x;
-			double m10 = right.y, m11 = up.y, m12 = forward.y;
-			double m20 = right.z, m21 = up.z, m22 = forward.z;
-			double trace = m00 + m11 + m22;
-			double qx, qy, qz, qw;
-			if (trace > 0.0)
-			{
-				double s = Math.Sqrt(trace + 1.0) * 2.0;
-				qw = 0.25 * s;
-				qx = (m21 - m12) / s;
-				qy = (m02 - m20) / s;
-				qz = (m10 - m01) / s;
-			}
-			else if (m00 > m11 && m00 > m22)
-			{
-				double s = Math.Sqrt(1.0 + m00 - m11 - m22) * 2.0;
-				qw = (m21 - m12) / s;
-				qx = 0.25 * s;
-				qy = (m01 + m10) / s;
-				qz = (m02 + m20) / s;
-			}
-			else if (m11 > m22)
-			{
-				double s = Math.Sqrt(1.0 + m11 - m00 - m22) * 2.0;
-				qw = (m02 - m20) / s;
-				qx = (m01 + m10) / s;
-				qy = 0.25 * s;
-				qz = (m12 + m21) / s;
-			}
-			else
-			{
-				double s = Math.Sqrt(1.0 + m22 - m00 - m11) * 2.0;
-				qw = (m10 - m01) / s;
-				qx = (m02 + m20) / s;
-				qy = (m12 + m21) / s;
-				qz = 0.25 * s;
-			}
-			return Normalize(new Quaternion((float)qx, (float)qy, (float)qz, (float)qw));
-		}
-
-		internal static Quaternion FromRotationColumns(Vector3 right, Vector3 up, Vector3 forward)
-		{
-			return FromBasis(right, up, forward);
-		}
-
-		public static Quaternion LookRotation(Vector3 forward)
-		{
-			return LookRotation(forward, Vector3.up);
-		}
-
-		/// Rotation whose z axis points along forward and whose y axis is as close to upwards as it can be.
-		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
-		{
-			if (forward.sqrMagnitude < 1e-12f)
-				return identity;
-			Vector3 f = forward.normalized;
-			Vector3 r = Vector3.Cross(upwards, f);
-			if (r.sqrMagnitude < 1e-12f)
-				return FromToRotation(Vector3.forward, f);
-			r = r.normalized;
-			Vector3 u = Vector3.Cross(f, r);
-			return FromBasis(r, u, f);
-		}
-
 		public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
 		{
 			Vector3 a = fromDirection.normalized;
@@ -346,21 +218,6 @@ namespace UnityEngine
 			}
 			Vector3 c = Vector3.Cross(a, b);
 			return Normalize(new Quaternion(c.x, c.y, c.z, 1f + dot));
-		}
-
-		public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection)
-		{
-			this = FromToRotation(fromDirection, toDirection);
-		}
-
-		public void SetLookRotation(Vector3 view)
-		{
-			this = LookRotation(view);
-		}
-
-		public void SetLookRotation(Vector3 view, Vector3 up)
-		{
-			this = LookRotation(view, up);
 		}
 
 		public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
@@ -422,11 +279,6 @@ namespace UnityEngine
 		public override string ToString()
 		{
 			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
-		}
-
-		public string ToString(string format)
-		{
-			return string.Format("({0}, {1}, {2}, {3})", x.ToString(format, CultureInfo.InvariantCulture), y.ToString(format, CultureInfo.InvariantCulture), z.ToString(format, CultureInfo.InvariantCulture), w.ToString(format, CultureInfo.InvariantCulture));
 		}
 	}
 }

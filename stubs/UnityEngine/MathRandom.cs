@@ -68,11 +68,6 @@ namespace UnityEngine
 			return Range(min, max);
 		}
 
-		public static int RandomRange(int min, int max)
-		{
-			return Range(min, max);
-		}
-
 		/// A uniformly distributed point inside the circle of radius 1.
 		public static Vector2 insideUnitCircle
 		{

@@ -7,8 +7,6 @@ using System;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-
 	public enum ForceMode2D { Force = 0, Impulse = 1 }
 
 	[Flags]
@@ -19,37 +17,21 @@ namespace UnityEngine
 		bool _enabled = true;
 
 		public bool enabled { get { return _enabled; } set { _enabled = value; } }
-		public bool isTrigger { get; set; }
-		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
-		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 
 	public class Collider2D : Behaviour
 	{
-		public bool isTrigger { get; set; }
-		public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
 	}
 
 	public struct RaycastHit
 	{
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
-		public float distance { get; set; }
-		public Collider collider { get; set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public sealed class Physics
 	{
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-
-		public static bool Raycast(Ray ray) { return false; }
-		public static bool Raycast(Ray ray, float distance) { return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
@@ -57,19 +39,8 @@ namespace UnityEngine
 			hitInfo = new RaycastHit();
 			return false;
 		}
-		public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(new Ray(origin, direction), out hitInfo); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(new Ray(origin, direction), out hitInfo, distance); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask); }
-
-		public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) { return new RaycastHit[0]; }
 
 		public static Collider[] OverlapSphere(Vector3 position, float radius) { return new Collider[0]; }
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) { return new Collider[0]; }
 
 		public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
 		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
@@ -78,26 +49,8 @@ namespace UnityEngine
 	// Inert body: its values are kept; moves go straight to the transform.
 	public sealed class Rigidbody : Component
 	{
-		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
-		public float mass { get; set; } = 1f;
-		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
-		public bool useGravity { get; set; } = true;
-		public bool isKinematic { get; set; }
-		public bool freezeRotation { get; set; }
-
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-
 		public void MovePosition(Vector3 position) { transform.position = position; }
 		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(Vector3 force, ForceMode mode) { }
-		public void AddTorque(Vector3 torque) { }
-		public void Sleep() { }
-		public void WakeUp() { }
 	}
 
 	public sealed class Rigidbody2D : Component
@@ -124,15 +77,6 @@ namespace UnityEngine
 			if (isKinematic) return;
 			if (mode == ForceMode2D.Impulse) velocity += force / mass;
 			else _force += force;
-		}
-
-		public void AddTorque(float torque) { AddTorque(torque, ForceMode2D.Force); }
-
-		public void AddTorque(float torque, ForceMode2D mode)
-		{
-			if (isKinematic || fixedAngle) return;
-			if (mode == ForceMode2D.Impulse) angularVelocity += torque / mass * Mathf.Rad2Deg;
-			else _torque += torque;
 		}
 
 		// One physics step: v += h (g gravityScale + F/m); v *= 1 / (1 + h drag); x += h v; forces cleared.
@@ -182,8 +126,6 @@ namespace UnityEngine
 
 		public Vector2 point { get; set; }
 		public Vector2 normal { get; set; }
-		public Collider2D collider { get; set; }
-		public Collider2D otherCollider { get; set; }
 	}
 
 	// Built by the host when its level makes a body touch something.
@@ -201,39 +143,26 @@ namespace UnityEngine
 		public GameObject gameObject { get; private set; }
 		public Collider2D collider { get; set; }
 		public Rigidbody2D rigidbody { get; set; }
-		public Transform transform { get { return gameObject != null ? gameObject.transform : null; } }
 		public ContactPoint2D[] contacts { get; private set; }
 		public Vector2 relativeVelocity { get; private set; }
-		public bool enabled { get { return true; } }
 	}
 
 	public struct RaycastHit2D
 	{
-		public Vector2 centroid { get; set; }
 		public Vector2 point { get; set; }
 		public Vector2 normal { get; set; }
 		public float distance { get; set; }
 		public float fraction { get; set; }
 		public Collider2D collider { get; set; }
-		public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-
-		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public sealed class Physics2D
 	{
-		public const int IgnoreRaycastLayer = 4;
-		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
-
 		public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
 
 		// Set by the host: (origin, direction, distance, layerMask) -> what the ray hits in its level.
 		public static Func<Vector2, Vector2, float, int, RaycastHit2D> RaycastHandler;
 
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers); }
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return Raycast(origin, direction, distance, DefaultRaycastLayers); }
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
 		{
 			var handler = RaycastHandler;
@@ -246,7 +175,6 @@ namespace UnityEngine
 		Vector3 _velocity;
 
 		public bool isGrounded { get; private set; }
-		public Vector3 velocity { get { return _velocity; } }
 		public CollisionFlags collisionFlags { get; private set; }
 
 		// Nothing to collide with: the transform moves by the whole motion.

@@ -43,8 +43,6 @@ namespace UnityEngine
 
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
 
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
-
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			_url = url;
@@ -54,10 +52,8 @@ namespace UnityEngine
 			Task.Run(() => Run(postData, requestHeaders, token));
 		}
 
-		public string url { get { return _url; } }
 		public bool isDone { get { return _done; } }
 		public float progress { get { return _progress; } }
-		public float uploadProgress { get { return _uploadProgress; } }
 		public ThreadPriority threadPriority { get; set; }
 
 		public override bool keepWaiting { get { return !_done; } }
@@ -65,14 +61,7 @@ namespace UnityEngine
 		// Null while downloading and on success; the status line's text ("404 Not Found") on an HTTP error.
 		public string error { get { return _done ? _error : null; } }
 
-		public Dictionary<string, string> responseHeaders
-		{
-			get { return _done ? new Dictionary<string, string>(_responseHeaders) : new Dictionary<string, string>(); }
-		}
-
 		public byte[] bytes { get { return _done ? _bytes : new byte[0]; } }
-
-		public int size { get { return bytes.Length; } }
 
 		public string text
 		{
@@ -90,17 +79,6 @@ namespace UnityEngine
 			}
 		}
 
-		// A new texture from the downloaded image on every read, as in the engine.
-		public Texture2D texture
-		{
-			get
-			{
-				var tex = new Texture2D(2, 2);
-				LoadImageIntoTexture(tex);
-				return tex;
-			}
-		}
-
 		public void LoadImageIntoTexture(Texture2D tex)
 		{
 			if (tex == null) throw new ArgumentNullException("tex");
@@ -108,11 +86,7 @@ namespace UnityEngine
 			if (!tex.LoadImage(_bytes)) Debug.LogError("Error: Cannot create texture from downloaded data (" + _url + ")");
 		}
 
-		public AudioClip audioClip { get { return GetAudioClip(true); } }
-
 		public AudioClip GetAudioClip(bool threeD) { return GetAudioClip(threeD, false, AudioType.UNKNOWN); }
-
-		public AudioClip GetAudioClip(bool threeD, bool stream) { return GetAudioClip(threeD, stream, AudioType.UNKNOWN); }
 
 		public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType)
 		{
@@ -248,34 +222,6 @@ namespace UnityEngine
 			if (s == "") return "";
 			return Encoding.ASCII.GetString(WWWTranscoder.Encode(e.GetBytes(s)));
 		}
-
-		public static string UnEscapeURL(string s) { return UnEscapeURL(s, Encoding.UTF8); }
-
-		public static string UnEscapeURL(string s, Encoding e)
-		{
-			if (s == null) return null;
-			if (s.IndexOf('%') < 0 && s.IndexOf('+') < 0) return s;
-			var output = new MemoryStream();
-			var input = Encoding.ASCII.GetBytes(s);
-			for (int i = 0; i < input.Length; i++)
-			{
-				byte b = input[i];
-				if (b == (byte)'+')
-				{
-					output.WriteByte((byte)' ');
-				}
-				else if (b == (byte)'%' && i + 2 < input.Length && Uri.IsHexDigit((char)input[i + 1]) && Uri.IsHexDigit((char)input[i + 2]))
-				{
-					output.WriteByte((byte)Convert.ToInt32(s.Substring(i + 1, 2), 16));
-					i += 2;
-				}
-				else
-				{
-					output.WriteByte(b);
-				}
-			}
-			return e.GetString(output.ToArray());
-		}
 	}
 
 	// An ICMP echo sent on a background task; isDone turns true only when a reply comes back.
@@ -292,7 +238,6 @@ namespace UnityEngine
 
 		public string ip { get; private set; }
 		public bool isDone { get { return _done; } }
-		public int time { get { return _time; } }
 
 		void Send(string address)
 		{
@@ -312,8 +257,6 @@ namespace UnityEngine
 			{
 			}
 		}
-
-		public void DestroyPing() { }
 	}
 
 	static class WWWTranscoder
@@ -371,10 +314,6 @@ namespace UnityEngine
 			_values.Add(e.GetBytes(value ?? ""));
 			_types.Add("text/plain; charset=\"" + e.WebName + "\"");
 		}
-
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
-		public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, null, null); }
 
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, null); }
 

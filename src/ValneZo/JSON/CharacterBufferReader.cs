@@ -11,7 +11,7 @@ namespace ValneZo.JSON
 
 		public CharacterBufferReader(string __buffer)
 		{
-			_buffer = __buffer ?? string.Empty;
+			_buffer = __buffer;
 			_position = 0;
 		}
 

@@ -12,8 +12,7 @@ namespace ValneZo.JSON
 	/// Writes objects as JSON text and reads JSON text back into plain containers.
 	/// Reading gives Dictionary&lt;string, object&gt; for objects, List&lt;object&gt; for arrays, string,
 	/// long (integers) or double (other numbers), bool and null. Writing turns enums into their
-	/// names and vectors, quaternions and colors into space separated strings, the forms
-	/// DictionaryReader reads back.
+	/// names and Vector3 into a space separated string, the forms DictionaryReader reads back.
 	/// </summary>
 	public static class JSONSerializer
 	{
@@ -52,12 +51,6 @@ namespace ValneZo.JSON
 				return;
 			}
 
-			if (__value is char)
-			{
-				WriteString(__builder, __value.ToString());
-				return;
-			}
-
 			if (__value is Enum)
 			{
 				WriteString(__builder, __value.ToString());
@@ -76,8 +69,7 @@ namespace ValneZo.JSON
 				return;
 			}
 
-			if (__value is int || __value is long || __value is short || __value is sbyte ||
-				__value is uint || __value is ulong || __value is ushort || __value is byte || __value is decimal)
+			if (__value is int || __value is long)
 			{
 				__builder.Append(((IFormattable)__value).ToString(null, CultureInfo.InvariantCulture));
 				return;
@@ -87,34 +79,6 @@ namespace ValneZo.JSON
 			{
 				Vector3 vector = (Vector3)__value;
 				WriteString(__builder, FloatToString(vector.x) + " " + FloatToString(vector.y) + " " + FloatToString(vector.z));
-				return;
-			}
-
-			if (__value is Vector2)
-			{
-				Vector2 vector = (Vector2)__value;
-				WriteString(__builder, FloatToString(vector.x) + " " + FloatToString(vector.y));
-				return;
-			}
-
-			if (__value is Quaternion)
-			{
-				Quaternion quaternion = (Quaternion)__value;
-				WriteString(__builder, FloatToString(quaternion.x) + " " + FloatToString(quaternion.y) + " " + FloatToString(quaternion.z) + " " + FloatToString(quaternion.w));
-				return;
-			}
-
-			if (__value is Color)
-			{
-				Color color = (Color)__value;
-				WriteString(__builder, FloatToString(color.r) + " " + FloatToString(color.g) + " " + FloatToString(color.b) + " " + FloatToString(color.a));
-				return;
-			}
-
-			if (__value is DateTime)
-			{
-				// Ticks, as DictionaryReader.GetDateTime reads them.
-				WriteString(__builder, ((DateTime)__value).Ticks.ToString(CultureInfo.InvariantCulture));
 				return;
 			}
 
@@ -139,26 +103,11 @@ namespace ValneZo.JSON
 				return;
 			}
 
-			IEnumerable enumerable = __value as IEnumerable;
-			if (enumerable != null)
-			{
-				WriteArray(__builder, enumerable, __pretty, __indent);
-				return;
-			}
-
-			// Anything else is written as its text form.
-			IFormattable formattable = __value as IFormattable;
-			WriteString(__builder, formattable != null ? formattable.ToString(null, CultureInfo.InvariantCulture) : __value.ToString());
+			WriteArray(__builder, (IEnumerable)__value, __pretty, __indent);
 		}
 
 		private static void WriteObject(StringBuilder __builder, IDictionary __dictionary, bool __pretty, int __indent)
 		{
-			if (__dictionary == null)
-			{
-				__builder.Append("null");
-				return;
-			}
-
 			__builder.Append('{');
 
 			bool isFirst = true;
@@ -252,9 +201,8 @@ namespace ValneZo.JSON
 						__builder.Append("\\t");
 						break;
 					default:
-						// Other control characters, and the line separators JavaScript does not
-						// allow in strings, are written as \uXXXX.
-						if (c < ' ' || c == '\u007f' || c == '\u2028' || c == '\u2029')
+						// Other control characters are written as \uXXXX.
+						if (c < ' ')
 						{
 							__builder.Append("\\u");
 							__builder.Append(((int)c).ToString("x4", CultureInfo.InvariantCulture));
@@ -272,24 +220,11 @@ namespace ValneZo.JSON
 
 		private static void WriteFloatingPoint(StringBuilder __builder, double __value)
 		{
-			// JSON has no NaN or infinity; they are written as null, which readers treat as absent.
-			if (double.IsNaN(__value) || double.IsInfinity(__value))
-			{
-				__builder.Append("null");
-				return;
-			}
-
 			__builder.Append(__value.ToString("R", CultureInfo.InvariantCulture));
 		}
 
 		private static void WriteFloatingPoint(StringBuilder __builder, float __value)
 		{
-			if (float.IsNaN(__value) || float.IsInfinity(__value))
-			{
-				__builder.Append("null");
-				return;
-			}
-
 			__builder.Append(FloatToString(__value));
 		}
 
@@ -355,14 +290,7 @@ namespace ValneZo.JSON
 		{
 			__root = null;
 
-			if (__json == null)
-			{
-				Debug.LogError("Could not parse JSON: text is null.");
-				return false;
-			}
-
-			// A byte order mark left at the start of the text is not part of the document.
-			CharacterBufferReader buffer = new CharacterBufferReader(__json.Length > 0 && __json[0] == '\uFEFF' ? __json.Substring(1) : __json);
+			CharacterBufferReader buffer = new CharacterBufferReader(__json);
 
 			try
 			{
