@@ -12,9 +12,7 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal string methodName;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		internal IEnumerator first;
 		internal object waitingOn;
 		internal float waitUntil;
 		internal int readyFrame;
@@ -41,9 +39,6 @@ namespace UnityEngine
 
 		internal static bool BuildingAsset;
 
-		/// Called at the end of each frame (for the host).
-		public static event Action FrameEnded;
-
 		public static IList<KeyValuePair<string, Action>> Levels { get { return _levels; } }
 
 		/// Registers a level: its builder creates the scene's objects with their field values.
@@ -61,7 +56,6 @@ namespace UnityEngine
 			Time.Reset();
 			Application.loadedLevel = -1;
 			Application.loadedLevelName = "";
-			FrameEnded = null;
 		}
 
 		// Objects
@@ -198,7 +192,7 @@ namespace UnityEngine
 			{
 				var result = m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
 				if (result is IEnumerator && target is MonoBehaviour && m.ReturnType == typeof(IEnumerator) && IsMessage(m.Name))
-					StartCoroutine((MonoBehaviour)target, (IEnumerator)result, m.Name);
+					StartCoroutine((MonoBehaviour)target, (IEnumerator)result);
 				return result;
 			}
 			catch (TargetInvocationException e)
@@ -222,10 +216,10 @@ namespace UnityEngine
 		}
 
 		// Coroutines
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) return null;
-			var co = new Coroutine { owner = owner, methodName = methodName, first = routine };
+			var co = new Coroutine { owner = owner };
 			co.stack.Push(routine);
 			_coroutines.Add(co);
 			Step(co);
@@ -447,7 +441,6 @@ namespace UnityEngine
 			ResumeCoroutines(typeof(WaitForEndOfFrame));
 			RunDestroys(false);
 			Input.EndFrame();
-			if (FrameEnded != null) FrameEnded();
 			if (_pendingLevel >= 0) LoadLevel(_pendingLevel);
 		}
 
