@@ -248,7 +248,10 @@ public class ConsoleTests : HostTest
 		Assert.False(PlayerPrefs.HasKey("kept"));
 		GuiFeed.Click("Delete perDataPath");
 		Engine.Run(1);
-		Assert.False(Directory.Exists(DataPath));
+		Assert.False(Directory.Exists(Application.persistentDataPath));
+		PlayerPrefs.SetInt("kept", 2);
+		Assert.Equal(2, PlayerPrefs.GetInt("kept"));
+		Program.Quit();
 	}
 
 	[Fact]

@@ -22,7 +22,7 @@ public abstract class HostTest : IDisposable
 	{
 		Engine.Reset();
 		RestoreLaunchStatics();
-		Application.persistentDataPath = DataPath;
+		Application.DataRoot = DataPath;
 	}
 
 	public virtual void Dispose()

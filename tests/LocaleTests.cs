@@ -102,7 +102,7 @@ public class LocaleTests : HostTest
 
 	string WriteFile(string name, byte[] bytes)
 	{
-		var path = Path.Combine(DataPath, name);
+		var path = Path.Combine(Application.persistentDataPath, name);
 		Directory.CreateDirectory(Path.GetDirectoryName(path));
 		File.WriteAllBytes(path, bytes);
 		return path;

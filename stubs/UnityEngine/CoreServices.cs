@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): plain, written from the game's callers.
-// Time, Application, Debug, PlayerPrefs (a file under persistentDataPath) and Resources (files and host-registered assets).
+// Time, Application, Debug, PlayerPrefs (a file beside persistentDataPath) and Resources (files and host-registered assets).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -93,13 +93,14 @@ namespace UnityEngine
 		public static string loadedLevelName { get; internal set; } = "";
 		public static string productName { get; set; } = "WinterGame";
 
-		/// A real, writable folder: set by the host or a test; by default under the user's local data.
-		public static string persistentDataPath
+		/// The data root, a real, writable folder: set by a test; by default GAME_DATA_PATH or under the user's local data.
+		/// It holds persistentDataPath and, beside it, the PlayerPrefs file.
+		public static string DataRoot
 		{
 			get
 			{
 				if (_dataPath == null)
-					persistentDataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH")
+					DataRoot = Environment.GetEnvironmentVariable("GAME_DATA_PATH")
 						?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), productName);
 				return _dataPath;
 			}
@@ -111,6 +112,7 @@ namespace UnityEngine
 				PlayerPrefs.Reload();
 			}
 		}
+		public static string persistentDataPath { get { return Path.Combine(DataRoot, "Data"); } }
 		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
 
 		public static void LoadLevel(int index) { Engine.RequestLevel(index); }
@@ -158,7 +160,7 @@ namespace UnityEngine
 	{
 		static Dictionary<string, object> _values;
 
-		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
+		static string FilePath { get { return Path.Combine(Application.DataRoot, "PlayerPrefs.txt"); } }
 
 		static Dictionary<string, object> Values
 		{
