@@ -335,7 +335,7 @@ class OnGUIConsoleLog
 		{
 			// The remaining message lines, each ending in a newline, go in front of the original
 			// stack trace.
-			stack += lines[i] + "\n";
+			this.stack += lines[i] + "\n";
 		}
 		// this.stack starts null, and appending to null yields the string itself.
 		this.stack += stack;

@@ -218,7 +218,7 @@ public class ConsoleTests : HostTest
 		Assert.True(Shown("Toggle", "first line"));
 		GuiFeed.Click("first line");
 		Engine.Run(2);
-		Assert.Contains(GuiFeed.Controls, c => c.kind == "TextArea" && c.text.EndsWith("second line\n"));
+		Assert.Contains(GuiFeed.Controls, c => c.kind == "TextArea" && c.text.StartsWith("second line\n"));
 		GuiFeed.Click("Clear");
 		Engine.Run(2);
 		Assert.False(Shown("Toggle", "first line"));
