@@ -45,8 +45,8 @@ public class DebugStoreManager : IStoreManager
 	}
 	
 	/// <summary>
-	/// Init fires both initialized and payment-supported unconditionally, even when the configured
-	/// isPayingSupported is false.
+	/// Init fires initialized, then payment-supported or payment-support-failed as the configured
+	/// isPayingSupported says.
 	/// </summary>
 	public void Init (StoreManager manager)
 	{
@@ -58,7 +58,8 @@ public class DebugStoreManager : IStoreManager
 		_isPayingSupported = _manager.settings.debugStoreSettings.isPayingSupported;
 		_isRestoreTransactionsAvailable = _manager.settings.debugStoreSettings.isRestoreTransactionsAvailable;
 		_manager.FireInitialized();
-		_manager.FirePaymentSupported();
+		if (_isPayingSupported) _manager.FirePaymentSupported();
+		else _manager.FirePaymentSupportFailed("Debug Store: paying is not supported.");
 	}
 	
 	public void RequestProductList (List<string> productIdentifiers)
@@ -130,16 +131,12 @@ public class DebugStoreManager : IStoreManager
 		_manager.TransactionListReceived(transactions);
 	}
 	
-	/// <summary>
-	/// Invokes the onProductPurchased delegate directly, skipping PurchaseSucceeded and its log; it
-	/// throws if no handler is assigned.
-	/// </summary>
 	public void PurchaseProduct (string productIdentifier)
 	{		
 		var newTransaction = new Transaction();
 		newTransaction.productIdentifier = productIdentifier;
 		newTransaction.transactionIdentifier = _identifier + productIdentifier;
-		_manager.onProductPurchased(newTransaction);
+		_manager.PurchaseSucceeded(newTransaction);
 		Debug.Log("Debug Store purchasing product: " + productIdentifier, _manager);
 	}
 	#endregion

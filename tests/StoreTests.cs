@@ -11,27 +11,29 @@ using Xunit;
 
 public class StoreTests : HostTest
 {
-	static StoreManager InitStore()
+	static StoreManager InitStore(bool isPayingSupported = false)
 	{
 		Program.Start();
 		var store = StoreManager.Instance;
+		StoreDownloader.Instance.settings.debugStoreSettings.isPayingSupported = isPayingSupported;
 		store.Init();
 		return store;
 	}
 
 	[Fact]
-	public void InitPicksTheDebugStoreAndFiresInitializedAndPaymentSupported()
+	public void InitPicksTheDebugStoreAndFiresInitializedAndPaymentUnsupported()
 	{
 		Program.Start();
 		var store = StoreManager.Instance;
 		var fired = new List<string>();
 		store.onInitialized = () => fired.Add("initialized");
 		store.onPaymentSupported = () => fired.Add("payment");
+		store.onPaymentSupportFailed = error => fired.Add(error);
 
 		store.Init();
 
-		Assert.Equal(new[] { "initialized", "payment" }, fired);
-		Assert.True(store.isInitialized && store.isPaymentSupported);
+		Assert.Equal(new[] { "initialized", "Debug Store: paying is not supported." }, fired);
+		Assert.True(store.isInitialized && !store.isPaymentSupported);
 		Assert.Equal("_StoreManager", store.name);
 		Assert.Equal("DEBUG_STORE_", store.settings.debugStoreSettings.identifier);
 		Assert.False(store.isRestoreTransactionsAvailable);
@@ -70,7 +72,7 @@ public class StoreTests : HostTest
 	}
 
 	[Fact]
-	public void PurchaseRunsTheDebugStoreFlowAndFailsWhilePaymentIsUnsupported()
+	public void PurchaseFailsWhilePaymentIsUnsupportedAndRunsTheDebugStoreFlowOnceSupported()
 	{
 		var store = InitStore();
 		string failed = null;
@@ -78,18 +80,19 @@ public class StoreTests : HostTest
 		store.onProductPurchased = transaction => purchased = transaction;
 		store.onProductPurchasedFailed = error => failed = error;
 
-		store.PurchaseProduct("snowball_pack");
-
-		Assert.Equal("snowball_pack", purchased.productIdentifier);
-		Assert.Equal("DEBUG_STORE_snowball_pack", purchased.transactionIdentifier);
-		Assert.Null(failed);
-
-		purchased = null;
-		store.FirePaymentSupportFailed("billing unavailable");
 		store.PurchaseProduct("unlock_all");
 
 		Assert.Null(purchased);
 		Assert.Equal("Could not purchase product unlock_all because paying is not supported.", failed);
+
+		store.settings.debugStoreSettings.isPayingSupported = true;
+		store.Init();
+		store.PurchaseProduct("snowball_pack");
+
+		Assert.Equal("snowball_pack", purchased.productIdentifier);
+		Assert.Equal("DEBUG_STORE_snowball_pack", purchased.transactionIdentifier);
+		store.onProductPurchased = null;
+		store.PurchaseProduct("remove_ads");
 	}
 
 	[Fact]
@@ -114,7 +117,7 @@ public class StoreTests : HostTest
 	public void TransactionRegistryKeepsTransactionsPerUserAsFiles()
 	{
 		TransactionRegistry.transactionsPath = DataPath + "/Transactions";
-		var store = InitStore();
+		var store = InitStore(true);
 		store.onProductPurchased = transaction => TransactionRegistry.SaveTransaction(transaction, "player1");
 		store.PurchaseProduct("remove_ads");
 		TransactionRegistry.SaveTransaction(new Transaction() { productIdentifier = "unlock_all", transactionIdentifier = "T1" });
