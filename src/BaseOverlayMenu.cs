@@ -123,7 +123,7 @@ public class BaseOverlayMenu<T> : SingletonSpawnBehaviour<T> where T : Component
             menuItem.action += __menuAction;
         }
 
-        // The base ignores isToggled, so a subclass must apply the initial state.
+        menuItem.IsToggled = isToggled;
         OnToggleItemAdded(menuItem, isToggled);
     }
 
@@ -380,10 +380,10 @@ public class BaseOverlayMenu<T> : SingletonSpawnBehaviour<T> where T : Component
 
             if (toggleMenuItem.action != null)
             {
-                // The action receives the value before the flip. The flag flips only when an
+                // The action receives the value after the flip. The flag flips only when an
                 // action is set.
-                toggleMenuItem.action(toggleMenuItem.IsToggled);
                 toggleMenuItem.IsToggled = !toggleMenuItem.IsToggled;
+                toggleMenuItem.action(toggleMenuItem.IsToggled);
                 __menu.UpdateActiveItem();
             }
 

@@ -295,10 +295,11 @@ public class ConsoleTests : HostTest
 		InputFeed.SetScreen(960, 640, 160);
 		var menu = OverlayOnGUIMenu.Instance;
 		string picked = null, edited = null;
-		bool? sound = null;
+		bool? sound = null, music = null;
 		int pressed = 0;
 		menu.Add("Play", () => picked = "play");
 		menu.AddToggle("Options/Sound", v => sound = v, false);
+		menu.AddToggle("Options/Music", v => music = v, true);
 		menu.AddEditable("Options/Name", t => edited = t, "ab");
 		menu.Show(() => pressed++);
 		Engine.Run(1);
@@ -318,7 +319,10 @@ public class ConsoleTests : HostTest
 		Assert.True(Until(() => Shown("Label", "Name: 'ab'")));
 		GuiFeed.Click("Sound");
 		Assert.True(Until(() => sound.HasValue));
-		Assert.False(sound.Value);
+		Assert.True(sound.Value);
+		GuiFeed.Click("Music");
+		Assert.True(Until(() => music.HasValue));
+		Assert.False(music.Value);
 		GuiFeed.Click("Name: 'ab'");
 		Assert.True(Until(() => menu.keyboardReceiver != null));
 		InputFeed.AddInputString("cd");
