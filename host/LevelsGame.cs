@@ -317,8 +317,7 @@ public class SkiJumpHill : MonoBehaviour
 			if (!touching)
 			{
 				touching = true;
-				body.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D(gameObject, -into * normal,
-					new ContactPoint2D(new Vector2(p.x, ground), normal)), SendMessageOptions.DontRequireReceiver);
+				body.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D(gameObject), SendMessageOptions.DontRequireReceiver);
 			}
 		}
 		else if (p.y > ground + 0.5f)

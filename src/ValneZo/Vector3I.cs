@@ -17,10 +17,6 @@ namespace ValneZo {
       this.z = z;
     }
 
-    public static Vector3I zero {
-      get { return new Vector3I(0, 0, 0); }
-    }
-
     /// <summary>
     /// Integer square root truncates, as in MinMax2I.
     /// </summary>

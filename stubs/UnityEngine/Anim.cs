@@ -24,14 +24,8 @@ namespace UnityEngine
 	{
 		float _length;
 
-		public AnimationClip()
-		{
-			frameRate = 60f;
-		}
-
 		// The clip ends at its last key.
 		public float length { get { return _length; } }
-		public float frameRate { get; set; }
 		public WrapMode wrapMode { get; set; }
 
 		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)

@@ -34,7 +34,6 @@ namespace UnityEngine
 
 		public static float time { get; private set; }
 		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : _frameDelta; } }
-		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float fixedTime { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -46,7 +45,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			time = unscaledTime = unscaledDeltaTime = fixedTime = _levelLoadTime = _frameDelta = 0f;
+			time = unscaledDeltaTime = fixedTime = _levelLoadTime = _frameDelta = 0f;
 			frameCount = 0;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;
@@ -59,7 +58,6 @@ namespace UnityEngine
 		{
 			frameCount++;
 			unscaledDeltaTime = dt;
-			unscaledTime += dt;
 			_frameDelta = Math.Min(dt, maximumDeltaTime) * timeScale;
 			time += _frameDelta;
 		}

@@ -13,11 +13,9 @@ namespace UnityEngine
 		Transform _parent;
 		internal readonly List<Transform> children = new List<Transform>();
 
-		public bool hasChanged { get; set; }
-
-		public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; hasChanged = true; } }
-		public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; hasChanged = true; } }
-		public Vector3 localScale { get { return _localScale; } set { _localScale = value; hasChanged = true; } }
+		public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
+		public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
+		public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
 		public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
@@ -83,7 +81,6 @@ namespace UnityEngine
 			if (_parent != null) _parent.children.Remove(this);
 			_parent = newParent;
 			if (_parent != null) _parent.children.Add(this);
-			hasChanged = true;
 		}
 
 		public Transform Find(string name)

@@ -40,8 +40,6 @@ namespace UnityEngine
 		DefaultHDR = 9,
 	}
 
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
 	public class Texture : Object
@@ -51,15 +49,7 @@ namespace UnityEngine
 
 		public int width { get { return _width; } }
 		public int height { get { return _height; } }
-		public FilterMode filterMode { get; set; }
-		public int anisoLevel { get; set; }
 		public TextureWrapMode wrapMode { get; set; }
-
-		public Texture()
-		{
-			filterMode = FilterMode.Bilinear;
-			anisoLevel = 1;
-		}
 
 		// Pixel read used by Graphics.Blit; textures without pixels read as transparent black.
 		internal virtual Color EngineSample(float u, float v) { return new Color(0f, 0f, 0f, 0f); }

@@ -24,16 +24,12 @@ namespace UnityEngine
 			this.position = position;
 			this.phase = phase;
 			deltaPosition = Vector2.zero;
-			deltaTime = 0f;
-			tapCount = 1;
 		}
 
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public static class Input
@@ -160,7 +156,6 @@ namespace UnityEngine
 				}
 				touch.phase = TouchPhase.Stationary;
 				touch.deltaPosition = Vector2.zero;
-				touch.deltaTime = Time.deltaTime;
 				touchList[i] = touch;
 			}
 			TouchScreenKeyboard.EndFrame();

@@ -7,8 +7,6 @@ using System;
 
 namespace UnityEngine
 {
-	public enum ForceMode2D { Force = 0, Impulse = 1 }
-
 	[Flags]
 	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
@@ -59,49 +57,22 @@ namespace UnityEngine
 		const float MaxTranslation = 2f;
 
 		Vector2 _force;
-		float _torque;
 
 		public Vector2 velocity { get; set; }
-		public float angularVelocity { get; set; }
-		public float mass { get; set; } = 1f;
 		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
-		public float gravityScale { get; set; } = 1f;
 		public bool fixedAngle { get; set; }
-		public bool isKinematic { get; set; }
 
-		public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
+		public void AddForce(Vector2 force) { _force += force; }
 
-		public void AddForce(Vector2 force, ForceMode2D mode)
-		{
-			if (isKinematic) return;
-			if (mode == ForceMode2D.Impulse) velocity += force / mass;
-			else _force += force;
-		}
-
-		// One physics step: v += h (g gravityScale + F/m); v *= 1 / (1 + h drag); x += h v; forces cleared.
+		// One physics step of a body of mass 1: v += h (g + F); v *= 1 / (1 + h drag); x += h v; forces cleared.
 		internal override void EngineFixedUpdate()
 		{
 			float h = Time.fixedDeltaTime;
 			if (h <= 0f) return;
-			if (!isKinematic)
-			{
-				float invMass = mass > 0f ? 1f / mass : 0f;
-				Vector2 v = velocity + h * (Physics2D.gravity * gravityScale + _force * invMass);
-				v *= 1f / (1f + h * drag);
-				velocity = v;
-				if (!fixedAngle)
-				{
-					float w = angularVelocity + h * _torque * invMass * Mathf.Rad2Deg;
-					angularVelocity = w * (1f / (1f + h * angularDrag));
-				}
-				else
-				{
-					angularVelocity = 0f;
-				}
-			}
+			Vector2 v = velocity + h * (Physics2D.gravity + _force);
+			v *= 1f / (1f + h * drag);
+			velocity = v;
 			_force = Vector2.zero;
-			_torque = 0f;
 
 			Vector2 step = velocity * h;
 			if (step.sqrMagnitude > MaxTranslation * MaxTranslation)
@@ -111,31 +82,15 @@ namespace UnityEngine
 			}
 			var p = transform.position;
 			transform.position = new Vector3(p.x + step.x, p.y + step.y, p.z);
-			if (!fixedAngle && angularVelocity != 0f)
-				transform.rotation = Quaternion.AngleAxis(angularVelocity * h, Vector3.forward) * transform.rotation;
 		}
-	}
-
-	public struct ContactPoint2D
-	{
-		public ContactPoint2D(Vector2 point, Vector2 normal) : this()
-		{
-			this.point = point;
-			this.normal = normal;
-		}
-
-		public Vector2 point { get; set; }
-		public Vector2 normal { get; set; }
 	}
 
 	// Built by the host when its level makes a body touch something.
 	public class Collision2D
 	{
-		public Collision2D(GameObject gameObject, Vector2 relativeVelocity, params ContactPoint2D[] contacts)
+		public Collision2D(GameObject gameObject)
 		{
 			this.gameObject = gameObject;
-			this.relativeVelocity = relativeVelocity;
-			this.contacts = contacts ?? new ContactPoint2D[0];
 			collider = gameObject != null ? gameObject.GetComponent<Collider2D>() : null;
 			rigidbody = gameObject != null ? gameObject.GetComponent<Rigidbody2D>() : null;
 		}
@@ -143,8 +98,6 @@ namespace UnityEngine
 		public GameObject gameObject { get; private set; }
 		public Collider2D collider { get; set; }
 		public Rigidbody2D rigidbody { get; set; }
-		public ContactPoint2D[] contacts { get; private set; }
-		public Vector2 relativeVelocity { get; private set; }
 	}
 
 	public struct RaycastHit2D
@@ -174,25 +127,20 @@ namespace UnityEngine
 	{
 		Vector3 _velocity;
 
-		public bool isGrounded { get; private set; }
-		public CollisionFlags collisionFlags { get; private set; }
-
 		// Nothing to collide with: the transform moves by the whole motion.
 		public CollisionFlags Move(Vector3 motion)
 		{
 			transform.position += motion;
 			float dt = Time.deltaTime;
 			_velocity = dt > 0f ? motion / dt : Vector3.zero;
-			collisionFlags = CollisionFlags.None;
-			isGrounded = false;
-			return collisionFlags;
+			return CollisionFlags.None;
 		}
 
 		// Speed in units per second; y is ignored as in the engine. With no ground to stand on, no gravity is added.
 		public bool SimpleMove(Vector3 speed)
 		{
 			Move(new Vector3(speed.x, 0f, speed.z) * Time.deltaTime);
-			return isGrounded;
+			return false;
 		}
 	}
 }

@@ -232,11 +232,9 @@ namespace UnityEngine
 
 		public Ping(string address)
 		{
-			ip = address;
 			Task.Run(() => Send(address));
 		}
 
-		public string ip { get; private set; }
 		public bool isDone { get { return _done; } }
 
 		void Send(string address)
