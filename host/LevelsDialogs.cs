@@ -101,9 +101,15 @@ public static class DialogPrefabs
 			friends.type = InputButton.ButtonType.Toggle;
 
 			var listObject = Child("HighscoreList", content);
-			listObject.transform.localPosition = Centre + new Vector3(-300f, -220f, 0f);
+			listObject.transform.localPosition = Centre + new Vector3(0f, -20f, 0f);
 			var list = listObject.AddComponent<SpriteList>();
 			list.size = new Vector2(600f, 400f);
+			// Rows one under the other from the list's top, the first one's middle half a row down.
+			Set(list, "_direction", ScrollingContainer.ScrollDirection.Vertical);
+			Set(list, "_spawnVerticalDirection", ValneZo.VerticalDirection.Down);
+			Set(list, "_spawnVerticalAlignment", ValneZo.VerticalAlignment.Top);
+			Set(list, "_spawnHorizontalAlignment", ValneZo.HorizontalAlignment.Center);
+			Set(list, "_spawnOffset", new Vector2(0f, -30f));
 			if (list.item == null) list.item = new SpriteListItem();
 			list.item.size = new Vector2(600f, 60f);
 			// The rows are drawn on their own layer by the list's clip region camera.
@@ -111,9 +117,9 @@ public static class DialogPrefabs
 
 			var row = Child("HighscoreRow", content);
 			var item = row.AddComponent<GUIHightscoreItem>();
-			Set(item, "_txtNum", Text("HighscoreRank", row, -250f, 0f));
-			Set(item, "_txtName", Text("HighscoreName", row, -100f, 0f));
-			Set(item, "_txtScore", Text("HighscoreScore", row, 200f, 0f));
+			Set(item, "_txtNum", Levels.Text("HighscoreRank", row, -250f, 0f));
+			Set(item, "_txtName", Levels.Text("HighscoreName", row, -100f, 0f));
+			Set(item, "_txtScore", Levels.Text("HighscoreScore", row, 200f, 0f));
 			var photo = Child("HighscorePhoto", row);
 			photo.transform.localPosition = new Vector3(260f, 0f, 0f);
 			photo.AddComponent<MeshFilter>();

@@ -722,9 +722,9 @@ public class SpriteList : StretchableBehaviour, IColorable, IGameViewChanged
     {
         var minPos = 0f;
 
-        // The Left value is compared against a raw int, so a vertical direction whose int value
-        // matches also takes this branch.
-        if (direction == (int) HorizontalDirection.Left)
+        // Entries spawned Right (or Up, the same int) lie past the spawn point, so the container
+        // scrolls below it; Left (or Down) ones take the last branch and it scrolls above it.
+        if (direction == (int) HorizontalDirection.Right)
         {
             if (_keepPosition)
             {
@@ -814,7 +814,7 @@ public class SpriteList : StretchableBehaviour, IColorable, IGameViewChanged
     {
         float maxPos;
 
-        if (direction == (int) HorizontalDirection.Left)
+        if (direction == (int) HorizontalDirection.Right)
         {
             if (_keepPosition)
             {

@@ -133,16 +133,27 @@ public class ScoreTests : HostTest
 		_server.AddScore("200", 900);
 		_server.AddScore("200", 100);
 		_server.AddScore("300", 600);
+		for (int i = 1; i <= 5; i++) _server.AddScore("40" + i, i);
 		_server.SetName("200", "Kari");
 		Start();
 		LogIn();
 		bool closed = false;
 		DialogHigscore.Create(() => closed = true);
-		Assert.True(Until(() => Rows().Length == 3));
-		Assert.Equal(new[] { "1 Kari 900", "2 Player 300 600", "3 Player 100 300" }, Rows());
+		Assert.True(Until(() => Rows().Length == 8));
+		Assert.Equal(new[] { "1 Kari 900", "2 Player 300 600", "3 Player 100 300" }, Rows().Take(3));
 		var photo = UnityEngine.Object.FindObjectsOfType<RemoteImage>().OrderBy(r => r.GetInstanceID()).First();
 		Assert.True(Until(() => photo.GetComponent<MeshRenderer>().material.mainTexture != null));
 		Assert.Contains("/graph/200/picture?width=100&height=100", _server.Requests);
+
+		// The rows stand one under the other; a drag up scrolls the last one into the list and springs back to its end.
+		var list = UnityEngine.Object.FindObjectOfType<SpriteList>();
+		var ys = list.items.Select(r => r.position.y).ToArray();
+		Assert.All(ys.Zip(ys.Skip(1), (a, b) => a - b), d => Assert.Equal(60f, d, 3));
+		Assert.False(list.IsItemInside(list.items[7]));
+		Program.Execute("stroke 480 300 480 360 480 420 480 480");
+		Engine.Run(60);
+		Assert.Equal(list.scrollingContainer.containerMaxPos.y, list.scrollingContainer.container.localPosition.y, 1);
+		Assert.True(list.IsItemInside(list.items[7]));
 
 		Program.Execute("tap HighscoreFriends");
 		Assert.True(Until(() => Rows().Length == 2));

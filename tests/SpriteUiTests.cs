@@ -235,13 +235,13 @@ public class SpriteUiTests : HostTest
 		Assert.Equal(new[] { "Item0", "Item1", "Item2", "Item1", "Item0", "Item4" }, pressed.ToArray());
 		Engine.Run(30);
 
-		// A tap that does not move selects the item nearest the top (the first). The "did not move"
-		// measure is the touch-down point in the list's space less the list's own position, so the
-		// tap goes at twice that position.
+		// A tap that does not move selects the item nearest the top: the third, as the list scrolled to its
+		// end to show the last one selected. The "did not move" measure is the touch-down point in the
+		// list's space less the list's own position, so the tap goes at twice that position.
 		list.transform.position = new Vector3(60, 60, 0);
 		Engine.Run(1);
 		UiTests.Tap(120, 120);
-		Assert.Equal(0, selection.currentSelectedItemIndex);
+		Assert.Equal(2, selection.currentSelectedItemIndex);
 	}
 
 	[Fact]
