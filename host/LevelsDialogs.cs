@@ -54,11 +54,11 @@ public static class DialogPrefabs
 			Set(dialog, "_content", content);
 			Set(dialog, "_fb", fb);
 			Set(dialog, "_txt", Text("ShowScoreText", content, 0f, 150f));
-			Set(dialog, "_btnContinue", Button("ShowScoreContinue", content, 200f, -200f));
-			Set(dialog, "_btnExit", Button("ShowScoreExit", content, -200f, -200f));
-			Set(dialog, "_btnHighscore", Button("ShowScoreHighscore", content, -200f, 0f));
+			Set(dialog, "_btnContinue", Button("ShowScoreContinue", content, 200f, -200f, "BTN_CONTINUE"));
+			Set(dialog, "_btnExit", Button("ShowScoreExit", content, -200f, -200f, "BTN_EXIT"));
+			Set(dialog, "_btnHighscore", Button("ShowScoreHighscore", content, -200f, 0f, "BTN_HIGHSCORE"));
 			Set(dialog, "_btnInfo", Button("ShowScoreInfo", content, 200f, 0f));
-			Set(dialog, "_btnFacebook", Button("ShowScoreFacebook", fb, 0f, -80f));
+			Set(dialog, "_btnFacebook", Button("ShowScoreFacebook", fb, 0f, -80f, "FACEBOOK_LOGIN"));
 			Set(dialog, "_hiders", new Hideable[0]);
 			return dialog.gameObject;
 		});
@@ -66,9 +66,9 @@ public static class DialogPrefabs
 		Resources.RegisterPrefab("GUI/DIALOG_RequireFacebook", () =>
 		{
 			var dialog = Dialog<DialogRequireFacebook>("DIALOG_RequireFacebook");
-			Text("RequireFacebookText", dialog.gameObject, 0f, 100f).text = "Logg inn med Facebook";
-			Set(dialog, "_btnOk", Button("RequireFacebookOk", dialog.gameObject, 150f, -100f));
-			Set(dialog, "_btnCancel", Button("RequireFacebookCancel", dialog.gameObject, -150f, -100f));
+			Set(Text("RequireFacebookText", dialog.gameObject, 0f, 100f), "_localeKey", "FACEBOOK_LOGIN");
+			Set(dialog, "_btnOk", Button("RequireFacebookOk", dialog.gameObject, 150f, -100f, "BTN_OK"));
+			Set(dialog, "_btnCancel", Button("RequireFacebookCancel", dialog.gameObject, -150f, -100f, "BTN_CANCEL"));
 			return dialog.gameObject;
 		});
 
@@ -76,7 +76,7 @@ public static class DialogPrefabs
 		{
 			var dialog = Dialog<DialogInfo>("DIALOG_Info");
 			Set(dialog, "_txtDesc", Text("InfoText", dialog.gameObject, 0f, 100f));
-			Set(dialog, "_btnOk", Button("InfoOk", dialog.gameObject, 0f, -100f));
+			Set(dialog, "_btnOk", Button("InfoOk", dialog.gameObject, 0f, -100f, "BTN_OK"));
 			return dialog.gameObject;
 		});
 
@@ -86,7 +86,7 @@ public static class DialogPrefabs
 			var dialog = Dialog<DialogWebView>("DIALOG_Webview");
 			dialog.gameObject.AddComponent<AnchorParent>();
 			Set(dialog, "_txtHeadline", Text("WebviewHeadline", dialog.gameObject, 0f, 280f));
-			Set(dialog, "_btnExit", Button("WebviewExit", dialog.gameObject, 400f, 280f));
+			Set(dialog, "_btnExit", Button("WebviewExit", dialog.gameObject, 400f, 280f, "BTN_EXIT"));
 			return dialog.gameObject;
 		});
 
@@ -96,8 +96,8 @@ public static class DialogPrefabs
 			var dialog = Dialog<DialogHigscore>("DIALOG_Highscore");
 			var gui = dialog.gameObject.AddComponent<GUIHightscore>();
 			var content = Child("HighscoreContent", dialog.gameObject);
-			var exit = Button("HighscoreExit", content, 400f, 280f);
-			var friends = Button("HighscoreFriends", content, -400f, 280f);
+			var exit = Button("HighscoreExit", content, 400f, 280f, "BTN_EXIT");
+			var friends = Button("HighscoreFriends", content, -400f, 280f, "BTN_FRIENDS");
 			friends.type = InputButton.ButtonType.Toggle;
 
 			var listObject = Child("HighscoreList", content);
@@ -162,10 +162,11 @@ public static class DialogPrefabs
 		return go.AddComponent<T>();
 	}
 
-	static InputButton Button(string name, GameObject parent, float x, float y)
+	// A button with its label; the label's text is the locale key's in the current language (none without a key).
+	static InputButton Button(string name, GameObject parent, float x, float y, string localeKey = null)
 	{
 		var button = Levels.Button(name, parent, Centre.x + x, Centre.y + y, 160f, 60f);
-		Child(name + "Label", button.gameObject).AddComponent<BitmapText>();
+		Set(Levels.Text(name + "Label", button.gameObject, 0f, 0f), "_localeKey", localeKey);
 		return button;
 	}
 

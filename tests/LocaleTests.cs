@@ -130,22 +130,24 @@ public class LocaleTests : HostTest
 	public void ChangeLanguageSwitchesAnnouncesAndTextFollows()
 	{
 		Program.Start();
-		var text = new GameObject("Label").AddComponent<BitmapText>();
-		Set(text, "_localeKey", "BTN_CONTINUE");
-		Engine.Step(1f / 60f);
-		Assert.Equal("Continue", text.text);
+		// A dialog's texts read their locale keys in the device's language (the stand-in's English).
+		DialogRequireFacebook.Create();
+		Engine.Run(2);
+		var text = GameObject.Find("RequireFacebookCancelLabel").GetComponent<BitmapText>();
+		Assert.Equal("Cancel", text.text);
+		Assert.Equal("Log in with Facebook", TextOf("RequireFacebookText"));
 		var heard = new List<SystemLanguage>();
 		Action<SystemLanguage> listen = l => heard.Add(l);
 		LocaleRegistry.onLanguageChanged += listen;
 		try
 		{
 			Assert.True(LocaleRegistry.ChangeLanguage(SystemLanguage.German));
-			Assert.Equal("Weiter", text.text);
+			Assert.Equal("Abbrechen", text.text);
 			Assert.Equal((int)SystemLanguage.German, PlayerPrefs.GetInt("systemLanguage"));
 			// A language without texts, or Unknown, falls back to the manager's Norwegian.
 			Assert.True(LocaleRegistry.ChangeLanguage(SystemLanguage.Swedish));
 			Assert.Equal(SystemLanguage.Norwegian, LocaleRegistry.currentLanguageId);
-			Assert.Equal("Fortsett", text.text);
+			Assert.Equal("Avbryt", text.text);
 			Assert.False(LocaleRegistry.ChangeLanguage(SystemLanguage.Unknown));
 			Assert.Equal(new[] { SystemLanguage.German, SystemLanguage.Norwegian }, heard);
 		}
