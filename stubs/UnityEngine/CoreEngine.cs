@@ -248,6 +248,7 @@ namespace UnityEngine
 				bool more;
 				try { more = top.MoveNext(); }
 				catch (Exception e) { Debug.LogException(e); Finish(co); return; }
+				if (co.done) return;
 				if (!more)
 				{
 					co.stack.Pop();
