@@ -173,6 +173,7 @@ public static partial class Levels
 		var snowballHint = Child("SnowballHintHider", gui, 0f, 0f);
 		Set(hud, "_tutorialSnowBallHider", snowballHint.AddComponent<Hideable>());
 		Set(hud, "_tutorialSnowball", Anim(snowballHint, "SnowballHint", "TapHint", 1f).gameObject);
+		snowballHint.GetComponent<Hideable>().Hide();
 		Set(hud, "_hitMarker", Anim(root, "HitMarker", "Marker", 1f).gameObject);
 
 		// Cross-country: hold buttons, their sliders (a miss once held past the 1 s clip), flashes and hints.
@@ -194,7 +195,7 @@ public static partial class Levels
 			Set(hud, "_crossCountrySliderGui" + side, slider);
 			Set(hud, "_sliderAnim" + side, Anim(Child("Slider" + side, slider.gameObject, 0f, 0f), null, "Slide" + side, 1f, WrapMode.ClampForever));
 			Set(hud, "_crossCountry" + side[0] + "Flash", Child("Flash" + side, crossCountry, side == "Left" ? -300f : 300f, -180f));
-			Set(hud, "_crossCountry" + side[0] + "FlashRed", Child("FlashRed" + side, crossCountry, side == "Left" ? -300f : 300f, -180f));
+			Set(hud, "_crossCountry" + side[0] + "FlashRed", Child("FlashRed" + side, crossCountry, side == "Left" ? -300f : 300f, -180f).AddComponent<GUIAutoDisable>().gameObject);
 		}
 		var tutorialCC = Child("TutorialCrossCountry", crossCountry, 0f, 100f).AddComponent<TutorialCrossContry>();
 		foreach (var hint in new[] { "_leftHold", "_leftRelease", "_rightHold", "_rightRelease" })

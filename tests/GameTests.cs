@@ -20,6 +20,7 @@ public class GameTests : HostTest
 		Program.Execute("key A");
 		Assert.True(Engine.RunUntil(() => game.snowballers[0].canBeHit, 1500));
 		Assert.Equal(1, game.snowBalls.GetSnowBallCount());
+		Assert.NotNull(GameObject.Find("SnowballHint"));
 		Program.Execute("tap Snowballer1");
 	}
 
@@ -33,6 +34,7 @@ public class GameTests : HostTest
 	{
 		var game = StartGame();
 		var skier = game.slalomCharacter.transform;
+		Assert.Null(GameObject.Find("SnowballHint"));
 		PickUpAndHit(game);
 
 		Assert.InRange(skier.position.z, 2.5f, 3f);
@@ -71,6 +73,9 @@ public class GameTests : HostTest
 		Assert.True(runner.transform.position.x < startX);
 		Engine.Run(1);
 		Assert.Equal(Mathf.Clamp(Mathf.FloorToInt(runner.speed / runner.maxSpeed * 5f), 0, 4), game.finalSpeedIndex);
+		// The red flash goes off a second after the miss.
+		Program.Execute("frames 60");
+		Assert.Null(GameObject.Find("FlashRedLeft"));
 	}
 
 	/// Full speed from the cross-country, then three different letters in five strokes in the air:
