@@ -41,6 +41,7 @@ public static partial class Levels
 			Set(menu, "_content", content);
 			Set(menu, "_btnPlay", Button("BtnPlay", content, 0f, 60f, 240f, 80f));
 			Set(menu, "_btnHighscore", Button("BtnHighscore", content, 0f, -60f, 240f, 80f));
+			AddAudioEvents();
 		});
 	}
 

@@ -26,6 +26,7 @@ public class MainMenu : SingletonMonoBehaviour<MainMenu>
 	private void OnPlay()
 	{
 		GameManager.startGameStage = 0;
+		Time.timeScale = 1;
 		LevelLoader.Load(gameLevel);
 	}
 

@@ -112,6 +112,14 @@ public class GameTests : HostTest
 		Assert.Equal(new[] { "6", "10", "9" }, new[] { stage.score01.text, stage.score02.text, stage.score03.text });
 		Assert.Equal(scoreBeforeRating + 826, game.score);
 		Assert.Equal(game.score.ToString(), TextOf("ShowScoreText"));
+
+		// Escape pauses the HUD and exits the dialog to the menu; its Play starts the game unfrozen.
+		Program.Execute("key Escape");
+		Program.Execute("frames 2");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.Equal(0f, Time.timeScale);
+		Program.Execute("tap BtnPlay");
+		Assert.Equal(1f, Time.timeScale);
 	}
 
 	[Fact]
@@ -149,6 +157,11 @@ public class GameTests : HostTest
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 		Assert.Equal("MENU", AudioController.MusicState);
 		Assert.Equal(1f, Time.timeScale);
+		// The menu's sound events: once the pause-off sound has ended, the highscore exit's click plays.
+		Program.Execute("frames 30");
+		Program.Execute("tap BtnHighscore");
+		Program.Execute("tap HighscoreExit");
+		Assert.Equal("SND_Click_01_1", GameObject.Find("VoiceAudioManager").GetComponent<AudioSource>().clip.name);
 		Program.Execute("tap BtnPlay");
 		Assert.Equal("Game", Application.loadedLevelName);
 	}
