@@ -18,8 +18,8 @@ public static partial class Levels
 			cameraObject.AddComponent<Camera>().orthographic = true;
 			cameraObject.AddComponent<SpriteCamera>();
 			new GameObject("InputDebugger").AddComponent<InputDebugger>();
-			// The remote touch device's server: RPInput listens on TCP 3355 while this level is loaded.
-			new GameObject("RPInput").AddComponent<RPInput>();
+			// The remote touch device's server: RPInput listens on TCP 3355 from this level on, kept across levels.
+			RPInput.Init();
 			AddOnlineServices();
 
 			var items = new GameObject("OverlayMenuItems");

@@ -437,6 +437,14 @@ public class ToolTests : HostTest
 			var decoded = new Texture2D(1, 1);
 			Assert.True(decoded.LoadImage(png.Png));
 			Assert.Equal(new[] { 256, 128 }, new[] { decoded.width, decoded.height });
+
+			// Kept across levels: a device tap reaches the game level's pause button.
+			Program.Execute("click \"Start game\"");
+			var pause = Program.ScreenPoint("BtnPause") / 2f;
+			device.Begin(1, (int)pause.x, (int)pause.y);
+			Assert.True(Until(() => RPInput.touchCount == 1));
+			device.End(1, (int)pause.x, (int)pause.y);
+			Assert.True(Until(() => Time.timeScale == 0f));
 		}
 	}
 }
