@@ -20,6 +20,7 @@ public class GameTests : HostTest
 		Program.Execute("key A");
 		Assert.True(Engine.RunUntil(() => game.snowballers[0].canBeHit, 1500));
 		Assert.Equal(1, game.snowBalls.GetSnowBallCount());
+		Assert.NotNull(GameObject.Find("SnowballHint"));
 		Program.Execute("tap Snowballer1");
 	}
 
@@ -33,6 +34,7 @@ public class GameTests : HostTest
 	{
 		var game = StartGame();
 		var skier = game.slalomCharacter.transform;
+		Assert.Null(GameObject.Find("SnowballHint"));
 		PickUpAndHit(game);
 
 		Assert.InRange(skier.position.z, 2.5f, 3f);
@@ -71,6 +73,9 @@ public class GameTests : HostTest
 		Assert.True(runner.transform.position.x < startX);
 		Engine.Run(1);
 		Assert.Equal(Mathf.Clamp(Mathf.FloorToInt(runner.speed / runner.maxSpeed * 5f), 0, 4), game.finalSpeedIndex);
+		// The red flash goes off a second after the miss.
+		Program.Execute("frames 60");
+		Assert.Null(GameObject.Find("FlashRedLeft"));
 	}
 
 	/// Full speed from the cross-country, then three different letters in five strokes in the air:
@@ -107,6 +112,14 @@ public class GameTests : HostTest
 		Assert.Equal(new[] { "6", "10", "9" }, new[] { stage.score01.text, stage.score02.text, stage.score03.text });
 		Assert.Equal(scoreBeforeRating + 826, game.score);
 		Assert.Equal(game.score.ToString(), TextOf("ShowScoreText"));
+
+		// Escape pauses the HUD and exits the dialog to the menu; its Play starts the game unfrozen.
+		Program.Execute("key Escape");
+		Program.Execute("frames 2");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.Equal(0f, Time.timeScale);
+		Program.Execute("tap BtnPlay");
+		Assert.Equal(1f, Time.timeScale);
 	}
 
 	[Fact]
@@ -144,6 +157,11 @@ public class GameTests : HostTest
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 		Assert.Equal("MENU", AudioController.MusicState);
 		Assert.Equal(1f, Time.timeScale);
+		// The menu's sound events: once the pause-off sound has ended, the highscore exit's click plays.
+		Program.Execute("frames 30");
+		Program.Execute("tap BtnHighscore");
+		Program.Execute("tap HighscoreExit");
+		Assert.Equal("SND_Click_01_1", GameObject.Find("VoiceAudioManager").GetComponent<AudioSource>().clip.name);
 		Program.Execute("tap BtnPlay");
 		Assert.Equal("Game", Application.loadedLevelName);
 	}
