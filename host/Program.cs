@@ -38,9 +38,11 @@ public static class Program
 		Engine.Step(1f / 60f);
 	}
 
+	/// Quits as the engine does: OnApplicationQuit, then the scene's objects destroyed, then PlayerPrefs saved.
 	public static void Quit()
 	{
 		Engine.Broadcast("OnApplicationQuit", null);
+		Engine.Reset();
 		PlayerPrefs.Save();
 	}
 

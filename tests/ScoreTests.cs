@@ -112,6 +112,10 @@ public class ScoreTests : HostTest
 		ScoreManager.ReportScore(700, 0f, -1, -1, string.Empty);
 		Engine.Run(5);
 		Until(() => false, 1f);
+		// Quit, then a new run on the same data path: PlayerPrefs read again from the file.
+		Program.Quit();
+		Application.persistentDataPath = DataPath;
+		Assert.Contains(":700:", PlayerPrefs.GetString("GameServicePendingScores"));
 
 		_server.Start(port);
 		Start();
