@@ -81,7 +81,9 @@ public static class Program
 				return "stroke of " + points.Count + " points";
 			case "click":
 				GuiFeed.Click(words[1]);
-				Engine.Run(2);
+				Engine.Run(1);
+				if (GuiFeed.Missed.Count > 0) return "no control to " + GuiFeed.Missed[0];
+				Engine.Run(1);
 				return "clicked " + words[1];
 			case "type":
 				GuiFeed.Type(words[1], words.Count > 2 ? words[2] : "");

@@ -55,6 +55,7 @@ public class ConsoleTests : HostTest
 		Assert.Equal("127.0.0.1", PlayerPrefs.GetString("CIIP"));
 		Assert.Equal(new[] { "pong" }, Ask("ping"));
 		Assert.True(Shown("Button", "Reconnect"));
+		Assert.Equal("no control to click Connect", Program.Execute("click Connect"));
 
 		GuiFeed.Click("Reconnect");
 		Assert.Contains("Closing socket", Collect(2));
