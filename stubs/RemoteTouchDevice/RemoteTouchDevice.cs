@@ -176,7 +176,14 @@ public sealed class RemoteTouchDevice : IDisposable
 				if (ok && p[0] == "begin" && p.Length == 4) device.Begin(n[1], n[2], n[3]);
 				else if (ok && p[0] == "move" && p.Length == 4) device.Move(n[1], n[2], n[3]);
 				else if (ok && p[0] == "end" && p.Length == 4) device.End(n[1], n[2], n[3]);
-				else if (ok && p[0] == "tap" && p.Length == 3) { device.Begin(0, n[1], n[2]); Thread.Sleep(100); device.End(0, n[1], n[2]); }
+				else if (ok && p[0] == "tap" && p.Length == 3)
+				{
+					// The end goes once the game has run a frame since the begin: two screenshots on (the first may have left before it).
+					int shots = device.Screenshots.Count;
+					device.Begin(0, n[1], n[2]);
+					while (device.Screenshots.Count < shots + 2 && device.IsConnected) Thread.Sleep(1);
+					device.End(0, n[1], n[2]);
+				}
 				else if (ok && p[0] == "res" && p.Length == 3) device.SetScreen(n[1], n[2]);
 				else if (p.Length > 0) Console.Error.WriteLine("[begin|move|end F X Y, tap X Y, res W H]");
 			}
