@@ -36,14 +36,13 @@ public sealed class RemoteConsole : IDisposable
 	public RemoteConsole(int port = DefaultPort)
 	{
 		_listener = new TcpListener(IPAddress.Loopback, port);
-		_listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 		_listener.Start();
 		Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
 		_thread = new Thread(Serve) { IsBackground = true, Name = "RemoteConsole" };
 		_thread.Start();
 	}
 
-	// One game at a time: a new connection (the game's Reconnect) replaces the old one.
+	// A new connection (the game's Reconnect) replaces the old one, which is still read until the game closes it.
 	void Serve()
 	{
 		while (!_stopped)
@@ -56,24 +55,29 @@ public sealed class RemoteConsole : IDisposable
 			_client = s;
 			_connections++;
 			Status("game connected from " + s.RemoteEndPoint);
-			try
-			{
-				byte[] header = new byte[2];
-				while (ReadExactly(s, header))
-				{
-					byte[] body = new byte[(header[0] << 8) + header[1]];
-					if (!ReadExactly(s, body)) break;
-					string message = Encoding.UTF8.GetString(body);
-					Received.Add(message);
-					if (OnReceived != null) OnReceived(message);
-				}
-			}
-			catch (SocketException) { }
-			catch (ObjectDisposedException) { }
-			if (_client == s) _client = null;
-			s.Close();
-			Status("game disconnected");
+			new Thread(() => Read(s)) { IsBackground = true, Name = "RemoteConsole game" }.Start();
 		}
+	}
+
+	void Read(Socket s)
+	{
+		try
+		{
+			byte[] header = new byte[2];
+			while (ReadExactly(s, header))
+			{
+				byte[] body = new byte[(header[0] << 8) + header[1]];
+				if (!ReadExactly(s, body)) break;
+				string message = Encoding.UTF8.GetString(body);
+				Received.Add(message);
+				if (OnReceived != null) OnReceived(message);
+			}
+		}
+		catch (SocketException) { }
+		catch (ObjectDisposedException) { }
+		if (_client == s) _client = null;
+		s.Close();
+		Status("game disconnected");
 	}
 
 	static bool ReadExactly(Socket s, byte[] buffer)
