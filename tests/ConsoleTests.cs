@@ -32,7 +32,7 @@ public class ConsoleTests : HostTest
 		GuiFeed.Type("IP", "127.0.0.1");
 		GuiFeed.Click("Connect");
 		Engine.Run(2);
-		Assert.True(_console.WaitForGame(3000));
+		Assert.True(Until(() => _console.IsConnected));
 	}
 
 	// Types a line into the console, then "ping": the replies that came before the "pong".

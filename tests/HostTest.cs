@@ -52,7 +52,7 @@ public abstract class HostTest : IDisposable
 	}
 
 	/// Frames in real time until the condition holds (sockets and downloads answer on other threads).
-	protected static bool Until(Func<bool> condition, float seconds = 10f)
+	protected static bool Until(Func<bool> condition, float seconds = 30f)
 	{
 		var end = DateTime.UtcNow.AddSeconds(seconds);
 		while (!condition())

@@ -111,14 +111,6 @@ public sealed class RemoteConsole : IDisposable
 		return true;
 	}
 
-	/// Waits up to the timeout for a game to connect.
-	public bool WaitForGame(int timeoutMs)
-	{
-		var until = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-		while (_client == null && DateTime.UtcNow < until) Thread.Sleep(1);
-		return _client != null;
-	}
-
 	/// The frames received so far that nobody took yet.
 	public List<string> Drain()
 	{
