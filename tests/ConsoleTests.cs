@@ -32,7 +32,7 @@ public class ConsoleTests : HostTest
 		GuiFeed.Type("IP", "127.0.0.1");
 		GuiFeed.Click("Connect");
 		Engine.Run(2);
-		Assert.True(_console.WaitForGame(3000));
+		Assert.True(Until(() => _console.IsConnected));
 	}
 
 	// Types a line into the console, then "ping": the replies that came before the "pong".
@@ -55,6 +55,7 @@ public class ConsoleTests : HostTest
 		Assert.Equal("127.0.0.1", PlayerPrefs.GetString("CIIP"));
 		Assert.Equal(new[] { "pong" }, Ask("ping"));
 		Assert.True(Shown("Button", "Reconnect"));
+		Assert.Equal("no control to click Connect", Program.Execute("click Connect"));
 
 		GuiFeed.Click("Reconnect");
 		Assert.Contains("Closing socket", Collect(2));
