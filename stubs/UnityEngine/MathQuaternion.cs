@@ -229,26 +229,10 @@ namespace UnityEngine
 				lhs.w * rhs.w - lhs.x * rhs.x - lhs.y * rhs.y - lhs.z * rhs.z);
 		}
 
+		/// The rotation matrix's affine part applied to the point (its translation is zero).
 		public static Vector3 operator *(Quaternion rotation, Vector3 point)
 		{
-			float x = rotation.x * 2f;
-			float y = rotation.y * 2f;
-			float z = rotation.z * 2f;
-			float xx = rotation.x * x;
-			float yy = rotation.y * y;
-			float zz = rotation.z * z;
-			float xy = rotation.x * y;
-			float xz = rotation.x * z;
-			float yz = rotation.y * z;
-			float wx = rotation.w * x;
-			float wy = rotation.w * y;
-			float wz = rotation.w * z;
-
-			Vector3 res;
-			res.x = (1f - (yy + zz)) * point.x + (xy - wz) * point.y + (xz + wy) * point.z;
-			res.y = (xy + wz) * point.x + (1f - (xx + zz)) * point.y + (yz - wx) * point.z;
-			res.z = (xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z;
-			return res;
+			return Matrix4x4.Rotate(rotation).MultiplyPoint3x4(point);
 		}
 
 		public static bool operator ==(Quaternion lhs, Quaternion rhs)
