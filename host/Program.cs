@@ -87,7 +87,9 @@ public static class Program
 				return "clicked " + words[1];
 			case "type":
 				GuiFeed.Type(words[1], words.Count > 2 ? words[2] : "");
-				Engine.Run(2);
+				Engine.Run(1);
+				if (GuiFeed.Missed.Count > 0) return "no control to " + GuiFeed.Missed[0];
+				Engine.Run(1);
 				return "typed into " + words[1];
 			case "keyboard":
 				InputFeed.KeyboardType(words.Count > 1 ? words[1] : "", true);

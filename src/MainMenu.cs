@@ -14,6 +14,7 @@ public class MainMenu : SingletonMonoBehaviour<MainMenu>
 
 	private void Start()
 	{
+		Time.timeScale = 1;
 		_btnPlay.SetHandler(OnPlay);
 		_btnHighscore.SetHandler(OnHighscore);
 	}
@@ -26,7 +27,6 @@ public class MainMenu : SingletonMonoBehaviour<MainMenu>
 	private void OnPlay()
 	{
 		GameManager.startGameStage = 0;
-		Time.timeScale = 1;
 		LevelLoader.Load(gameLevel);
 	}
 

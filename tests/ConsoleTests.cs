@@ -56,6 +56,7 @@ public class ConsoleTests : HostTest
 		Assert.Equal(new[] { "pong" }, Ask("ping"));
 		Assert.True(Shown("Button", "Reconnect"));
 		Assert.Equal("no control to click Connect", Program.Execute("click Connect"));
+		Assert.Equal("no control to type into Port", Program.Execute("type Port 4499"));
 
 		GuiFeed.Click("Reconnect");
 		Assert.Contains("Closing socket", Collect(2));

@@ -113,12 +113,10 @@ public class GameTests : HostTest
 		Assert.Equal(scoreBeforeRating + 826, game.score);
 		Assert.Equal(game.score.ToString(), TextOf("ShowScoreText"));
 
-		// Escape pauses the HUD and exits the dialog to the menu; its Play starts the game unfrozen.
+		// Escape pauses the HUD and exits the dialog to the menu, which runs unfrozen.
 		Program.Execute("key Escape");
 		Program.Execute("frames 2");
 		Assert.Equal("MainMenu", Application.loadedLevelName);
-		Assert.Equal(0f, Time.timeScale);
-		Program.Execute("tap BtnPlay");
 		Assert.Equal(1f, Time.timeScale);
 	}
 
