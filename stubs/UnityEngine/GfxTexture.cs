@@ -62,7 +62,8 @@ namespace UnityEngine
 			return i < 0 ? i + size : i;
 		}
 
-		internal static Color Bilinear(Color[] pixels, int w, int h, float u, float v, TextureWrapMode mode)
+		// Samples a w x h image between its four nearest pixels; pixel(x, y) reads one at indices already wrapped.
+		internal static Color Bilinear(int w, int h, float u, float v, TextureWrapMode mode, Func<int, int, Color> pixel)
 		{
 			if (w <= 0 || h <= 0) return new Color(0f, 0f, 0f, 0f);
 			float x = u * w - 0.5f;
@@ -73,8 +74,8 @@ namespace UnityEngine
 			float fy = y - y0;
 			int xa = Wrap(x0, w, mode), xb = Wrap(x0 + 1, w, mode);
 			int ya = Wrap(y0, h, mode), yb = Wrap(y0 + 1, h, mode);
-			Color c00 = pixels[ya * w + xa], c10 = pixels[ya * w + xb];
-			Color c01 = pixels[yb * w + xa], c11 = pixels[yb * w + xb];
+			Color c00 = pixel(xa, ya), c10 = pixel(xb, ya);
+			Color c01 = pixel(xa, yb), c11 = pixel(xb, yb);
 			return new Color(
 				Mix(c00.r, c10.r, c01.r, c11.r, fx, fy),
 				Mix(c00.g, c10.g, c01.g, c11.g, fx, fy),
@@ -168,27 +169,12 @@ namespace UnityEngine
 
 		public Color GetPixelBilinear(float u, float v)
 		{
-			if (_width == 0 || _height == 0) return new Color(0f, 0f, 0f, 0f);
-			float x = u * _width - 0.5f;
-			float y = v * _height - 0.5f;
-			int x0 = (int)Math.Floor(x);
-			int y0 = (int)Math.Floor(y);
-			float fx = x - x0;
-			float fy = y - y0;
-			Color c00 = GetPixel(x0, y0), c10 = GetPixel(x0 + 1, y0);
-			Color c01 = GetPixel(x0, y0 + 1), c11 = GetPixel(x0 + 1, y0 + 1);
-			Color bottom = new Color(c00.r + (c10.r - c00.r) * fx, c00.g + (c10.g - c00.g) * fx, c00.b + (c10.b - c00.b) * fx, c00.a + (c10.a - c00.a) * fx);
-			Color top = new Color(c01.r + (c11.r - c01.r) * fx, c01.g + (c11.g - c01.g) * fx, c01.b + (c11.b - c01.b) * fx, c01.a + (c11.a - c01.a) * fx);
-			return new Color(bottom.r + (top.r - bottom.r) * fy, bottom.g + (top.g - bottom.g) * fy, bottom.b + (top.b - bottom.b) * fy, bottom.a + (top.a - bottom.a) * fy);
+			return Bilinear(_width, _height, u, v, wrapMode, (x, y) => ToColor(_pixels[y * _width + x]));
 		}
 
 		internal override Color EngineSample(float u, float v)
 		{
-			var saved = wrapMode;
-			wrapMode = TextureWrapMode.Clamp;
-			var c = GetPixelBilinear(u, v);
-			wrapMode = saved;
-			return c;
+			return Bilinear(_width, _height, u, v, TextureWrapMode.Clamp, (x, y) => ToColor(_pixels[y * _width + x]));
 		}
 
 		public Color[] GetPixels() { return GetPixels(0); }
@@ -345,7 +331,7 @@ namespace UnityEngine
 		internal override Color EngineSample(float u, float v)
 		{
 			if (_pixels == null) return new Color(0f, 0f, 0f, 0f);
-			return Bilinear(_pixels, _width, _height, u, v, TextureWrapMode.Clamp);
+			return Bilinear(_width, _height, u, v, TextureWrapMode.Clamp, (x, y) => _pixels[y * _width + x]);
 		}
 
 		// Graphics.Blit: the source resampled into this target (a material's effect is not run).
