@@ -248,14 +248,18 @@ public class BitmapFont : ScriptableObject, ISerializeJSON
                         int id;
                         if( int.TryParse( __value, out id ) )
                         {
-                            if( id >= _characters.Length )
+                            if( id < 0 || id >= _characters.Length )
                             {
                                 Debug.LogWarning( "Found out of bounds character id: " + id );
-                                // This continue skips to the next field; the out-of-range id is
+                                // The rest of this line is skipped; the out-of-range id is
                                 // not stored.
-                                continue;
+                                return;
                             }
                             __current = _characters[ id ];
+                        }
+                        else
+                        {
+                            return;
                         }
                         break;
                     case "x":
@@ -659,7 +663,11 @@ public class BitmapFont : ScriptableObject, ISerializeJSON
 
                             // Layout stops early once a height limit is set and reached. Text
                             // after that point is dropped.
-                            if( __height != 0 && __currentY > __height ) break;
+                            if( __height != 0 && -__currentY > __height )
+                            {
+                                __currentWord.Reset();
+                                break;
+                            }
                         }
 
                         // Insert this word
@@ -690,11 +698,11 @@ public class BitmapFont : ScriptableObject, ISerializeJSON
                             InsertWord( __currentWord, __vertices, __colors, __uvs, __triangles,
                                                           __currentX, __currentY, ( __autoLineBreak ) ? __lineWidth : int.MaxValue, ref __bufferOffset );
                         __stringWidth = Mathf.Max( __stringWidth, __currentLineWidth );
-
-                        // A newline aligns the current line only if a word was just placed;
-                        // otherwise that line's vertices are aligned as part of the next line.
-                        AlignLine( __horizontalAlignment, __currentLineWidth, __lineWidth, __vertices, __currentVertexOffset );
                     }
+
+                    // A newline aligns the current line, including words placed before a trailing
+                    // space.
+                    AlignLine( __horizontalAlignment, __currentLineWidth, __lineWidth, __vertices, __currentVertexOffset );
 
                     // Forced to new line!
                     __currentVertexOffset = __vertices.Count;
