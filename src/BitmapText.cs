@@ -146,7 +146,7 @@ public class BitmapText : DebugMonoBehaviour, ValneZo.IColorable, IGameViewChang
 			_parameters = value;
 			// Changing parameters always re-formats and rebuilds the mesh, even when the new array
 			// equals the old one.
-			UpdateText(_formatText);
+			UpdateText(_formatText ?? _text);
 		}
 	}
 
