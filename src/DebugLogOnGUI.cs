@@ -105,7 +105,7 @@ public class OnGUIConsole : SingletonSpawnBehaviour<OnGUIConsole>
 		{
 			if (_logs.Count > 0)
 			{
-				if (GUI.Button(new Rect(0, 20, Screen.width, 20), "Clear"))
+				if (GUI.Button(new Rect(0, top, Screen.width, 20), "Clear"))
 				{
 					_logs.Clear();
 				}
@@ -170,7 +170,7 @@ public class OnGUIConsole : SingletonSpawnBehaviour<OnGUIConsole>
 		GUI.Label(new Rect(fieldWidth * fieldCounter++, 0, fieldWidth, 20), "TimeScale: " + Time.timeScale.ToString());
 		if (GUI.Button(new Rect(fieldWidth * fieldCounter, 0, fieldWidth, 20), "GC Collect"))
 			GC.Collect();
-		if (GUI.Button(new Rect(fieldWidth * fieldCounter++, 0, fieldWidth, 20), "Unload unused"))
+		if (GUI.Button(new Rect(fieldWidth * fieldCounter++, 20, fieldWidth, 20), "Unload unused"))
 			Resources.UnloadUnusedAssets();		
 		if (GUI.Button(new Rect(fieldWidth * fieldCounter, 0, fieldWidth, 20), "Delete perDataPath"))
 		{
