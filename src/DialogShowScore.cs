@@ -191,7 +191,7 @@ public class DialogShowScore : MonoBehaviour {
 
     private void Update() {
         // The back key acts like the exit button.
-        if (Input.GetKeyUp(KeyCode.Escape))
+        if (Input.GetKeyUp(KeyCode.Escape) && _content.activeSelf)
             OnExit();
     }
 }
