@@ -100,10 +100,10 @@ public class EventManager : SingletonMonoBehaviour<EventManager>
 					"&devicetype=" + WWW.EscapeURL(devicetype) + 
 					"&deviceinfo=" + WWW.EscapeURL(deviceinfo) + 
 
-					"&type=" + type + 
-					"&data1=" + data1 + 
-					"&data2=" + data2 + 
-					"&data3=" + data3 +
+					"&type=" + WWW.EscapeURL(type) + 
+					"&data1=" + WWW.EscapeURL(data1) + 
+					"&data2=" + WWW.EscapeURL(data2) + 
+					"&data3=" + WWW.EscapeURL(data3) +
 					"&time=" + time +
 					"&date=" + date;
 		}
@@ -363,6 +363,8 @@ public class EventManager : SingletonMonoBehaviour<EventManager>
 			else
 			{
 				Debug.LogError("ERRO - ReportEvent[" + f_currentEvent.ToString() + "]: Failed to submit event to GameService: " + result.ToString());
+				_pendingEvents.RemoveAt(0);
+				_pendingEvents.Add(f_currentEvent);
 			}
 		}
 		
