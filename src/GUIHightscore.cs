@@ -17,6 +17,8 @@ public class GUIHightscore : MonoBehaviour {
     [SerializeField]
     private GameObject _content;
 
+    private int _buildId;
+
 
 
     // Use this for initialization
@@ -38,6 +40,7 @@ public class GUIHightscore : MonoBehaviour {
         if (__show) {
             StartCoroutine(BuildList());
         } else {
+            ++_buildId;
             _list.Clear();
         }
     }
@@ -47,10 +50,15 @@ public class GUIHightscore : MonoBehaviour {
     /// end.
     /// </summary>
     private IEnumerator BuildList() {
+        int buildId = ++_buildId;
         ObjectContainer<BackendResult> container = new ObjectContainer<BackendResult>();
 
         // The toggle's down state chooses between friends only and all players.
         yield return Backend.Instance.GetHighScoreAsync(_btnOnlyFriends.down, container);
+
+        if (buildId != _buildId) {
+            yield break;
+        }
 
         BackendResult result = container.content;
 
