@@ -277,7 +277,7 @@ public static class GameService
 			int score = 0;
 			if (int.TryParse (parts[1], out score))
 			{
-				scores.Add(name, score);
+				scores[name] = score;
 			}
 		}
 		
@@ -447,10 +447,10 @@ public static class GameService
 					"&devicetype=" + WWW.EscapeURL(devicetype) + 
 					"&deviceinfo=" + WWW.EscapeURL(deviceinfo) + 
 
-					"&type=" + type + 
-					"&data1=" + data1 + 
-					"&data2=" + data2 + 
-					"&data3=" + data3;
+					"&type=" + WWW.EscapeURL(type) + 
+					"&data1=" + WWW.EscapeURL(data1) + 
+					"&data2=" + WWW.EscapeURL(data2) + 
+					"&data3=" + WWW.EscapeURL(data3);
 		}
 		
 		/// <summary>
