@@ -9,18 +9,23 @@ public class GameStage : MonoBehaviour
 
 	private bool isCompleted = false;
 
+	private bool isInitializing = false;
+
 	public bool IsCompleted { get { return isCompleted; } set { isCompleted = value; } }
 
 	public virtual void Awake()
 	{
 		
 		// Deactivates in Awake, so a stage left active in the scene still starts hidden.
-		DenitializeStage();
+		if (!isInitializing)
+			DenitializeStage();
 	}
 
 	public virtual void InitializeStage()
 	{
+		isInitializing = true;
 		gameObject.SetActive(true);
+		isInitializing = false;
     }
 
 	public virtual void DenitializeStage()
