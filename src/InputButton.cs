@@ -639,13 +639,13 @@ public class InputButton : DebugMonoBehaviour, ValneZo.IColorable, ValneZo.ISiza
 		}
 
 		//	colorable component (old)
-		if( tintImage && isHovering && _colorable != null )
+		else if( tintImage && isHovering && _colorable != null )
 		{
 			_colorable.color = imageClrHover;
 		}
 
 		//	colorable component (old)
-		if( tintImage && _colorable != null )
+		else if( tintImage && _colorable != null )
 		{
 			// With reverseTint set, a down button shows the up colour, and an up button shows the
 			// down colour.
