@@ -100,9 +100,9 @@ public class InputJoystick : MonoBehaviour, IInputDepth
 				// if we move the joystick to initial touch, we need to recalculate the screen area to drag in
 				if (moveToInitialTouch)
 				{
-					// With keepPos the center and area from the previous touch are reused and the
+					// With keepPos the center and area from the previous touch are reused once set and the
 					// background stays put.
-					if (!keepPos)
+					if (!keepPos || _joystickArea.width <= 0)
 					{
 						_centerPos = __event.pos;
 
