@@ -131,6 +131,7 @@ public class ListDragHandler : MonoBehaviour, IInputDepth
             {
                 InsertItem();
                 Stop();
+                return OnInput(data);
             }
 
             switch(evt)
