@@ -80,7 +80,7 @@ public static class LocaleRegistry
             Initialize();
 
             // Returns null when the current language is not registered, so callers must check.
-            if (_currentLanguageId != SystemLanguage.Unknown && _languages.ContainsKey(_currentLanguageId))
+            if (currentLanguageId != SystemLanguage.Unknown && _languages.ContainsKey(_currentLanguageId))
             {
                 return _languages[_currentLanguageId];
             }
