@@ -123,7 +123,7 @@ public class ProgressBehaviour : DebugMonoBehaviour {
         onStarted(this);
       }
     }
-    float progressDifference = Mathf.Abs(_progress - progress);
+    float progressDifference = Mathf.Abs(_progress - Mathf.Clamp01(progress));
     // Same value again returns before the timer restarts, so a running tween continues.
     if (progressDifference < float.Epsilon) {
       return;
@@ -224,7 +224,7 @@ public class ProgressBehaviour : DebugMonoBehaviour {
       target = Tween(target, tweenTime);
       euler.z = Tween(target, tweenTime);
       _transformToProgress.localEulerAngles = euler;
-      tweenedProgress = euler.z / cached.z;
+      tweenedProgress = (euler.z - cached.z) / (_isPositive ? 360 : -360);
     }
   }
 
