@@ -92,8 +92,7 @@ public static class ResourceLoader {
             // even if the file exists.
             if (Application.isPlaying) {
                 byte[] data = File.ReadAllBytes(downloadPath);
-                AssetBundleCreateRequest request = AssetBundle.CreateFromMemory(data);
-                var bundle = request.assetBundle;
+                var bundle = AssetBundle.CreateFromMemoryImmediate(data);
                 bundle.name = Path.GetFileName(downloadPath);
                 return bundle;
             }

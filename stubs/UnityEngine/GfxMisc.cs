@@ -107,25 +107,12 @@ namespace UnityEngine
 	// No bundle format is read: a bundle holds nothing, so every load gives null.
 	public sealed class AssetBundle : Object
 	{
-		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)
+		public static AssetBundle CreateFromMemoryImmediate(byte[] binary)
 		{
-			return new AssetBundleCreateRequest(new AssetBundle());
+			return new AssetBundle();
 		}
 
 		public Object Load(string name) { return null; }
-	}
-
-	public sealed class AssetBundleCreateRequest : YieldInstruction
-	{
-		readonly AssetBundle _bundle;
-
-		internal AssetBundleCreateRequest(AssetBundle bundle)
-		{
-			_bundle = bundle;
-		}
-
-		public AssetBundle assetBundle { get { return _bundle; } }
-		public bool isDone { get { return true; } }
 	}
 
 	public class TextAsset : Object
