@@ -196,6 +196,12 @@ public class ScoreManager : SingletonMonoBehaviour<ScoreManager>
 					//if the server doesnt accept the score we delete it here to not always stay stuck.
 					_pendingScores.RemoveAt(0);
 				}
+				else
+				{
+					// keep the score pending, but move it behind the others so they are attempted too
+					_pendingScores.RemoveAt(0);
+					_pendingScores.Add(currentScore);
+				}
 			}
 		}
 		
