@@ -214,9 +214,9 @@ public class ScreenFade : SingletonSpawnBehaviour<ScreenFade>
 	
 	public void FadeIn( ScreenFadeHandler __onCompleteHandler, float __delay = 0f, float time = FADE_TIME )
 	{
-		// A lock is pushed only when starting from fully clear, so calling FadeIn again while
+		// A lock is pushed only when none is held, so calling FadeIn again while
 		// fading or faded in does not stack locks.
-		if( State == FadeState.AllFadedOut ) 
+		if( _inputLocks == 0 ) 
 		{
 			InputController.PushLock();
 			_inputLocks++;
