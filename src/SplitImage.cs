@@ -619,11 +619,11 @@ public class SplitImage : SpriteSetMaterial, IColorable, IPivot, ISizable, ISpri
         Vector2 minOffset = _offsetMin;
         Vector2 maxOffset = _offsetMax;
 
-        // In inner-area mode the size measures only the middle, so the border offsets are added to
-        // reach the full sprite.
+        // In inner-area mode the size measures only the middle, so it is set to the span between
+        // offsetMin and offsetMax, which yields the full sprite.
         if (defineInnerArea)
         {
-            s += minOffset + maxOffset;
+            s = maxOffset - minOffset;
         }
 
         size = s;
