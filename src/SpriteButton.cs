@@ -372,6 +372,11 @@ public class SpriteButton : SpriteSetMaterial, ISizable, ISprite, IInputDepth
 						PropertyInfo __propertyInfo = __type.GetProperty(__member);
 						MethodInfo __methodInfo = __propertyInfo.GetSetMethod();
 						
+						if (__methodInfo == null)
+						{
+							continue;
+						}
+						
 						ParameterInfo[] __parameterInfo = __methodInfo.GetParameters();
 						
 						if (__parameterInfo.Length != 1)
@@ -457,6 +462,11 @@ public class SpriteButton : SpriteSetMaterial, ISizable, ISprite, IInputDepth
 						{
 							PropertyInfo __propertyInfo = __component.GetType().GetProperty(__member);
 							MethodInfo __methodInfo = __propertyInfo.GetSetMethod();
+							
+							if (__methodInfo == null)
+							{
+								continue;
+							}
 							
 							ParameterInfo[] __parameterInfo = __methodInfo.GetParameters();
 							
