@@ -273,7 +273,7 @@ public class SpriteCamera : SingletonMonoBehaviour<SpriteCamera>,
         }
 
 		public void UpdateAnchors() {
-			UpdateAnchors(screenSize, screenOffset);
+			UpdateAnchors(size, offset);
 		}
 
         private void UpdateAnchors(Vector2 cameraSize, Vector2 cameraOffset) {
@@ -328,7 +328,7 @@ public class SpriteCamera : SingletonMonoBehaviour<SpriteCamera>,
             anchor.transform.localRotation = Quaternion.identity;
             // The anchor takes its position from the current virtual screen size and the stored
             // offset.
-            anchor.UpdatePosition(screenSize, offset);
+            anchor.UpdatePosition(size, offset);
 
             GameObjectUtility.SetActive(anchor.gameObject, true);
             return anchor;
@@ -355,7 +355,7 @@ public class SpriteCamera : SingletonMonoBehaviour<SpriteCamera>,
             // reset possibly wrong alignment after parenting!
             ScreenAnchor[] anchors = child.GetComponentsInChildren<ScreenAnchor>(true);
             for(int i = 0; i < anchors.Length; i++) {
-                anchors[i].UpdatePosition(screenSize, offset);
+                anchors[i].UpdatePosition(size, offset);
             }
 
             FlexibleAnchor[] __anchors = gameObject.GetComponentsInChildren<FlexibleAnchor>(true);
@@ -528,7 +528,6 @@ public class SpriteCamera : SingletonMonoBehaviour<SpriteCamera>,
             // a ScreenSpaceCameras might be available, therefore we use the main camera for conversion
             if (Camera.main != null) {
                 position = Camera.main.WorldToViewportPoint(position);
-                position = PlayerInfo.ScreenToVirtual(position);
             }
             
             return position;
@@ -703,14 +702,20 @@ public class SpriteCamera : SingletonMonoBehaviour<SpriteCamera>,
 
             float ratio = (float)Screen.height / (float)Screen.width;
             // The height keeps the screen aspect at the requested width. For example, a 960x640
-            // screen with width 480 gives ratio 0.667 and height 320.
+            // screen with width 480 gives ratio 0.667 and height 320. If that height does not fit,
+            // the requested height is used and the width keeps the screen aspect instead.
             int ratioHeight = Mathf.FloorToInt(textureSize.x * ratio);
+            int ratioWidth = textureSize.x;
+            if (ratioHeight > textureSize.y) {
+                ratioHeight = textureSize.y;
+                ratioWidth = Mathf.FloorToInt(textureSize.y / ratio);
+            }
 
             Debug.Log("Ratio: " + ratio + " ratioHeight: " + ratioHeight);
 
             // create a new RenderTexture with the ratio of the current device dimensions
-			Debug.Log("Creating downscaled render texture with size: " + textureSize.x + "x" + ratioHeight);
-            RenderTexture downScaledTexture = new RenderTexture(textureSize.x, ratioHeight, 0, RenderTextureFormat.ARGB32);
+			Debug.Log("Creating downscaled render texture with size: " + ratioWidth + "x" + ratioHeight);
+            RenderTexture downScaledTexture = new RenderTexture(ratioWidth, ratioHeight, 0, RenderTextureFormat.ARGB32);
             downScaledTexture.name = "CaptureScreenShot downscale";
             #endregion
 
@@ -727,9 +732,10 @@ public class SpriteCamera : SingletonMonoBehaviour<SpriteCamera>,
             old = RenderTexture.active;
             RenderTexture.active = downScaledTexture;
 
-            // The image is centred vertically. For example, a target 480 high with an image 320
-            // high leaves an 80-pixel transparent band above and below.
+            // The image is centred. For example, a target 480 high with an image 320 high leaves an
+            // 80-pixel transparent band above and below.
             int y = (textureSize.y - ratioHeight) / 2;
+            int x = (textureSize.x - ratioWidth) / 2;
 
             Color32[] color32s = new Color32[textureSize.x * textureSize.y];
             for (int i = 0; i < color32s.Length; i++)
@@ -738,9 +744,9 @@ public class SpriteCamera : SingletonMonoBehaviour<SpriteCamera>,
             }
             texture.SetPixels32(color32s);
 
-			Debug.Log("Reading pixels into " + textureSize.x + "x" + ratioHeight + " at " + 0 + "x" + y);
-            // Reads the whole downscaled target into the texture, starting at row y.
-            texture.ReadPixels(new Rect(0, 0, textureSize.x, ratioHeight), 0, y);
+			Debug.Log("Reading pixels into " + ratioWidth + "x" + ratioHeight + " at " + x + "x" + y);
+            // Reads the whole downscaled target into the texture, starting at column x and row y.
+            texture.ReadPixels(new Rect(0, 0, ratioWidth, ratioHeight), x, y);
             texture.Apply(false);
 
             RenderTexture.active = old;
