@@ -656,13 +656,15 @@ public class SpriteImage : SpriteSetMaterial, IColorable, IPivot, ISizable, ISpr
                         _spriteRect.yMax = bottomPixel + offset.y;
                     }
 
-                    // In half-size mode only the right and bottom edges and the offset are halved.
-                    // The left and top padding keep full size.
+                    // In half-size mode all four edges and the offset are halved.
+                    // The padding is halved along with the size.
                     if (downScaleLowRes)
                     {
                         SpriteCamera spriteCamera = SpriteCamera.Instance;
                         if (spriteCamera != null && spriteCamera.isLowResolution)
                         {
+                            leftPixel *= 0.5f;
+                            topPixel *= 0.5f;
                             rightPixel *= 0.5f;
                             bottomPixel *= 0.5f;
 
