@@ -320,7 +320,7 @@ public class SpriteList : StretchableBehaviour, IColorable, IGameViewChanged
                 var item = items[i];
 
                 // Entries that were already destroyed are skipped so they are not destroyed twice.
-                if (item.gameObject != null)
+                if (item != null)
                 {
                     Destroy(item.gameObject);
                 }
@@ -634,14 +634,15 @@ public class SpriteList : StretchableBehaviour, IColorable, IGameViewChanged
         scrollingContainer.containerMaxPos = CalculateMaxPos(spawnPosition, totalSize);
 
         // When a centred horizontal list is narrower than the view, the container is placed midway
-        // between the limits. For example, with minimum x -50 and maximum 30, it is placed at (50
-        // + 30) / 2 = 40.
-        if (_spawnHorizontalDirection == HorizontalDirection.Center)
+        // between the limits. For example, with minimum x -50 and maximum 30, it is placed at (-50
+        // + 30) / 2 = -10.
+        if (_direction == ScrollingContainer.ScrollDirection.Horizontal &&
+            _spawnHorizontalDirection == HorizontalDirection.Center)
         {
             if (totalSize.x < size.x)
             {
                 var containerPosition = new Vector2(
-                    (Mathf.Abs(scrollingContainer.containerMinPos.x) + scrollingContainer.containerMaxPos.x) / 2f,
+                    (scrollingContainer.containerMinPos.x + scrollingContainer.containerMaxPos.x) / 2f,
                     scrollingContainer.containerMinPos.y);
 
                 scrollingContainer.PositionContainer(containerPosition);
