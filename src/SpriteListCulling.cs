@@ -17,6 +17,7 @@ public class SpriteListCulling : MonoBehaviour {
 
     public void Awake()
     {
+        cullingLayer = Support.LayerMaskToLayer(_cullingLayer);
         if (_multiList != null) {
             // Removing before adding keeps a handler from being registered twice if Awake runs
             // again on the same instance.
@@ -38,8 +39,8 @@ public class SpriteListCulling : MonoBehaviour {
     }
 
     public void Start() {
-        // The culling layer is resolved in Start rather than Awake, so items added before Start
-        // are compared against layer 0 in TryToCullItem.
+        // The culling layer is also resolved in Awake, so items added before Start are compared
+        // against it in TryToCullItem.
         cullingLayer = Support.LayerMaskToLayer(_cullingLayer);
         // Registering the culling layer as valid keeps items already moved onto it eligible for
         // culling on later scrolls.
@@ -57,7 +58,7 @@ public class SpriteListCulling : MonoBehaviour {
 
     void OnMultiItemAdded(ScrollingContainerInstance container, Transform item, bool isCurrent) {
         if (isCurrent) {
-            TryToCullItem(item);
+            OnItemAdded(item);
         }
     }
 
