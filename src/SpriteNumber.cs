@@ -525,6 +525,7 @@ public class SpriteNumber : SpriteSetMaterial
 
             _mesh.vertices = _vertices;
             _mesh.uv = _uvs;
+            _mesh.colors = _colors;
             _mesh.triangles = tris;
         }
 
