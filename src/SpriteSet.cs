@@ -236,11 +236,11 @@ public class SpriteSet : UnityEngine.ScriptableObject
 
     public bool ContainsTexture(UnityEngine.Texture tex)
     {
-        return tex == _translucentMaterial.mainTexture ||
-               tex == _translucentMaterialLowRes.mainTexture ||
-               tex == _opaqueMaterial.mainTexture ||
-               tex == _opaqueMaterialLowRes.mainTexture ||
-               tex == _saturationMaterial.mainTexture ||
-               tex == _saturationMaterialLowRes.mainTexture;
+        return (_translucentMaterial != null && tex == _translucentMaterial.mainTexture) ||
+               (_translucentMaterialLowRes != null && tex == _translucentMaterialLowRes.mainTexture) ||
+               (_opaqueMaterial != null && tex == _opaqueMaterial.mainTexture) ||
+               (_opaqueMaterialLowRes != null && tex == _opaqueMaterialLowRes.mainTexture) ||
+               (_saturationMaterial != null && tex == _saturationMaterial.mainTexture) ||
+               (_saturationMaterialLowRes != null && tex == _saturationMaterialLowRes.mainTexture);
     }
 }
