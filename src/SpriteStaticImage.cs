@@ -421,8 +421,10 @@ public class SpriteStaticImage : SpriteSetMaterial {
         float v0y = __spr.padding.y;
         float v1y = v0y + __spr.pixelSize.y;
 
-        // Halves only the far edges and the alignment shift. The padding offset is left unscaled.
+        // Halves both edges and the alignment shift.
         if ( downScaleLowRes && cam != null && cam.isLowResolution ) {
+            v0x *= 0.5f;
+            v0y *= 0.5f;
             v1x *= 0.5f;
             v1y *= 0.5f;
             yShift *= 0.5f;
@@ -455,18 +457,19 @@ public class SpriteStaticImage : SpriteSetMaterial {
     /// </summary>
     void UpdateMeshData() {
         // sort deformed sprites by z component
-        Array.Sort( _deformedSprites );
+        DeformedSprite[] sorted = (DeformedSprite[])_deformedSprites.Clone();
+        Array.Sort( sorted );
 
-        for ( int i = 0; i < _deformedSprites.Length; ++i ) {
-            _vertices[ i * 4 + 0 ] = _deformedSprites[ i ].v0;
-            _vertices[ i * 4 + 1 ] = _deformedSprites[ i ].v1;
-            _vertices[ i * 4 + 2 ] = _deformedSprites[ i ].v2;
-            _vertices[ i * 4 + 3 ] = _deformedSprites[ i ].v3;
+        for ( int i = 0; i < sorted.Length; ++i ) {
+            _vertices[ i * 4 + 0 ] = sorted[ i ].v0;
+            _vertices[ i * 4 + 1 ] = sorted[ i ].v1;
+            _vertices[ i * 4 + 2 ] = sorted[ i ].v2;
+            _vertices[ i * 4 + 3 ] = sorted[ i ].v3;
 
-            _uvs[ i * 4 + 0 ] = _deformedSprites[ i ].uv0;
-            _uvs[ i * 4 + 1 ] = _deformedSprites[ i ].uv1;
-            _uvs[ i * 4 + 2 ] = _deformedSprites[ i ].uv2;
-            _uvs[ i * 4 + 3 ] = _deformedSprites[ i ].uv3;
+            _uvs[ i * 4 + 0 ] = sorted[ i ].uv0;
+            _uvs[ i * 4 + 1 ] = sorted[ i ].uv1;
+            _uvs[ i * 4 + 2 ] = sorted[ i ].uv2;
+            _uvs[ i * 4 + 3 ] = sorted[ i ].uv3;
         }
     }
 
