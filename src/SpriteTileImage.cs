@@ -263,9 +263,11 @@ public class SpriteTileImage : SpriteSetMaterial, IColorable, IPivot, ISizable, 
 
 		if (_mesh != null)
 		{
-			// A mesh kept on the component is discarded at startup and rebuilt, so a duplicated
-			// object does not share its mesh with the original.
-			Destroy(_mesh);
+			// A mesh kept on the component is released at startup and rebuilt, so a duplicated
+			// object does not share its mesh with the original. It is destroyed only when no other
+			// tile image still uses it.
+			if (Validate())
+				Destroy(_mesh);
 			_mesh = null;
 		}
 		Setup();
