@@ -83,8 +83,8 @@ public class SubRectCamera : MonoBehaviour, IGameViewChanged
 		// Anchor position in the sprite camera's local space, so the offset is relative to it.
 		Vector3 pos = scam.transform.InverseTransformPoint(anchor.transform.position);
 
-		float x = pos.x + xoffset;
-		float y = pos.y + yoffset;
+		float x = pos.x + size.x * 0.5f + xoffset;
+		float y = pos.y + size.y * 0.5f + yoffset;
 		
 		// Resets any custom projection so it follows the new rect.
 		camera.ResetProjectionMatrix();
