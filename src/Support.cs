@@ -493,12 +493,12 @@ public struct Support
 
     public static string QuaternionToString(Quaternion __quaternion)
     {
-        return __quaternion.x + " " + __quaternion.y + " " + __quaternion.z + " " + __quaternion.w;
+        return __quaternion.x.ToString(CultureInfo.InvariantCulture) + " " + __quaternion.y.ToString(CultureInfo.InvariantCulture) + " " + __quaternion.z.ToString(CultureInfo.InvariantCulture) + " " + __quaternion.w.ToString(CultureInfo.InvariantCulture);
     }
 
     public static string QuaternionToString(Quaternion __quaternion, int __decimals)
     {
-        return __quaternion.x.ToString("F" + __decimals) + " " + __quaternion.y.ToString("F" + __decimals) + " " + __quaternion.z.ToString("F" + __decimals) + " " + __quaternion.w.ToString("F" + __decimals);
+        return __quaternion.x.ToString("F" + __decimals, CultureInfo.InvariantCulture) + " " + __quaternion.y.ToString("F" + __decimals, CultureInfo.InvariantCulture) + " " + __quaternion.z.ToString("F" + __decimals, CultureInfo.InvariantCulture) + " " + __quaternion.w.ToString("F" + __decimals, CultureInfo.InvariantCulture);
     }
 
     public static string DateTimeToString(System.DateTime dateTime)
@@ -515,27 +515,27 @@ public struct Support
 
     public static string ColorToString(Color __color, int __decimals)
     {
-        return __color.r.ToString("F" + __decimals) + " " + __color.g.ToString("F" + __decimals) + " " + __color.b.ToString("F" + __decimals) + " " + __color.a.ToString("F" + __decimals);
+        return __color.r.ToString("F" + __decimals, CultureInfo.InvariantCulture) + " " + __color.g.ToString("F" + __decimals, CultureInfo.InvariantCulture) + " " + __color.b.ToString("F" + __decimals, CultureInfo.InvariantCulture) + " " + __color.a.ToString("F" + __decimals, CultureInfo.InvariantCulture);
     }
 
     public static string Vector3ToString(Vector3 __vector)
     {
-        return __vector.x + " " + __vector.y + " " + __vector.z;
+        return __vector.x.ToString(CultureInfo.InvariantCulture) + " " + __vector.y.ToString(CultureInfo.InvariantCulture) + " " + __vector.z.ToString(CultureInfo.InvariantCulture);
     }
 
     public static string Vector3ToString(Vector3 __vector, int __decimals)
     {
-        return __vector.x.ToString("F" + __decimals) + " " + __vector.y.ToString("F" + __decimals) + " " + __vector.z.ToString("F" + __decimals);
+        return __vector.x.ToString("F" + __decimals, CultureInfo.InvariantCulture) + " " + __vector.y.ToString("F" + __decimals, CultureInfo.InvariantCulture) + " " + __vector.z.ToString("F" + __decimals, CultureInfo.InvariantCulture);
     }
 
     public static string Vector2ToString(Vector2 __vector)
     {
-        return __vector.x + " " + __vector.y;
+        return __vector.x.ToString(CultureInfo.InvariantCulture) + " " + __vector.y.ToString(CultureInfo.InvariantCulture);
     }
 
     public static string Vector2ToString(Vector2 __vector, int __decimals)
     {
-        return __vector.x.ToString("F" + __decimals) + " " + __vector.y.ToString("F" + __decimals);
+        return __vector.x.ToString("F" + __decimals, CultureInfo.InvariantCulture) + " " + __vector.y.ToString("F" + __decimals, CultureInfo.InvariantCulture);
     }
 
     public static void Relax(Transform[] __transforms, float __minDistance, int __iterations)
@@ -628,10 +628,11 @@ public struct Support
                 Ray ray = new Ray(rayStart, Vector3.down);
                 RaycastHit hit;
 
-                Physics.Raycast(ray, out hit, 300.0f);
-
-                rayStart.y = hit.point.y;
-                __transforms[index1].position = rayStart;
+                if (Physics.Raycast(ray, out hit, 300.0f))
+                {
+                    rayStart.y = hit.point.y;
+                    __transforms[index1].position = rayStart;
+                }
             }
         }
     }
@@ -1105,12 +1106,12 @@ public struct Support
         }
 
         // Check if the intersection resides within both line segments
-        if (tp < 0.0f || tp > 1.0f)
+        if (!(tp >= 0.0f && tp <= 1.0f))
         {
             return false;
         }
 
-        if (tu < 0.0f || tu > 1.0f)
+        if (!(tu >= 0.0f && tu <= 1.0f))
         {
             return false;
         }
