@@ -98,6 +98,8 @@ public class TextureUtils
 		{
 			// No change
 			newBuffer = sourceBuffer;
+			newWidth = originalWidth;
+			newHeight = originalHeight;
 		}
 		
 		Texture2D r = new Texture2D( newWidth, newHeight );
