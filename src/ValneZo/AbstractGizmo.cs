@@ -256,7 +256,7 @@ namespace ValneZo
             }
 
             // When a Close has taken over, the handler is not told that opening finished.
-            if (!isClosing)
+            if (isOpening)
             {
                 EndOpening(gizmoHandler);
             }
