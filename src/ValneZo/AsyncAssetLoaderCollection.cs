@@ -124,12 +124,12 @@ namespace ValneZo
 		}
 
 		/// <summary>
-		/// The second clause repeats the isDone test, so this is true exactly when isDone is.
+		/// True when every loader is done and each one reports success.
 		/// </summary>
 		public bool isSuccess {
 			get {
 				return	isDone && 
-						_assetLoaders.All( (alr) => alr.isDone );
+						_assetLoaders.All( (alr) => alr.isSuccess );
 			}
 		}
 		
