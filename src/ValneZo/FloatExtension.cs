@@ -15,10 +15,9 @@ namespace ValneZo {
                 return start;
             }
 
-            // Steps by end, not by end - start, so this matches a range width only when start is
-            // 0: 2.5 wraps to 0.5 with the default 0..1.
-            for (; value > end; value -= end) ;
-            for (; value < start; value += end) ;
+            // Steps by the range width end - start: 2.5 wraps to 0.5 with the default 0..1.
+            for (; value > end; value -= end - start) ;
+            for (; value < start; value += end - start) ;
 
             return value;
         }
