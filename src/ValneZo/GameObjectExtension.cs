@@ -30,8 +30,8 @@ namespace ValneZo {
 
         public static T[] GetInterfaceComponentsInParents<T>(this GameObject gameobject) where T : class {
             var list2 = gameobject.GetComponentsInParents<MonoBehaviour>();
-            // Cast throws if any parent MonoBehaviour does not implement T.
-            return list2.Cast<T>().ToArray();
+            // Parent MonoBehaviours that do not implement T are skipped.
+            return list2.OfType<T>().ToArray();
         }
 
         public static T GetInterfaceComponentInParents<T>(this GameObject gameobject) where T : class {
