@@ -112,9 +112,9 @@ namespace ValneZo
             Stopwatch sw = Stopwatch.StartNew();
             while (!p.isDone)
             {
-                // Elapsed.Seconds is the whole-second part, so with timeOutSeconds = 2 a wait only
-                // times out once 3 seconds have passed.
-                if(sw.Elapsed.Seconds > timeOutSeconds)
+                // Elapsed.TotalSeconds is the full elapsed time, so with timeOutSeconds = 2 a wait
+                // times out once 2 seconds have passed.
+                if(sw.Elapsed.TotalSeconds > timeOutSeconds)
                 {
                     retryCount--;
                     if(retryCount > 0)
@@ -131,8 +131,8 @@ namespace ValneZo
 
             sw.Stop();
 
-            // After the final timeout this returns isDone, which is normally false.
-            return p.isDone;
+            // Succeeds only when the ping finished with a reply; a negative time means no reply.
+            return p.isDone && p.time >= 0;
         }
 
         static bool IsAlreadyUnableToReach(string addressToReach, float currentTime)

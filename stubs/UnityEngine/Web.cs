@@ -237,6 +237,8 @@ namespace UnityEngine
 
 		public bool isDone { get { return _done; } }
 
+		public int time { get { return _time; } }
+
 		void Send(string address)
 		{
 			try
