@@ -27,7 +27,7 @@ namespace ValneZo.OverlayMenu
             if(__key == KeyCode.Backspace)
             {
                 // Backspace on empty text changes nothing and does not call the action.
-                if (text.Length > 0)
+                if (!string.IsNullOrEmpty(text))
                 {
                     text = text.Substring(0, text.Length - 1);
                     if (action != null)
