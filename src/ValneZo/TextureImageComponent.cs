@@ -19,6 +19,7 @@ namespace ValneZo
 		
 		private 			Color[] 				_colors;
 		private 			float 					_saturation;
+		private 			Mesh 					_createdMesh;
 
 		public Transform transform { get { return _transform; } set { _transform = value; } }
 		
@@ -121,7 +122,7 @@ namespace ValneZo
 			UpdateTexture( texture, ( texture != null ) ? texture.GetSize() : Vector2.zero );
 		}
 		/// <summary>
-		/// Builds a new quad sized to the texture each call; the previous mesh is replaced but not
+		/// Builds a new quad sized to the texture each call; the quad built by the previous call is
 		/// destroyed here.
 		/// </summary>
 		public void UpdateTexture( Texture2D texture, Vector2 textureSize )
@@ -132,6 +133,10 @@ namespace ValneZo
 			{
 				_meshRenderer.material.shader = _shader;
 				
+				if( _createdMesh != null )
+				{
+					Object.Destroy( _createdMesh );
+				}
 				if( _stretchToFit )
 				{
 					mesh = MeshUtility.CreateCenteredScaledMesh( size, textureSize, "TextureComponent " + _meshFilter.name );
@@ -140,6 +145,7 @@ namespace ValneZo
 				{
 					mesh = MeshUtility.CreateCenteredClippedMesh( size, textureSize, "TextureComponent " + _meshFilter.name );
 				}
+				_createdMesh = mesh;
 				// Color and saturation live on the mesh and material, so they are reapplied after
 				// the mesh is rebuilt.
 				SetColor( _color );
