@@ -881,12 +881,12 @@ namespace ValneZo
 
 		public static void BerpRotation(this Transform transform, Quaternion positionFrom, Quaternion rotationTo, float time)
 		{
-			transform.rotation = Quaternion.Euler(Math.Vector3Coserp(positionFrom.eulerAngles, rotationTo.eulerAngles, time));
+			transform.rotation = Quaternion.Euler(Math.Vector3Berp(positionFrom.eulerAngles, rotationTo.eulerAngles, time));
 		}
 
 		public static void BerpRotation(this Transform transform, Vector3 positionFrom, Vector3 rotationTo, float time)
 		{
-			transform.rotation = Quaternion.Euler(Math.Vector3Coserp(positionFrom, rotationTo, time));
+			transform.rotation = Quaternion.Euler(Math.Vector3Berp(positionFrom, rotationTo, time));
 		}
 
 		public static void ClerpPosition(this Transform transform, Vector3 positionFrom, Vector3 positionTo, float time)
