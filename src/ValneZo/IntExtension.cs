@@ -52,7 +52,7 @@ namespace ValneZo {
         }
 
         /// <summary>
-        /// Steps by end, so this is a true modulo only when start is 0; unlike the float version,
+        /// Steps by the range width end - start; unlike the float version,
         /// end is excluded: 7.Wrap(0, 3) gives 1.
         /// </summary>
         public static int Wrap(this int value, int start = 0, int end = 1) {
@@ -60,8 +60,8 @@ namespace ValneZo {
                 return start;
             }
 
-            for (; value >= end; value -= end) ;
-            for (; value < start; value += end) ;
+            for (; value >= end; value -= end - start) ;
+            for (; value < start; value += end - start) ;
 
             return value;
         }
