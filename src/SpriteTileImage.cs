@@ -533,9 +533,8 @@ public class SpriteTileImage : SpriteSetMaterial, IColorable, IPivot, ISizable, 
 			var spriteCamera = SpriteCamera.Instance;
 			if (spriteCamera != null && spriteCamera.isLowResolution)
 			{
-				// On a low-resolution screen with downscaling, the far edge is halved and the
-				// padding is kept.
-				return new Vector2(padding, (padding + pixelSize) * 0.5f);
+				// On a low-resolution screen with downscaling, both edges are halved.
+				return new Vector2(padding * 0.5f, (padding + pixelSize) * 0.5f);
 			}
 		}
 		return new Vector2(padding, padding + pixelSize);
