@@ -12,19 +12,23 @@ public class CrossCountrySnowBall : MonoBehaviour
 	private Vector3 restLocalPosition;
 	private Vector3 startPosition;
 	private float timer;
+	private bool isThrowing = false;
 
 	private void Awake()
 	{
 		restLocalPosition = transform.localPosition;
-		gameObject.SetActive(false);
+		if (!isThrowing)
+			gameObject.SetActive(false);
 	}
 
 	public void Throw()
 	{
+		isThrowing = true;
+		gameObject.SetActive(true);
+		isThrowing = false;
 		transform.localPosition = restLocalPosition;
 		startPosition = transform.position;
 		timer = 0f;
-		gameObject.SetActive(true);
 	}
 
 	private void Update()
