@@ -167,6 +167,13 @@ public class ScoreTests : HostTest
 		Program.Execute("tap HighscoreExit");
 		Assert.True(closed);
 		Assert.Null(GameObject.Find("DIALOG_Highscore(Clone)"));
+
+		// Friends only chosen before the list of all players has come: only the friends' rows are shown.
+		DialogHigscore.Create(() => { });
+		Program.Execute("tap HighscoreFriends");
+		Assert.True(Until(() => _server.Requests.Count(r => r.Contains("score.php")) == 4));
+		Until(() => false, 1f);
+		Assert.Equal(new[] { "1 Kari 900", "2 Player 100 300" }, Rows());
 	}
 
 	static string[] Rows()
@@ -218,6 +225,13 @@ public class ScoreTests : HostTest
 		Assert.False(LgWebView.Instance.IsOpen);
 		Assert.Null(GameObject.Find("DIALOG_Webview(Clone)"));
 		Assert.NotNull(GameObject.Find("ShowScoreContent"));
+
+		// The back key over the web view closes only the web view, not the score dialog under it.
+		Program.Execute("tap ShowScoreInfo");
+		Program.Execute("key Escape");
+		Assert.False(LgWebView.Instance.IsOpen);
+		Assert.NotNull(GameObject.Find("ShowScoreContent"));
+		Assert.Equal("CommandInterfaceMenu", Application.loadedLevelName);
 	}
 
 	[Fact]
