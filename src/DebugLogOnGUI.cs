@@ -69,7 +69,7 @@ public class OnGUIConsole : SingletonSpawnBehaviour<OnGUIConsole>
 	/// Static, so fold state survives a new instance. A type with no entry reads as false, which
 	/// means folded.
 	/// </summary>
-	static Dictionary<Type, bool> _isFolded = new Dictionary<Type, bool>();
+	static Dictionary<Type, bool> _isExpanded = new Dictionary<Type, bool>();
 	
 	public void OnGUI() 
 	{
@@ -231,13 +231,13 @@ public class OnGUIConsole : SingletonSpawnBehaviour<OnGUIConsole>
 	/// </summary>
 	static int DrawSize<T>(string id, int top, Action<T, int, float> listItem) where T : UnityEngine.Object
 	{
-		var rta = Resources.FindObjectsOfTypeAll(typeof(T)) as T[];
+		var objects = Resources.FindObjectsOfTypeAll(typeof(T)) as T[];
 		float size = 0f;
 		float maxSize = 0f;
 		
-		for (int i = 0, l = rta.Length; i < l; ++i)
+		for (int i = 0, l = objects.Length; i < l; ++i)
 		{
-			var t = rta[i];
+			var t = objects[i];
 			float s = Profiler.GetRuntimeMemorySize(t);
 			if (s > maxSize)
 			{
@@ -245,26 +245,26 @@ public class OnGUIConsole : SingletonSpawnBehaviour<OnGUIConsole>
 			}
 			size += s;
 		}
-		bool isFolded;
-		_isFolded.TryGetValue(typeof(T), out isFolded);
-		// The new toggle value is stored, but this frame still draws with the old isFolded. A
+		bool isExpanded;
+		_isExpanded.TryGetValue(typeof(T), out isExpanded);
+		// The new toggle value is stored, but this frame still draws with the old isExpanded. A
 		// change shows on the next frame.
-		_isFolded[typeof(T)] = GUI.Toggle(new Rect(0, top, 256, 20), isFolded, id + ": " + size / 1048576f + "mb");
+		_isExpanded[typeof(T)] = GUI.Toggle(new Rect(0, top, 256, 20), isExpanded, id + ": " + size / 1048576f + "mb");
 		top += 20;
 	
-		if (isFolded && rta.Length > 0)
+		if (isExpanded && objects.Length > 0)
 		{
-			GUI.Box(new Rect(0, top, 256, 20 * rta.Length), string.Empty);
+			GUI.Box(new Rect(0, top, 256, 20 * objects.Length), string.Empty);
 			
 			var oldColor = GUI.color;
 			AnimationCurve colorCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(maxSize, 1f));
 			
 			// Sorts descending by size, querying the profiler again for each comparison.
-			Array.Sort(rta, (x, y) => Profiler.GetRuntimeMemorySize(y).CompareTo(Profiler.GetRuntimeMemorySize(x)));
+			Array.Sort(objects, (x, y) => Profiler.GetRuntimeMemorySize(y).CompareTo(Profiler.GetRuntimeMemorySize(x)));
 			
-			for (int i = 0, l = rta.Length; i < l; ++i)
+			for (int i = 0, l = objects.Length; i < l; ++i)
 			{
-				var t = rta[i];
+				var t = objects[i];
 				float s = Profiler.GetRuntimeMemorySize(t);
 
 				GUI.color = Color.Lerp(Color.green, Color.red, colorCurve.Evaluate(s));

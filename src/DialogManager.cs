@@ -7,7 +7,7 @@ public class DialogManager : MonoBehaviour {
     private static int _windowCounter = 0;
     private static float _currentDepth;
 
-    public static float currentPepth { get { return _currentDepth; } }
+    public static float currentDepth { get { return _currentDepth; } }
     public static int windowCounter { get { return _windowCounter; } }
 
     public static Vector3 GetWindowDepth(Transform __transform) {

@@ -15,8 +15,8 @@ public class GameHUD : SingletonMonoBehaviour<GameHUD>
     /// checks for null.
     /// </summary>
     public static float speed { get { return Instance._speed; } set { Instance._speed = value; } }
-    public static bool bntrossCountryLDown { get { return Instance._btnCrossCountryL.down; } }
-    public static bool bntrossCountryRDown { get { return Instance._btnCrossCountryR.down; } }
+    public static bool btnCrossCountryLDown { get { return Instance._btnCrossCountryL.down; } }
+    public static bool btnCrossCountryRDown { get { return Instance._btnCrossCountryR.down; } }
 
     #endregion
 
@@ -87,24 +87,24 @@ public class GameHUD : SingletonMonoBehaviour<GameHUD>
             Instance._tutorialTT.SetActive(false);
             // Pushes the idle timer far ahead so the 5 second reappear check in Update cannot fire
             // until the timer is reset.
-            Instance._waitingForSwipeInputIimer = Time.timeSinceLevelLoad + 60000;
+            Instance._waitingForSwipeInputTimer = Time.timeSinceLevelLoad + 60000;
         }
     }
     [SerializeField] private TutorialCrossContry _tutorialCC;
     [SerializeField] private Color _progressWarning = Color.red;
     [SerializeField] private Color _progressOk = Color.green;
     private int _ccSuccessfullCounter = 0;
-    private float _waitingForTouchInputIimer = 0f;
+    private float _waitingForTouchInputTimer = 0f;
     private bool _tutorialCCActive = true;
 
     [SerializeField] private GameObject _tutorialTT;
     private int _ttSuccessfullCounter = 0;
-    private float _waitingForSwipeInputIimer = 0f;
+    private float _waitingForSwipeInputTimer = 0f;
     private bool _tutorialTTActive = true;
 
     [SerializeField] private GameObject _tutorialSnowball;
     private int _tutorialSnowballSuccessfullCounter = 0;
-    private float _waitingForsnowballTapInputIimer = 0f;
+    private float _waitingForSnowballTapInputTimer = 0f;
     private bool _tutorialSnowballActive = true;
     #endregion
 
@@ -224,7 +224,7 @@ public class GameHUD : SingletonMonoBehaviour<GameHUD>
         // Any gesture counts as the player having learned the swipe, so the twin-tip hint is
         // disabled and stays down.
         Instance._tutorialTTActive = false;
-        Instance._waitingForSwipeInputIimer = Time.timeSinceLevelLoad + 60000;
+        Instance._waitingForSwipeInputTimer = Time.timeSinceLevelLoad + 60000;
 
         ShowTutorialTwinTip(false);
 
@@ -275,7 +275,7 @@ public class GameHUD : SingletonMonoBehaviour<GameHUD>
         _ccSuccessfullCounter = 0;
 
         _tutorialTT.SetActive(false);
-        _waitingForSwipeInputIimer = 0f;
+        _waitingForSwipeInputTimer = 0f;
 
         // The added-score popup is parked at time 0 with speed 0 until UpdateScore runs it.
         _numAddScore.animation[_numAddScore.animation.clip.name].time = 0;
@@ -415,13 +415,13 @@ public class GameHUD : SingletonMonoBehaviour<GameHUD>
         if (_currentHud == HUD.TwinTip)
         {
             // Zero means the idle timer has not started; it starts on the first twin-tip frame.
-            if (_waitingForSwipeInputIimer == 0f)
+            if (_waitingForSwipeInputTimer == 0f)
             {
-                _waitingForSwipeInputIimer = Time.timeSinceLevelLoad;
+                _waitingForSwipeInputTimer = Time.timeSinceLevelLoad;
             }
 
             // After 5 seconds with no gesture the twin-tip hint is enabled again and shown.
-            if (_tutorialTTActive == false && (_waitingForSwipeInputIimer + 5f) < Time.timeSinceLevelLoad)
+            if (_tutorialTTActive == false && (_waitingForSwipeInputTimer + 5f) < Time.timeSinceLevelLoad)
             {
                 _tutorialTTActive = true;
                 ShowTutorialTwinTip(_tutorialTTActive);
@@ -459,7 +459,7 @@ public class GameHUD : SingletonMonoBehaviour<GameHUD>
 
             // No touch for more than 5 seconds re-enables the cross-country hints and restarts the
             // success count.
-            if (_waitingForTouchInputIimer + 5f < Time.timeSinceLevelLoad)
+            if (_waitingForTouchInputTimer + 5f < Time.timeSinceLevelLoad)
             {
                 _ccSuccessfullCounter = 0;
                 _tutorialCCActive = true;
@@ -478,7 +478,7 @@ public class GameHUD : SingletonMonoBehaviour<GameHUD>
             //'Left' button pressed?
             if (_btnCrossCountryL.down)
             {
-                _waitingForTouchInputIimer = Time.timeSinceLevelLoad;
+                _waitingForTouchInputTimer = Time.timeSinceLevelLoad;
 
                 _crossCountryLFlash.SetActive(false);
 
@@ -563,7 +563,7 @@ public class GameHUD : SingletonMonoBehaviour<GameHUD>
         {
             _crossCountryRFlash.SetActive(true);
 
-            if (_waitingForTouchInputIimer + 5f < Time.timeSinceLevelLoad)
+            if (_waitingForTouchInputTimer + 5f < Time.timeSinceLevelLoad)
             {
                 _tutorialCCActive = true;
             }
@@ -606,7 +606,7 @@ public class GameHUD : SingletonMonoBehaviour<GameHUD>
         {	
             // Refreshed on every right release, hit or miss, so the 5 second idle check counts
             // from here.
-            _waitingForTouchInputIimer = Time.timeSinceLevelLoad;
+            _waitingForTouchInputTimer = Time.timeSinceLevelLoad;
 
             if (audio.isPlaying)
             {
@@ -659,7 +659,7 @@ public class GameHUD : SingletonMonoBehaviour<GameHUD>
 			// 1.
 			if (_slideWaitTimer + _SlideWaitTime < Time.timeSinceLevelLoad)
 			{
-                _waitingForTouchInputIimer = Time.timeSinceLevelLoad;
+                _waitingForTouchInputTimer = Time.timeSinceLevelLoad;
 				_slideStep ++;
 			}		
 		}

@@ -11,7 +11,7 @@ public class EngineTests : HostTest
 		Assert.Equal(-40f, DialogManager.GetWindowDepth(window).z);
 		DialogManager.WindowClosed();
 		DialogManager.WindowClosed();
-		Assert.Equal(0f, DialogManager.currentPepth);
+		Assert.Equal(0f, DialogManager.currentDepth);
 		Assert.Equal(-20f, DialogManager.GetWindowDepth(window).z);
 	}
 

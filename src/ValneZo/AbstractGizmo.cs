@@ -92,25 +92,25 @@ namespace ValneZo
         public virtual void Copy(IGizmo gizmo)
         {
             // A gizmo of another kind is ignored, so nothing is copied and the defaults stay.
-            AbstractGizmo malt = gizmo as AbstractGizmo;
-            if (malt == null) { return; }
+            AbstractGizmo other = gizmo as AbstractGizmo;
+            if (other == null) { return; }
 
-            id = malt.id;
-            depth = malt.depth;
-            isSnapPosition = malt.isSnapPosition;
+            id = other.id;
+            depth = other.depth;
+            isSnapPosition = other.isSnapPosition;
 
             // The tween settings are assigned, not rebuilt, so the clone holds whatever the
             // prefab's tween values are after this assignment.
-            scale = malt.scale;
-            rotation = malt.rotation;
+            scale = other.scale;
+            rotation = other.rotation;
 
-            openDelay = malt.openDelay;
-            openTime = malt.openTime;
+            openDelay = other.openDelay;
+            openTime = other.openTime;
 
-            closeDelay = malt.closeDelay;
-            closeTime = malt.closeTime;
+            closeDelay = other.closeDelay;
+            closeTime = other.closeTime;
 
-            isAllowRotation = malt.isAllowRotation;
+            isAllowRotation = other.isAllowRotation;
         }
 
         public void UpdatePosition()

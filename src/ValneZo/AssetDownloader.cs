@@ -30,21 +30,21 @@ namespace ValneZo {
 				// The returned loader replaces the argument, so a null loader passed in is not
 				// what the rest of the routine uses.
 				loader = UpdateResponse(loader, url);
-				var play = Stopwatch.StartNew();
+				var stopwatch = Stopwatch.StartNew();
 				var isHalted = false;
 				while (!www.isDone) {
 					// Yield before the first progress check so the request gets at least one frame
 					// to start.
 					yield return null;
-					if (IsProgressHalted(url, loader, play, www.progress)) {
+					if (IsProgressHalted(url, loader, stopwatch, www.progress)) {
 						isHalted = true;
 						break;
 					}
 				}
-				play.Stop();
+				stopwatch.Stop();
 				// Progress is checked once more at 1 so that a download that finished after the
 				// time limit is still treated as halted.
-				if (!isHalted && !IsProgressHalted(url, loader, play, 1)) {
+				if (!isHalted && !IsProgressHalted(url, loader, stopwatch, 1)) {
 					if (IsNoError(loader, www)) {
 						// An empty body is not an error here; it simply leaves the list unchanged.
 						if (www.bytes.Length > 0) {
@@ -52,7 +52,7 @@ namespace ValneZo {
 						}
 					}
 				}
-				Finish(loader, play, www, isDebug, debugText);
+				Finish(loader, stopwatch, www, isDebug, debugText);
 			} else {
 				Debug.LogError("Could not load text:\nWrong file extension " + url);
 			}
@@ -91,24 +91,24 @@ namespace ValneZo {
 			if (IsExtensionSupported(url)) {
 				var www = new WWW(url);
 				loader = UpdateResponse(loader, url);
-				var play = Stopwatch.StartNew();
+				var stopwatch = Stopwatch.StartNew();
 				var isHalted = false;
 				while (!www.isDone) {
 					yield return null;
-					if (IsProgressHalted(url, loader, play, www.progress)) {
+					if (IsProgressHalted(url, loader, stopwatch, www.progress)) {
 						isHalted = true;
 						break;
 					}
 				}
-				play.Stop();
-				if (!isHalted && !IsProgressHalted(url, loader, play, 1f)) {
+				stopwatch.Stop();
+				if (!isHalted && !IsProgressHalted(url, loader, stopwatch, 1f)) {
 					if (IsNoError(loader, www)) {
 						if (www.bytes.Length > 0) {
 							AddBytes(assets, www);
 						}
 					}
 				}
-				Finish(loader, play, www, isDebug, debugText);
+				Finish(loader, stopwatch, www, isDebug, debugText);
 			} else {
 				Debug.LogError("Could not load bytes:\nWrong file extension " + url);
 			}
@@ -143,24 +143,24 @@ namespace ValneZo {
 			if (IsTexture2D(url)) {
 				var www = new WWW(url);
 				loader = UpdateResponse(loader, url);
-				var play = Stopwatch.StartNew();
+				var stopwatch = Stopwatch.StartNew();
 				var isHalted = false;
 				while (!www.isDone) {
 					yield return null;
-					if (IsProgressHalted(url, loader, play, www.progress)) {
+					if (IsProgressHalted(url, loader, stopwatch, www.progress)) {
 						isHalted = true;
 						break;
 					}
 				}
-				play.Stop();
-				if (!isHalted && !IsProgressHalted(url, loader, play, 1f)) {
+				stopwatch.Stop();
+				if (!isHalted && !IsProgressHalted(url, loader, stopwatch, 1f)) {
 					if (IsNoError(loader, www)) {
 						if (www.bytes.Length > 0) {
 							AddTexture(url, assets, www);
 						}
 					}
 				}
-				Finish(loader, play, www, isDebug, debugText);
+				Finish(loader, stopwatch, www, isDebug, debugText);
 			} else {
 				Debug.LogError("Could not load texture:\nWrong file extension " + url);
 			}
@@ -280,24 +280,24 @@ namespace ValneZo {
 				if (isDebug) Debug.Log(debugText + " Loading audio clip from " + url);
 				var www = new WWW(url);
 				loader = UpdateResponse(loader, url);
-				var play = Stopwatch.StartNew();
+				var stopwatch = Stopwatch.StartNew();
 				var isHalted = false;
 				while (!www.isDone) {
 					yield return null;
-					if (IsProgressHalted(url, loader, play, www.progress)) {
+					if (IsProgressHalted(url, loader, stopwatch, www.progress)) {
 						isHalted = true;
 						break;
 					}
 				}
-				play.Stop();
-				if (!isHalted && !IsProgressHalted(url, loader, play, 1f)) {
+				stopwatch.Stop();
+				if (!isHalted && !IsProgressHalted(url, loader, stopwatch, 1f)) {
 					if (IsNoError(loader, www)) {
 						if (www.bytes.Length > 0) {
 							AddAudioClip(url, assets, isThreeD, isStream, type, www);
 						}
 					}
 				}
-				Finish(loader, play, www, isDebug, debugText);
+				Finish(loader, stopwatch, www, isDebug, debugText);
 			} else {
 				Debug.LogError("Could not load audio clip:\nWrong file extension " + url);
 			}
@@ -342,24 +342,24 @@ namespace ValneZo {
 			if (IsAssetBundle(url)) {
 				var www = new WWW(url);
 				loader = UpdateResponse(loader, url);
-				var play = Stopwatch.StartNew();
+				var stopwatch = Stopwatch.StartNew();
 				var isHalted = false;
 				while (!www.isDone) {
 					yield return null;
-					if (IsProgressHalted(url, loader, play, www.progress)) {
+					if (IsProgressHalted(url, loader, stopwatch, www.progress)) {
 						isHalted = true;
 						break;
 					}
 				}
-				play.Stop();
-				if (!isHalted && !IsProgressHalted(url, loader, play, 1f)) {
+				stopwatch.Stop();
+				if (!isHalted && !IsProgressHalted(url, loader, stopwatch, 1f)) {
 					if (IsNoError(loader, www)) {
 						if (www.bytes.Length > 0) {
 							AddAssetBundle(url, assets, www);
 						}
 					}
 				}
-				Finish(loader, play, www, isDebug, debugText);
+				Finish(loader, stopwatch, www, isDebug, debugText);
 			} else {
 				Debug.LogError("Could not load asset bundle:\nWrong file extension " + url);
 			}
@@ -415,20 +415,20 @@ namespace ValneZo {
 
 		public static void LoadData<T>(string url, AsyncAssetLoader loader, Action<AssetLoadCallback<T>> onFinished, T options, ThreadPriority priority = ThreadPriority.Normal, bool isDebug = false, string debugText = "") {
 			if (isDebug) Debug.Log(debugText + " Downloading data from '" + url + "'");
-			var play = Stopwatch.StartNew();
+			var stopwatch = Stopwatch.StartNew();
 			var www = new WWW(url) { threadPriority = priority };
 			loader = UpdateResponse(loader, url);
 			// Busy-waits with no yield; only a completed download or a stall reported by
 			// IsProgressHalted ends the loop.
 			while (!www.isDone) {
-				if (IsProgressHalted(url, loader, play, www.progress)) {
+				if (IsProgressHalted(url, loader, stopwatch, www.progress)) {
 					break;
 				}
 			}
-			play.Stop();
+			stopwatch.Stop();
 			// Uses loader.isTimedOut rather than a local flag, so it depends on IsProgressHalted
 			// having set it on the loader.
-			if (!loader.isTimedOut && !IsProgressHalted(url, loader, play, 1f)) {
+			if (!loader.isTimedOut && !IsProgressHalted(url, loader, stopwatch, 1f)) {
 				if (IsNoError(loader, www)) {
 					if (www.bytes.Length > 0) {
 						// onFinished runs only for a successful, non-empty download; on any other
@@ -437,32 +437,32 @@ namespace ValneZo {
 					}
 				}
 			}
-			Finish(loader, play, www, isDebug, debugText);
+			Finish(loader, stopwatch, www, isDebug, debugText);
 		}
 
 
 		public static IEnumerator LoadDataAsync<T>(string url, AsyncAssetLoader loader, Action<AssetLoadCallback<T>> onFinished, T options, ThreadPriority priority = ThreadPriority.Normal, bool isDebug = false, string debugText = "") {
 			if (isDebug) Debug.Log(debugText + " Downloading data from '" + url + "'");
-			var play = Stopwatch.StartNew();
+			var stopwatch = Stopwatch.StartNew();
 			var www = new WWW(url) { threadPriority = priority };
 			loader = UpdateResponse(loader, url);
 			while (!www.isDone) {
 				yield return null;
-				if (IsProgressHalted(url, loader, play, www.progress)) {
+				if (IsProgressHalted(url, loader, stopwatch, www.progress)) {
 					break;
 				}
 			}
-			play.Stop();
+			stopwatch.Stop();
 			// Same completion rules as LoadData, but the wait yields a frame per check instead of
 			// spinning.
-			if (!loader.isTimedOut && !IsProgressHalted(url, loader, play, 1f)) {
+			if (!loader.isTimedOut && !IsProgressHalted(url, loader, stopwatch, 1f)) {
 				if (IsNoError(loader, www)) {
 					if (www.bytes.Length > 0) {
 						onFinished(new AssetLoadCallback<T>(url, www, loader, options, isDebug));
 					}
 				}
 			}
-			Finish(loader, play, www, isDebug, debugText);
+			Finish(loader, stopwatch, www, isDebug, debugText);
 		}
 
 

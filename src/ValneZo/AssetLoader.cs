@@ -111,8 +111,8 @@ namespace ValneZo {
 		/// up: no progress for too long, or over the time limit. A halted loader is marked timed
 		/// out and gets an error response.
 		/// </summary>
-		public static bool IsProgressHalted(string url, AsyncAssetLoader loader, Stopwatch play, float progress) {
-			var elapsed = play.Elapsed.TotalSeconds;
+		public static bool IsProgressHalted(string url, AsyncAssetLoader loader, Stopwatch stopwatch, float progress) {
+			var elapsed = stopwatch.Elapsed.TotalSeconds;
 			var lastProgressTime = _lastProgressTimes[loader];
 			if (progress > loader.progress) {
 				lastProgressTime = elapsed;
@@ -151,11 +151,11 @@ namespace ValneZo {
 		/// <summary>
 		/// Ends the download: records the time taken and finishes the loader, which makes it done.
 		/// </summary>
-		public static void Finish(AsyncAssetLoader loader, Stopwatch play, WWW www, bool isDebug, string debugText) {
+		public static void Finish(AsyncAssetLoader loader, Stopwatch stopwatch, WWW www, bool isDebug, string debugText) {
 			_lastProgressTimes.Remove(loader);
-			loader.timeElapsed = (float)play.Elapsed.TotalSeconds;
+			loader.timeElapsed = (float)stopwatch.Elapsed.TotalSeconds;
 			if (isDebug) {
-				Debug.Log(debugText + " Finished '" + loader.URL + "' in " + play.ElapsedMilliseconds + "ms" + (string.IsNullOrEmpty(loader.response) ? string.Empty : ": " + loader.response));
+				Debug.Log(debugText + " Finished '" + loader.URL + "' in " + stopwatch.ElapsedMilliseconds + "ms" + (string.IsNullOrEmpty(loader.response) ? string.Empty : ": " + loader.response));
 			}
 			loader.Finish();
 		}

@@ -30,11 +30,11 @@ namespace ValneZo
         {
             // Sets its own fields first and then hands off to the base Copy for the shared
             // settings.
-            DistanceGizmo malt = gizmo as DistanceGizmo;
-            if (malt != null)
+            DistanceGizmo other = gizmo as DistanceGizmo;
+            if (other != null)
             {
-                angle = malt.angle;
-                distance = malt.distance;
+                angle = other.angle;
+                distance = other.distance;
             }
 
             base.Copy(gizmo);

@@ -39,7 +39,7 @@ namespace ValneZo {
       }
     }
 
-    public static IEnumerator SinerpTransformy(Transform transformToMove, Vector3 startPosition, Vector3 endPosition, float time) {
+    public static IEnumerator SinerpTransform(Transform transformToMove, Vector3 startPosition, Vector3 endPosition, float time) {
       var i = 0f;
       var rate = 1f / time;
       while (i < 1.0f) {
