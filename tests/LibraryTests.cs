@@ -1,4 +1,4 @@
-// The ValneZo library (issue 3): bitmap text laid out with the shipped plain font, dialog questions
+// The ValneZo library: bitmap text laid out with the shipped plain font, dialog questions
 // through the JSON serializer, tweens and the tween components, and the worked examples in the
 // comments of Support and MathEx.
 using System.Collections.Generic;

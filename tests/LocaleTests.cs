@@ -1,4 +1,4 @@
-// Localisation, sound events and asset downloads (issue 9): LocaleRegistry and the LocaleManager resource,
+// Localisation, sound events and asset downloads: LocaleRegistry and the LocaleManager resource,
 // AudioEventsController on the game's SND_* events, the audio components, and AssetDownloader over http from a
 // small server on 127.0.0.1 and from files.
 using System;

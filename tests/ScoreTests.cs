@@ -1,4 +1,4 @@
-// Scores online (issue 5): the score dialog, the score upload and its queue, the highscore list, the timed
+// Scores online: the score dialog, the score upload and its queue, the highscore list, the timed
 // analytics event, the info web view and the error codes, each from the program's start against the score
 // server stand-in (stubs/ScoreServer) with the Facebook and web view stand-ins.
 using System;

@@ -1,4 +1,4 @@
-// Touch input and the sprite UI (issue 8), the rest: SpriteButton types, the text field and the touch keyboard,
+// Touch input and the sprite UI, the rest: SpriteButton types, the text field and the touch keyboard,
 // list snapping, MultiList, selection, culling and drag, the sprite meshes from a blank placeholder sheet
 // (src/Resources/Sprites/Blank.png), progress and the screen fade. Builders shared with UiTests.
 using System;

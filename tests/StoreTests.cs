@@ -1,4 +1,4 @@
-// The store (issue 7): StoreManager on its debug back-end with the shipped StoreSettings (it owns no product),
+// The store: StoreManager on its debug back-end with the shipped StoreSettings (it owns no product),
 // the transaction files, the store relay and the store's data classes.
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Asset tools, gizmos and the remote touch device (issue 10): the texture packer, sprite meshes, scaled
+// Asset tools, gizmos and the remote touch device: the texture packer, sprite meshes, scaled
 // copies and bitmap font descriptions; gizmos opened for handlers and picked by touches; the projectile arc
 // drawn through DebugGUI; RPInput serving the remote touch device stand-in on this machine.
 using System;

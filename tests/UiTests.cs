@@ -1,4 +1,4 @@
-// Touch input and the sprite UI (issue 8): fed touches routed through InputController to buttons,
+// Touch input and the sprite UI: fed touches routed through InputController to buttons,
 // joystick, swipe area, sink, text field, lists and sprites under a SpriteCamera.
 using System;
 using System.Collections.Generic;
