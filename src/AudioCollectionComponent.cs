@@ -39,6 +39,6 @@ public class AudioCollectionComponent : MonoBehaviour
 				return _targetClip.length;
 			}
 		}
-		return (float)0.0;
+		return 0f;
 	}
 }

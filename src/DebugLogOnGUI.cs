@@ -202,7 +202,7 @@ public class OnGUIConsole : SingletonSpawnBehaviour<OnGUIConsole>
 		float timeNow = Time.realtimeSinceStartup;
 		if ( timeNow > _lastInterval + updateInterval )
 		{
-			_fps = _frames / (float)(timeNow - _lastInterval);
+			_fps = _frames / (timeNow - _lastInterval);
 			if (_isShowFPSGraph)
 			{
 				DebugGUI.WriteGraph("FPS", _fps);

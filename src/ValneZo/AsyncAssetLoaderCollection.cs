@@ -64,7 +64,7 @@ namespace ValneZo
 		/// </summary>
 		float CalculateProgress()
 		{		
-			float done = (float)_assetLoaders.FindAll( (aal) => aal.isDone).Count;
+			float done = _assetLoaders.FindAll( (aal) => aal.isDone).Count;
 			
 			// Returns 0 when nothing is done or the list is empty, which also avoids dividing by
 			// zero.
@@ -72,7 +72,7 @@ namespace ValneZo
 				return 0.0f;
 			}
 
-			return (float)done / (float)_assetLoaders.Count;
+			return done / _assetLoaders.Count;
 		}
 
 		public float accurateProgress
