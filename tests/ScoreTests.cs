@@ -205,7 +205,10 @@ public class ScoreTests : HostTest
 		Assert.Equal(new[] { "GAME", "GAMEPLAY", "1234" }, new[] { e["type"], e["data1"], e["data2"] });
 		Assert.InRange(float.Parse(e["time"], System.Globalization.CultureInfo.InvariantCulture), 6f, 6.8f);
 
-		// Sent to the background, the play time since launch (IN_GAME) is registered too.
+		// Sent to the background, the play time since launch (IN_GAME) is registered too; once the first
+		// report is answered, as one made while another is in flight waits for the next.
+		var sending = typeof(EventManager).GetField("_pendingIsRunning", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		Assert.True(Until(() => !(bool)sending.GetValue(SingletonMonoBehaviour<EventManager>.Instance)));
 		Program.Execute("suspend");
 		Assert.True(Until(() => _server.Events.Count == 2));
 		Assert.Equal("IN_GAME", _server.Events[1]["data1"]);
